@@ -1,0 +1,25 @@
+using Oblatix.ManicTime.Common.Server;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
+{
+    /// <summary>
+    /// Server connection settings read from the old installation.
+    /// </summary>
+    public class SourceServer
+    {
+        public int ServerId { get; set; }
+
+        public string Url { get; set; }
+
+        public string Username { get; set; }
+
+        /// <summary>
+        /// Held as a plain string property with no handling here.
+        /// </summary>
+        public string Password { get; set; }
+
+        public bool SyncTagsFromServer { get; set; }
+
+        public ApproveServerTagsType ApproveServerTagsType { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
+{
+    /// <summary>
+    /// Per-server state document keyed by ServerId.
+    /// </summary>
+    public class SourceServerDocument
+    {
+        public bool IsPaused { get; set; }
+
+        public int ServerId { get; set; }
+    }
+}

@@ -1,0 +1,97 @@
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.GroupEventSettings;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Groups;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Activities;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagAssociations;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Users;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.GroupFileAssociations;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.AutomaticSplittings;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.GroupSplitSettingGroups;
+using System.Collections.Generic;
+using System.Data.SqlServerCe;
+using System.Linq;
+using Oblatix.ManicTime.Common;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagGuids;
+using Shared.Storage;
+using Shared.Storage.Schema;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.FoldersView;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.EmailAddressesView;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ExcludedTimelineProcesses;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.FileTemplates;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ProcessFileAssociations;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSortingOrder;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.UserAcceptedTermsView;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.UserGuids;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.UserRecentFoldersView;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.UserRecentTemplatesView;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.VirtualTags;
+using System.Threading;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
+{
+    public partial class SourceDatabaseReader
+    {
+        /// <summary>
+        /// Runs lazily as an iterator, so nothing is read and the connection is not opened until
+        /// the caller starts enumerating. The connection is disposed when enumeration finishes or
+        /// the enumerator is disposed early.
+        /// </summary>
+        public IEnumerable<SourceGroupList> GetInterestingGroups(CancellationToken cancellationToken,
+            int[] statisticsGroupIds)
+        {
+            using (SqlCeConnection connection = CreateConnection(cancellationToken))
+            {
+                Dictionary<int, int[]> pathDict;
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // The filter tests only a.GroupId, but the join and the grouping key fall back
+                    // to UserDefinedGroupId when GroupId is null. DISTINCT stops the same path
+                    // from being repeated once per activity.
+                    string sqlPaths = @"SELECT DISTINCT isnull(a.GroupId, a.UserDefinedGroupId), gp.[ParentGroupId], gp.[Path]
+FROM 
+[ActivitiesView] a
+INNER JOIN [tGroup_PathView] AS gp ON ( gp.[GroupId] = isnull(a.[GroupId], a.[UserDefinedGroupId]) )
+WHERE
+a.GroupId in (" + string.Join(",", statisticsGroupIds) + ")";
+
+                    // ToDictionary reads the whole path query before the first group is yielded,
+                    // so the lookup is complete for every row below. ParentGroupId is read but
+                    // then dropped. Each array holds the third column of that group's distinct
+                    // rows.
+                    pathDict = connection.ReadData(sqlPaths).Select(act => new
+                    {
+                        GroupId = SourceAttributeReadWriter.ReadInt32(act[0]),
+                        ParentGroupId = SourceAttributeReadWriter.ReadInt32(act[1]),
+                        ID = SourceAttributeReadWriter.ReadInt32(act[2])
+                    }).GroupBy(_ => _.GroupId).ToDictionary(_ => _.Key, _ => _.Select(p => p.ID).ToArray());
+                }
+
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // DISTINCT gives one SourceGroupList per matching ID. An ID with no row in
+                    // GroupView yields nothing.
+                    string sql = "SELECT DISTINCT ID, GroupType, UserId, PrivateFlag FROM GroupView WHERE id in (" +
+                                 string.Join(",", statisticsGroupIds) + ")";
+
+                    foreach (object[] act in connection.ReadData(sql))
+                    {
+                        // Checked per row because each yield can stop for as long as the caller
+                        // takes, and the connection stays open in between.
+                        cancellationToken.ThrowIfCancellationRequested();
+
+                        // UserId (column 2) is selected but not passed on.
+                        yield return new SourceGroupList(
+                            id: SourceAttributeReadWriter.ReadInt32(act[0]),
+                            type: SourceAttributeReadWriter.ReadInt32(act[1]),
+                            privateFlag: SourceAttributeReadWriter.ReadInt32(act[3]),
+                            groups: SourceGroupReader.ReadSourceGroupsForStatisticsGroups(pathDict, SourceAttributeReadWriter.ReadInt32(act[0])));
+                    }
+                }
+            }
+        }
+    }
+}

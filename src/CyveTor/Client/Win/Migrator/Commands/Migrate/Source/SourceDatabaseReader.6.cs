@@ -1,0 +1,72 @@
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
+using Shared.Storage.Sqlite.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Data.SqlServerCe;
+using System.Threading;
+
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
+{
+    public partial class SourceDatabaseReader
+    {
+        /// <summary>
+        /// Lazy iterator: the scope and connection open only when enumeration starts and stay open
+        /// until it ends or the enumerator is disposed, so callers should finish or dispose the
+        /// sequence.
+        /// </summary>
+        public IEnumerable<SourceDbGroupStatisticsGroup> GetGroupStatisticsGroups(CancellationToken cancelToken)
+        {
+            using (ScopeFactory.Create("GetGroupStatisticsGroups", null))
+            {
+                using (var connection = OpenConnection(cancelToken))
+                {
+                    cancelToken.ThrowIfCancellationRequested();
+                    var result = connection.ExecuteRows(@"SELECT * FROM StatisticsGroups");
+
+                    // Columns are read by position, so this relies on the table's column order; a
+                    // reordered schema would silently map the wrong values.
+                    foreach (var col in result)
+                    {
+                        // Checked per row so a cancelled migration stops between items.
+                        cancelToken.ThrowIfCancellationRequested();
+                        yield return new SourceDbGroupStatisticsGroup
+                        {
+                            Id = Convert.ToInt32(col[0]),
+                            StatisticsGroupId = Convert.ToInt32(col[1]),
+                            Name = Convert.ToString(col[2]),
+                            Color = Convert.ToString(col[3]),
+                        };
+                    }
+                }
+            }
+        }
+
+        public IEnumerable<SourceDbStatistics> GetStatistics(CancellationToken cancelToken)
+        {
+            using (ScopeFactory.Create("GetStatistics", null))
+            {
+                using (var connection = OpenConnection(cancelToken))
+                {
+                    cancelToken.ThrowIfCancellationRequested();
+                    var result = connection.ExecuteRows(@"SELECT * FROM Statistics");
+
+                    // Columns are read by position, so this relies on the table's column order.
+                    foreach (var col in result)
+                    {
+                        cancelToken.ThrowIfCancellationRequested();
+                        yield return new SourceDbStatistics
+                        {
+                            Id = Convert.ToInt32(col[0]),
+                            Comment = col[1] as string,
+                            TimelineTagId = Convert.ToInt32(col[2]),
+                            GroupId = col[3] == DBNull.Value ? (int?)null : Convert.ToInt32(col[3]),
+                            Name = col[4] as string,
+                            StatisticsDefault = Convert.ToInt32(col[5]),
+                            Color = Convert.ToString(col[6]),
+                        };
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
+{
+    /// <summary>
+    /// Cached tags for one tag source instance.
+    /// </summary>
+    public class SourceTagSourceInstanceCacheDocument
+    {
+        public SourceTagSourceItem[] Tags { get; set; }
+
+        /// <summary>
+        /// Timestamp is kept as text, not as a date value.
+        /// </summary>
+        public string Timestamp { get; set; }
+
+        public int TagSourceInstanceId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
+{
+    /// <summary>
+    /// One cached entry pairing tags with notes.
+    /// </summary>
+    public class SourceTagSourceItem
+    {
+        public string[] Tags { get; set; }
+
+        public string Notes { get; set; }
+    }
+}

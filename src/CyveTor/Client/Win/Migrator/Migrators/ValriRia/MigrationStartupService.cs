@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Finkit.ManicTime.Shared;
+using Finkit.ManicTime.Shared.Helpers;
+using Finkit.ManicTime.Shared.StartupServices;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using Shared.Storage;
+using Shared.Storage.Databases;
+using Shared.Storage.Databases.Sql.Timelines;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
+
+namespace CyveTor.Client.Win.Migrator.Migrators.ValriRia
+{
+    internal partial class MigrationStartupService : IStartupService
+    {
+        /// <summary>
+        /// Imports one source timeline into the target change log inside the caller's transaction.
+        /// Returns null when stepsEstimate is 0, otherwise the saved change log plus every entity
+        /// key added while collecting changes.
+        /// </summary>
+        public async Task<Tuple<ChangeLog, EntityKeyItem[]>> TryMigrateTimeline(Timeline timeline, SourceTimeline sourceTimeline, Dictionary<int, int> sourceIdMap, IDatabaseTransaction transaction, int stepsEstimate, int stepsTotal, CancellationToken cancellationToken)
+        {
+            using (Log.Measure("Migrate Timeline"))
+            {
+                Log.Write(StringResolver.GetString(5182), timeline.Key.TimelineType.ToString());
+                if (stepsEstimate == 0)
+                    return null;
+
+                // The step's share of overall progress is an integer percentage, e.g. 30 of 120
+                // total steps gives 25.
+                var progress = this.progressReport.CreateStep(stepsEstimate, 100 * stepsEstimate / stepsTotal);
+
+                SqlChangeLog changeLog = await this.targetCoreDatabase.GetChangeLog(transaction, timeline.FileName, cancellationToken).ConfigureAwait(false);
+                Dictionary<int, int> tagIdMap = new Dictionary<int, int>();
+                Dictionary<int, int> shortcutIdMap = new Dictionary<int, int>();
+                Dictionary<int, int> activityIdMap = new Dictionary<int, int>();
+                Dictionary<int, string> tagNameMap = new Dictionary<int, string>();
+                List<Change> pendingChanges = new List<Change>();
+                Dictionary<string, int> tagNameToIdMap = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+                Dictionary<string, int> shortcutNameToIdMap = new Dictionary<string, int>();
+                int activityCount = 0;
+                int processedBatches = 0;
+                List<EntityKeyItem> importedKeys = new List<EntityKeyItem>();
+                Action<Change> handleItem = change => this.AddChange(pendingChanges, importedKeys, change);
+                Change[] updates = this.GetSyncItemsUpdateItemsFromLastImportedChangeLog(sourceTimeline.Database, timeline.Key, tagIdMap, shortcutIdMap, tagNameMap, tagNameToIdMap, cancellationToken);
+                // The sequence range and max id are carried through three phases (updates, sync
+                // items, activity batches), so the change log can cover everything imported in one
+                // range.
+                RandomSequence firstUpdatesChangeId = updates.FirstOrDefault() == null ? null : updates.FirstOrDefault().Sequence;
+                RandomSequence lastUpdatesChangeId = updates.LastOrDefault() == null ? null : updates.LastOrDefault().Sequence;
+                int maxUpdateItemId = updates.Any() ? updates.Max(x => x.Id) : 0;
+                EnumerableHelper.Each(updates, handleItem);
+
+                Change[] syncItems = this.GetSyncItems(sourceTimeline.Database, sourceTimeline.Id, tagIdMap, lastUpdatesChangeId, maxUpdateItemId, cancellationToken);
+                // Keeps the first sequence seen in any earlier phase and only falls back to the
+                // sync items when the updates were empty.
+                firstUpdatesChangeId = firstUpdatesChangeId ?? (syncItems.FirstOrDefault() == null ? null : syncItems.FirstOrDefault().Sequence);
+                RandomSequence syncItemsRandomSequence = syncItems.LastOrDefault() == null ? null : syncItems.LastOrDefault().Sequence;
+                lastUpdatesChangeId = syncItemsRandomSequence == null ? lastUpdatesChangeId : syncItemsRandomSequence;
+                // When there are no sync items, the max id from the updates is kept rather than
+                // reset to 0.
+                maxUpdateItemId = syncItems.Any() ? syncItems.Max(x => x.Id) : maxUpdateItemId;
+                EnumerableHelper.Each(syncItems, handleItem);
+
+                IDisposable fetchMeasure = Log.Measure("Creating ItemsMap");
+                Task progressTask = null;
+                try
+                {
+                    foreach (SourceActivity[] activities in EnumerableHelper.Batch(this.SourceReader.GetActivities(sourceTimeline.Id, cancellationToken), BatchSize))
+                    {
+                        // The "Creating ItemsMap" measure times the reader producing the next
+                        // batch, so it is closed as soon as a batch arrives and reopened after the
+                        // batch is handled.
+                        fetchMeasure.Dispose();
+                        fetchMeasure = null;
+
+                        using (Log.Measure("Creating Chunk"))
+                        {
+                            // Each batch receives the last sequence and max id from the previous
+                            // phase or batch, so the changes it creates continue the same order.
+                            Change[] changes = this.GetSyncItems(sourceTimeline.Database, timeline.Key, activities, tagIdMap, shortcutIdMap, activityIdMap, tagNameMap, tagNameToIdMap, shortcutNameToIdMap, sourceIdMap, lastUpdatesChangeId, maxUpdateItemId, cancellationToken);
+                            // First and Last assume a non-empty batch yields at least one change;
+                            // an empty result would throw here.
+                            firstUpdatesChangeId = firstUpdatesChangeId ?? changes.First().Sequence;
+                            lastUpdatesChangeId = changes.Last().Sequence;
+                            maxUpdateItemId = changes.Max(x => x.Id);
+                            EnumerableHelper.Each(changes, handleItem);
+                        }
+
+                        using (Log.Measure(StringResolver.GetString(5337)))
+                        {
+                            // At most one progress report runs at a time. The previous one is
+                            // awaited before the next is started, so reports never overlap and
+                            // processedBatches rises in order.
+                            if (progressTask != null)
+                                await progressTask.ConfigureAwait(false);
+                        }
+
+                        progressTask = Task.Run(() => progress.ReportAsync(++processedBatches, cancellationToken), cancellationToken);
+                        fetchMeasure = Log.Measure("Creating ItemsMap");
+                    }
+                }
+                finally
+                {
+                    // Null after a batch has started, so only the measure that is still open is
+                    // disposed, including when the reader throws.
+                    fetchMeasure?.Dispose();
+                }
+
+                using (Log.Measure(StringResolver.GetString(5337)))
+                {
+                    // The last progress report must finish before storing, so reports are not
+                    // still running while the transaction is written.
+                    if (progressTask != null)
+                        await progressTask.ConfigureAwait(false);
+                }
+
+                using (Log.Measure("Storing Change Log"))
+                {
+                    // activityCount starts at 0, so the counter update below uses only what
+                    // StoreActivities reports.
+                    Tuple<int, int> storeResult = await this.StoreActivities(transaction, pendingChanges, activityCount, changeLog.TimelineKey, changeLog.ChangeLog.Key, true, cancellationToken).ConfigureAwait(false);
+                    activityCount = storeResult.Item1;
+                }
+
+                progress.Complete(stepsEstimate);
+
+                // The sequence range is saved only when some change was produced. An empty
+                // timeline leaves the change log as it was loaded.
+                if (firstUpdatesChangeId != null)
+                {
+                    SqlChangeLog log = changeLog.ChangeLog.WithSequenceRange(firstUpdatesChangeId, lastUpdatesChangeId, null).WithMaxId(maxUpdateItemId).ToSqlChangeLog(changeLog.TimelineKey);
+                    changeLog = await this.targetCoreDatabase.SaveChangeLog(transaction, log, cancellationToken).ConfigureAwait(false);
+                }
+                // The counter is changed only when activities were stored, so a timeline with no
+                // activities leaves it alone.
+                if (activityCount > 0)
+                {
+                    await this.targetCoreDatabase.UpdateCounter(transaction, string.Concat(StringResolver.GetString(5352), changeLog.ChangeLog.Key, StringResolver.GetString(5254)), activityCount, cancellationToken).ConfigureAwait(false);
+                }
+
+                return Tuple.Create(changeLog.ChangeLog, importedKeys.ToArray());
+            }
+        }
+    }
+}

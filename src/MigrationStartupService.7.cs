@@ -1,0 +1,98 @@
+#region Standard Using Statements
+
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Finkit.ManicTime.Shared;
+using Finkit.ManicTime.Shared.StartupServices;
+using CyveTor.Client.Win.Migrator.Commands.Migrate;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+
+#endregion
+
+internal partial class MigrationStartupService : IStartupService
+{
+    #region Non-Public Members
+
+    /// <summary>
+    /// Tag sources are saved before the combination lists because each list is read through the
+    /// old-id to new-id map that the saves build.
+    /// </summary>
+    private async Task MigrateTagCombinationList(MigrationInfo migrationInfo, CancellationToken cancelMigration)
+    {
+        using (ScopeFactory.Create(StringResolver.GetString(5506), null))
+        {
+            ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source tag combination list document"));
+            var pairs = this.SourceReader.GetTagSourceInstanceDocuments(migrationInfo, cancelMigration);
+            // Maps each source-side tag source id to the id the target database assigns on save. A
+            // duplicate source id makes Add throw and stops the migration.
+            var tagIds = new Dictionary<int, int>();
+            foreach (var pair in pairs)
+            {
+                // Each document is saved, and the new id is awaited, one at a time, so the map is
+                // complete before any combination list is read.
+                tagIds.Add(pair.Item1, (await this.tagSourceInstanceDatabase.SaveTagSourceInstanceDocument(pair.Item2, cancelMigration).ConfigureAwait(false)).Id);
+            }
+
+            // Combination lists get the map so that their tag source references can point at the
+            // new ids.
+            var combinationListDtos = this.SourceReader.GetTagCombinationListDocuments(tagIds, cancelMigration);
+            foreach (var combinationListDto in combinationListDtos)
+            {
+                await this.tagCombinationListDatabase.SaveTagCombinationListDocument(combinationListDto, cancelMigration).ConfigureAwait(false);
+            }
+        }
+    }
+
+    private async Task MigrateDynamicSettings(MigrationInfo migrationInfo, CancellationToken cancelMigration)
+    {
+        using (ScopeFactory.Create(StringResolver.GetString(5605), null))
+        {
+            ConsoleEntryWriter.Write(InfoEntryFactory.Create(StringResolver.GetString(5608)));
+            var dynamicSettings = new DynamicSettings();
+            // The settings object is passed by ref through each Apply step, so every step can
+            // change or replace the one instance that is saved at the end.
+            this.ApplySourceSettings(migrationInfo, ref dynamicSettings, cancelMigration);
+            this.ApplyGeneralSettings(ref dynamicSettings, cancelMigration);
+            this.ApplyTimelineSettings(ref dynamicSettings, cancelMigration);
+            this.ApplyTagSettings(ref dynamicSettings, cancelMigration);
+            await this.settingsDatabase.SaveDynamicSettings(dynamicSettings, cancelMigration).ConfigureAwait(false);
+        }
+    }
+
+    private async Task MigrateRecentSearch(MigrationInfo migrationInfo, CancellationToken cancelMigration)
+    {
+        using (ScopeFactory.Create(StringResolver.GetString(5501), null))
+        {
+            ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source recent search document"));
+            var recentSearches = this.SourceReader.GetRecentSearchesDocument(migrationInfo, cancelMigration);
+            // No recent searches in the source means nothing is written, and the step still ends
+            // without error.
+            if (recentSearches == null)
+            {
+                return;
+            }
+
+            await this.recentSearchesDatabase.SaveRecentSearchesDocument(recentSearches, cancelMigration).ConfigureAwait(false);
+        }
+    }
+
+    private async Task MigrateQuickbooksSettings(CancellationToken cancelMigration)
+    {
+        using (ScopeFactory.Create(StringResolver.GetString(5421), null))
+        {
+            ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source quickbooks settings document"));
+            var settings = this.SourceReader.GetQuickbooksSettingsDocument(cancelMigration);
+            // The cast to object checks for a null reference directly, bypassing any equality
+            // operator the settings type might define.
+            if ((object)settings == null)
+            {
+                return;
+            }
+
+            await this.quickBooksSettingsDatabase.SaveQuickBooksSettingsDocument(settings, cancelMigration).ConfigureAwait(false);
+        }
+    }
+    #endregion
+}

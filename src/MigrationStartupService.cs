@@ -1,0 +1,330 @@
+using System;
+using Oblatix.ManicTime.Shared;
+using System.Linq;
+using Shared.Storage.Sqlite;
+using System.Collections.Generic;
+using Shared.Storage.Databases.Sql;
+using System.Runtime.CompilerServices;
+using CyveTor.Client.Win.Migrator.Commands.Migrate;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using System.Threading;
+using System.Threading.Tasks;
+using Shared.Storage.Timelines;
+using Shared.Storage.Timelines.ChangeLogs;
+using Shared.Storage.Databases;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.PinnedTags;
+using Oblatix.ManicTime.Shared.StartupServices;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
+using Oblatix.ManicTime.Shared.DeviceInformation;
+using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
+using Shared.Storage.QuickBooksSettings;
+using Oblatix.ManicTime.Shared.AppSettings;
+using Shared.Storage.Timesheets;
+using Shared.Storage.AppSettings;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagShortcuts;
+
+internal partial class MigrationStartupService : IStartupService
+{
+    private readonly TargetCoreDatabase      targetCoreDatabase;
+    private readonly IDeviceInfoReader       deviceInfoReader;
+    private readonly ISqlDatabase            sqlDatabase;
+    private readonly ITimelineService        timelineService;
+    private readonly IChangeLogEntityKeyIndexDatabase changeLogEntityKeyIndexDatabase;
+    private readonly GlobalAppSettings globalAppSettings;
+    private readonly ProgressReport progressReport;
+    private readonly StatisticsDatabase statisticsDatabase;
+    private readonly TimesheetDatabase timesheetDatabase;
+    private readonly LastActiveTagDatabase lastActiveTagDatabase;
+    private readonly RecentSearchesDatabase recentSearchesDatabase;
+    private readonly QuickBooksSettingsDatabase quickBooksSettingsDatabase;
+    private readonly SettingsDatabase settingsDatabase;
+    private readonly TagSourceInstanceDatabase tagSourceInstanceDatabase;
+    private readonly TagCombinationListDatabase tagCombinationListDatabase;
+    /// <summary>
+    /// Held for the whole run and passed nowhere else in this part of the class; it is set only
+    /// from the constructor argument.
+    /// </summary>
+    private readonly AuxiliaryDependencyType      TargetServerClient;
+    private readonly SourceDatabaseReader SourceReader;
+    /// <summary>
+    /// Percentage of the progress bar the migration steps may fill; the remaining share is left for
+    /// the work that follows them.
+    /// </summary>
+    private const double CompletionPercent = 95D;
+
+    public MigrationStartupService(MigrateConfiguration migrateConfiguration,
+                                                    SqliteSqlDatabaseProvider sqlDatabaseProvider,
+                                                    TargetCoreDatabase       targetCoreDatabase,
+                                                    IDeviceInfoReader        deviceInfoReader,
+                                                    ITimelineService         timelineService,
+                                                    IChangeLogEntityKeyIndexDatabase changeLogEntityKeyIndexDatabase,
+                                                    GlobalAppSettings               globalAppSettings,
+                                                    ProgressReport                        progressReport,
+                                                    StatisticsDatabase statisticsDatabase,
+                                                    TimesheetDatabase                          timesheetDatabase,
+                                                    LastActiveTagDatabase                             lastActiveTagDatabase,
+                                                    RecentSearchesDatabase                        recentSearchesDatabase,
+                                                    QuickBooksSettingsDatabase            quickBooksSettingsDatabase,
+                                                    SettingsDatabase                 settingsDatabase,
+                                                    TagSourceInstanceDatabase                          tagSourceInstanceDatabase,
+                                                    TagCombinationListDatabase                    tagCombinationListDatabase,
+                                                    AuxiliaryDependencyType               dependencyMigrationListener)
+    {
+        this.targetCoreDatabase                         = targetCoreDatabase;
+        this.deviceInfoReader                         = deviceInfoReader;
+        this.timelineService                         = timelineService;
+        this.changeLogEntityKeyIndexDatabase                         = changeLogEntityKeyIndexDatabase;
+        this.globalAppSettings                        = globalAppSettings;
+        this.progressReport                            = progressReport;
+        this.statisticsDatabase                     = statisticsDatabase;
+        this.timesheetDatabase                         = timesheetDatabase;
+        this.lastActiveTagDatabase                = lastActiveTagDatabase;
+        this.recentSearchesDatabase                  = recentSearchesDatabase;
+        this.quickBooksSettingsDatabase      = quickBooksSettingsDatabase;
+        this.settingsDatabase           = settingsDatabase;
+        this.tagSourceInstanceDatabase                 = tagSourceInstanceDatabase;
+        this.tagCombinationListDatabase             = tagCombinationListDatabase;
+        TargetServerClient                    = dependencyMigrationListener;
+        // The source reader is built once here and shared by every migration step and by the tag
+        // shortcut and pinned tag readers, so all of them read the same old database with the same
+        // key and password.
+        SourceReader         = MigrationOptionsFactory.dsw
+        (
+            SourceKeyProvider.dss(migrateConfiguration),
+            PasswordProvider.dsu(migrateConfiguration)
+        );
+        // The target database is opened through the SQLite provider, using a value read from the
+        // global app settings snapshot together with the same password used for the source, so
+        // both sides must agree on that password.
+        sqlDatabase = SqlDatabaseFactory.dvs
+        (
+            sqlDatabaseProvider,
+            SettingsValueWriter.dvq(
+                GlobalAppSettingsSnapshotExtensions.Get<string>(AppSettingsSnapshotProvider.des(globalAppSettings), StringResolver.GetString(5735)),
+                PasswordProvider.dsu(migrateConfiguration),
+                null)
+        );
+    }
+
+    /// <summary>
+    /// Entry point called at application start. Each async method in this class only seeds its
+    /// state machine with the owner, its inputs and the token, sets State to -1 (not yet started)
+    /// and starts it; the real work lives in the state machine's MoveNext.
+    /// </summary>
+    public Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
+    {
+        StartStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.CancellationToken = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder<StartupServiceStartResult>.Create();
+        // -1 marks the state machine as not yet started; starting with any other value would
+        // resume it at an await that never ran.
+        stateMachine.State = -1;
+        // Start runs the body synchronously up to the first incomplete await, so exceptions thrown
+        // before that point surface through the returned task, not at the call site.
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    private Task LoadDocumentsAsync(CancellationToken cancellationToken)
+    {
+        MigrateDatabaseStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.CancellationToken = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    /// <summary>
+    /// Produces one tuple per timeline: the source record, the matching new timeline and its view,
+    /// so later steps can pair old and new data without looking them up again.
+    /// </summary>
+    private Task<Tuple<SourceTimeline, Timeline, ViewTimeline>[]> ReadTimelinesAsync(MigrationInfo info, CancellationToken cancellationToken)
+    {
+        ReadTimelinesStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.MigrationInfo = info;
+        stateMachine.CancellationToken = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder<Tuple<SourceTimeline, Timeline, ViewTimeline>[]>.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    /// <summary>
+    /// Reads one batch of a timeline's change log inside the given transaction. batchIndex and
+    /// batchCount drive progress reporting; sourceIdMap carries old ids to new ids across batches,
+    /// so the same dictionary must be passed for every batch of one timeline.
+    /// </summary>
+    private Task<Tuple<ChangeLog, EntityKeyItem[]>> ReadChangeLogAsync(IDatabaseTransaction transaction,
+                                                                        SourceTimeline sourceTimeline,
+                                                                        Timeline timeline,
+                                                                        int batchIndex,
+                                                                        int batchCount,
+                                                                        Dictionary<int, int> sourceIdMap,
+                                                                        CancellationToken cancellationToken)
+    {
+        MigrateTimelineStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.Transaction = transaction;
+        stateMachine.SourceTimeline = sourceTimeline;
+        stateMachine.Timeline = timeline;
+        stateMachine.BatchIndex = batchIndex;
+        stateMachine.BatchCount = batchCount;
+        stateMachine.SourceIdMap = sourceIdMap;
+        stateMachine.CancellationToken = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder<Tuple<ChangeLog, EntityKeyItem[]>>.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    private Task MigrateInfoAsync(MigrationInfo info, CancellationToken cancellationToken)
+    {
+        MigrationInfoStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.MigrationInfo = info;
+        stateMachine.CancellationToken = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    private Task ConvertAsync(CancellationToken cancellationToken)
+    {
+        StatisticsMigrationStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.CancellationToken = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    private Task ConvertInfoAsync(MigrationInfo info, CancellationToken cancellationToken)
+    {
+        TimesheetMigrationStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.MigrationInfo = info;
+        stateMachine.CancellationToken = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    private Task FinalizeAsync(CancellationToken cancellationToken)
+    {
+        ActiveTagMigrationStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.CancellationToken = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    /// <summary>
+    /// Runs after the other steps for the given migration info; it receives the token through its
+    /// Cancellation field.
+    /// </summary>
+    private Task FinalizeForAsync(MigrationInfo info, CancellationToken cancellationToken)
+    {
+        MigrationCleanupStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.Info = info;
+        stateMachine.Cancellation = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    private Task ValidateAsync(CancellationToken cancellationToken)
+    {
+        LoadQuickBooksSettingsStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.Cancellation = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    private Task ValidateForAsync(MigrationInfo info, CancellationToken cancellationToken)
+    {
+        LoadDynamicSettingsStateMachine stateMachine = default;
+        stateMachine.Owner = this;
+        stateMachine.Info = info;
+        stateMachine.Cancellation = cancellationToken;
+        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
+        stateMachine.State = -1;
+        stateMachine.Builder.Start(ref stateMachine);
+        return stateMachine.Builder.Task;
+    }
+
+    /// <summary>
+    /// Copies saved tag shortcuts from the old database into the user's dynamic settings. The
+    /// settings value is replaced, not changed in place, which is why it is passed by ref.
+    /// </summary>
+    private void ApplyTagShortcuts(ref DynamicSettings dynamicSettings, 
+                                                                  CancellationToken ct)
+    {
+        // A named scope around the read; it is released in the finally block even when reading
+        // fails or is cancelled.
+        IDisposable localVariable = ScopeFactory.dug(StringResolver.GetString(5757), null);
+        try
+        {
+            TagShortcut[] shortcutsTagShortcuts = TagShortcutReader.dvu(this.SourceReader, ct);
+            // An empty list leaves the settings untouched, so existing shortcuts are not
+            // overwritten with nothing. A null result would throw here, unlike the pinned tags
+            // path.
+            if (shortcutsTagShortcuts.Any())
+            {
+                dynamicSettings = DynamicSettingsUpdater.dig(dynamicSettings, StringResolver.GetString(5644), shortcutsTagShortcuts);
+            }
+        }
+        finally
+        {
+            // The scope factory may return null, so release only what was actually created.
+            if (localVariable != null)
+            {
+                ResourceReleaser.dqc(localVariable);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Copies pinned tags from the old database into the user's dynamic settings, replacing the ref
+    /// value when tags were read.
+    /// </summary>
+    private void ApplyPinnedTags(ref DynamicSettings dynamicSettings, 
+                                                            CancellationToken ct)
+    {
+        IDisposable dependencyStatements = ScopeFactory.dug(StringResolver.GetString(5671), null);
+        try
+        {
+            PinnedTag[] pinnedTags = PinnedTagReader.dvw(this.SourceReader, ct);
+            // Only null is skipped here; an empty array is still written, which replaces any
+            // existing pinned tags with an empty list.
+            if (pinnedTags != null)
+            {
+                dynamicSettings = DynamicSettingsUpdater.dig(dynamicSettings, StringResolver.GetString(5672), pinnedTags);
+            }
+        }
+        finally
+        {
+            if (dependencyStatements != null)
+            {
+                ResourceReleaser.dqc(dependencyStatements);
+            }
+        }
+    }
+}
