@@ -57,7 +57,7 @@ internal class Program
         {
             if (StringMatcher.EqualsIgnoreCase(AssemblyNameReader.GetName(args), StringResolver.GetString(4933)))
             {
-                return AssemblyLoader.Load();
+                return LoadAssembly();
             }
             return null;
         }

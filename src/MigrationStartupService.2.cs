@@ -10,6 +10,7 @@ using Shared.Storage.Timelines.ChangeLogs.Schema;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server.Dtos;
 
 internal partial class MigrationStartupService : IStartupService
 {
@@ -139,7 +140,7 @@ internal partial class MigrationStartupService : IStartupService
 					var groups = usageKeys.Select(groupLookup.FindGroupByName);
 					foreach (var group in groups)
 					{
-						GroupChangeBuilder.Build(schemaName, schema, GroupIdResolver.GetId(group), changeLogContext.Ids, groupIdMap, groupNames, groupLookup.Groups, groupFolders, groupChanges, groupIdsByName, ref groupSequence, ref groupChangeIndex);
+						TryMigrateGroup(schemaName, schema, GroupIdResolver.GetId(group), changeLogContext.Ids, groupIdMap, groupNames, groupLookup.Groups, groupFolders, groupChanges, groupIdsByName, ref groupSequence, ref groupChangeIndex);
 					}
 
 					return groupChanges.ToArray();
@@ -182,8 +183,8 @@ internal partial class MigrationStartupService : IStartupService
 			for (; index < folderList.Length; index++)
 			{
 				var folder = folderList[index];
-				// The filtered dictionary is rebuilt on every pass; ToDictionary throws if two
-				// filtered folders share a key.
+				// The filtered dictionary is rebuilt on every pass; the loader returns each folder
+				// once, so no two filtered folders share a key.
 				TryMigrateFolder(schemaName, FolderIdResolver.GetId(folder), folderContext.IdMap, folders.Where(folderFilter.MatchesFolderId).ToDictionary(DelegateCache.Instance.GetFolderKey), changes, ref randomSequence, ref changeIndex);
 			}
 

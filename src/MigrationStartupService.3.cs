@@ -12,8 +12,6 @@ using Shared.Storage.Timelines.ChangeLogs;
 using Oblatix.ManicTime.Shared.Helpers;
 using Shared.Storage;
 using System.Linq;
-using Shared.Storage.Client.Timelines.Migrations;
-using Shared.Storage.Client.Timelines.Workers;
 
 internal partial class MigrationStartupService : IStartupService
 {
@@ -39,7 +37,7 @@ internal partial class MigrationStartupService : IStartupService
         var groupLists = new Dictionary<int, SourceGroupList>();
 
         if (groupListIds.Any()) {
-            SourceReader.ReadGroupLists(groupListIds, token).Each(x => groupLists[x.Id] = x);
+            SourceReader.GetGroupLists(groupListIds, token).Each(x => groupLists[x.GroupListId] = x);
 
             var missingGroupListIds = groupListIds.Where(x => groupLists.ContainsKey(x) == false).ToArray();
 
@@ -63,7 +61,7 @@ internal partial class MigrationStartupService : IStartupService
         var groups = new Dictionary<int, SourceGroup>();
 
         if (groupIds.Any()) {
-            SourceReader.ReadGroups(groupIds, token).Each(x => groups[x.Id] = x);
+            SourceReader.GetGroups(groupIds, token).Each(x => groups[x.GroupId] = x);
 
             var missingGroupIds = groupIds.Where(x => groups.ContainsKey(x) == false).ToArray();
 
@@ -85,7 +83,7 @@ internal partial class MigrationStartupService : IStartupService
         var folders = new Dictionary<int, SourceFolder>();
 
         if (folderIds.Any()) {
-            SourceReader.ReadFolders(folderIds, token).Each(x => folders[x.Id] = x);
+            SourceReader.GetFolders(folderIds, token).Each(x => folders[x.FolderId] = x);
 
             var missingFolderIds = folderIds.Where(x => folders.ContainsKey(x) == false).ToArray();
 
@@ -161,7 +159,7 @@ internal partial class MigrationStartupService : IStartupService
             // Activity ids are recorded only for the Application schema. Add throws if the same
             // activity id appears twice.
             if (sourceChangeLogSchema.Id.Value == ChangeLogSchemas.Application.Id.Value) {
-                activityIdMap.Add(activity.Id, change.LogId);
+                activityIdMap.Add(activity.ActivityId, change.LogId);
             }
         }
 
@@ -223,8 +221,8 @@ internal partial class MigrationStartupService : IStartupService
 
             // Removing the loaded entry sends later activities with this id down the map lookup
             // path, so it is migrated only once.
-            groupLists.Remove(groupList.Id);
-            groupListIdMap.Add(groupList.Id, existingId);
+            groupLists.Remove(groupList.GroupListId);
+            groupListIdMap.Add(groupList.GroupListId, existingId);
 
             return true;
         }
@@ -239,8 +237,8 @@ internal partial class MigrationStartupService : IStartupService
         changes.Add(change);
         // The key is registered so later lists with identical members resolve to this change.
         groupListKeyMap.Add(key, change.LogId);
-        groupLists.Remove(groupList.Id);
-        groupListIdMap.Add(groupList.Id, change.LogId);
+        groupLists.Remove(groupList.GroupListId);
+        groupListIdMap.Add(groupList.GroupListId, change.LogId);
 
         return true;
     }
@@ -270,8 +268,8 @@ internal partial class MigrationStartupService : IStartupService
         changes.Add(change);
         // Once removed and mapped, repeat calls for this folder return true without emitting a
         // second change.
-        folders.Remove(folder.Id);
-        folderIdMap.Add(folder.Id, change.LogId);
+        folders.Remove(folder.FolderId);
+        folderIdMap.Add(folder.FolderId, change.LogId);
 
         return true;
     }

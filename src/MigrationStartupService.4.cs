@@ -3,23 +3,14 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server.Dtos;
-using CyveTor.Client.Win.Migrator.Service.Common;
-using CyveTor.Client.Win.Migrator.Service.Common.Source;
-using CyveTor.Client.Win.Migrator.Service.Common.Target;
-using CyveTor.Client.Win.Migrator.Service.Core.Target;
-using Finkit.ManicTime.Common.Proxies.Interfaces;
-using Finkit.ManicTime.Common.Proxies.Interfaces.Logger;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.AppSettings;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Common.Proxies.Interfaces;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.StartupServices;
 using Shared.Storage.Databases;
-using Shared.Storage.Helpers;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
-using Shared.Storage.Timelines.Connection;
-using Shared.Storage.Timelines.Storage;
-using Shared.Storage.Timelines.Storage.Core;
-using Shared.Storage.Timelines.Timelines.Filters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,26 +31,29 @@ internal partial class MigrationStartupService : IStartupService
         // thrown exception or cancellation leaves it held.
         var migrationInfo = MigrationInfoReader.Read();
         await LoadDocumentsAsync(cancellationToken).ConfigureAwait(false);
-        await MigrateSettings(migrationInfo, cancellationToken).ConfigureAwait(false);
-        await ReadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateDynamicSettings(migrationInfo, cancellationToken).ConfigureAwait(false);
+        migrationInfo.Timelines = await ReadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await MigrateTimelines(migrationInfo, cancellationToken).ConfigureAwait(false);
-        await MigrateTags(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateTagCombinationList(migrationInfo, cancellationToken).ConfigureAwait(false);
+        // Recent searches, QuickBooks, statistics, timesheets and active tags read the timeline
+        // map in info, so they run after the timelines.
+        await MigrateAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         MigrationInProgressLockManager.Release(true);
         return StartupServiceStartResult.Success;
     }
 
     private static IEnumerable<SourceTimeline> SortTimelines(IEnumerable<SourceTimeline> sourceTimelines)
     {
-        // Timelines are ordered by when their views changed, then by change log time, so older
-        // timelines come first.
-        return sourceTimelines.OrderBy(o => o.ViewsLastModifiedOn).ThenBy(o => o.ChangeLogLastModifiedOn);
+        // Application timelines come first, so the activity ids they record are mapped before
+        // other timelines refer to them; otherwise timelines keep their source order.
+        return sourceTimelines.OrderBy(DelegateCache.Instance.GetTimelineApplicationStatus).ThenBy(o => o.TimelineId);
     }
 
     private async Task LoadDocumentsAsync(CancellationToken cancellationToken)
     {
         using (Logger.BeginScope("Saving database settings in registry from database", null))
         {
-            var databaseSettings = SourceDatabaseSettingsReader.Read(SourceReader, cancellationToken);
+            var databaseSettings = SourceReader.GetDatabaseSettings(cancellationToken);
             // With no database settings nothing is written at all, neither the data folder nor the
             // database type; the rest of the migration still runs.
             if (databaseSettings == null)
@@ -70,19 +64,19 @@ internal partial class MigrationStartupService : IStartupService
 
             // An empty or null DataFolder skips the global settings update, but the database type
             // below is still saved.
-            if (!string.IsNullOrEmpty(databaseSettings.DataFolder))
+            if (!string.IsNullOrEmpty(databaseSettings.InstanceName))
             {
-                var isDefaultDataFolder = databaseSettings.IsDefaultDataFolder;
+                var isDefaultDataFolder = databaseSettings.IsDefaultInstanceName;
                 // Uses the database folder when it is marked non-default, or, when the flag is
                 // null, only if it differs from the default data folder. A true flag or a matching
                 // path leaves the global setting unset.
                 if (isDefaultDataFolder == false
-                    || (!isDefaultDataFolder.HasValue && databaseSettings.DataFolder != Directories.Default.DataFolder))
+                    || (!isDefaultDataFolder.HasValue && databaseSettings.InstanceName != Directories.Default.DataFolder))
                 {
-                    using (var settingsUpdater = await globalAppSettings.GetSettingsAsync(cancellationToken).ConfigureAwait(false))
+                    using (var settingsUpdater = await globalAppSettings.BeginUpdate(cancellationToken).ConfigureAwait(false))
                     {
-                        settingsUpdater.SetValue("DataFolder", databaseSettings.DataFolder);
-                        await settingsUpdater.UpdateSettingsAsync(cancellationToken).ConfigureAwait(false);
+                        settingsUpdater.SetValue("DataFolder", databaseSettings.InstanceName);
+                        await settingsUpdater.SaveAsync(cancellationToken).ConfigureAwait(false);
                     }
                 }
             }
@@ -91,7 +85,7 @@ internal partial class MigrationStartupService : IStartupService
             // completes.
             using (var transaction = await sqlDatabase.BeginTransactionAsync(cancellationToken).ConfigureAwait(false))
             {
-                await targetCoreDatabase.SaveDatabaseSettingsAsync(transaction, databaseSettings.DatabaseType, cancellationToken).ConfigureAwait(false);
+                await targetCoreDatabase.CreateEnvironmentDocumentAsync(transaction, databaseSettings.DatabaseId, cancellationToken).ConfigureAwait(false);
                 transaction.Commit();
             }
         }

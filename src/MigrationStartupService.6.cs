@@ -1,4 +1,4 @@
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared.StartupServices;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -15,11 +15,11 @@ internal partial class MigrationStartupService : IStartupService
     /// </summary>
     private async Task MigrateAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
     {
-        await SourceMigrationTaskFactory.Create(this, migrationInfo, cancellationToken).ConfigureAwait(false);
-        await SourceStartTaskFactory.Create(this, cancellationToken).ConfigureAwait(false);
-        await SourceUpdateTaskFactory.Create(this, cancellationToken).ConfigureAwait(false);
-        await SourceStatisticsTaskFactory.Create(this, migrationInfo, cancellationToken).ConfigureAwait(false);
-        await SourceTimesheetTaskFactory.Create(this, cancellationToken).ConfigureAwait(false);
+        await MigrateRecentSearch(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateQuickbooksSettings(cancellationToken).ConfigureAwait(false);
+        await MigrateStatisticsAsync(cancellationToken).ConfigureAwait(false);
+        await MigrateTimesheetsAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
+        await MigrateActiveTagsAsync(cancellationToken).ConfigureAwait(false);
     }
 
     private async Task MigrateStatisticsAsync(CancellationToken cancellationToken)

@@ -4,8 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
 
@@ -24,7 +24,7 @@ internal partial class MigrationStartupService : IStartupService
         using (ScopeFactory.Create(StringResolver.GetString(5506), null))
         {
             ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source tag combination list document"));
-            var pairs = this.SourceReader.GetTagSourceInstanceDocuments(migrationInfo, cancelMigration);
+            var pairs = TagSourceHelper.CreateTagSourceInstanceDocuments(this.SourceReader, migrationInfo, cancelMigration);
             // Maps each source-side tag source id to the id the target database assigns on save. A
             // duplicate source id makes Add throw and stops the migration.
             var tagIds = new Dictionary<int, int>();
@@ -32,15 +32,15 @@ internal partial class MigrationStartupService : IStartupService
             {
                 // Each document is saved, and the new id is awaited, one at a time, so the map is
                 // complete before any combination list is read.
-                tagIds.Add(pair.Item1, (await this.tagSourceInstanceDatabase.SaveTagSourceInstanceDocument(pair.Item2, cancelMigration).ConfigureAwait(false)).Id);
+                tagIds.Add(pair.Item1, (await this.tagSourceInstanceDatabase.SaveAsync(pair.Item2, cancelMigration).ConfigureAwait(false)).TagSourceInstanceId);
             }
 
             // Combination lists get the map so that their tag source references can point at the
             // new ids.
-            var combinationListDtos = this.SourceReader.GetTagCombinationListDocuments(tagIds, cancelMigration);
+            var combinationListDtos = TagSourceHelper.CreateTagSourceInstanceCacheDocuments(this.SourceReader, tagIds, cancelMigration);
             foreach (var combinationListDto in combinationListDtos)
             {
-                await this.tagCombinationListDatabase.SaveTagCombinationListDocument(combinationListDto, cancelMigration).ConfigureAwait(false);
+                await this.tagCombinationListDatabase.SaveTagCombinationListAsync(combinationListDto, cancelMigration).ConfigureAwait(false);
             }
         }
     }
@@ -53,10 +53,10 @@ internal partial class MigrationStartupService : IStartupService
             var dynamicSettings = new DynamicSettings();
             // The settings object is passed by ref through each Apply step, so every step can
             // change or replace the one instance that is saved at the end.
-            this.ApplySourceSettings(migrationInfo, ref dynamicSettings, cancelMigration);
-            this.ApplyGeneralSettings(ref dynamicSettings, cancelMigration);
-            this.ApplyTimelineSettings(ref dynamicSettings, cancelMigration);
-            this.ApplyTagSettings(ref dynamicSettings, cancelMigration);
+            this.SyncServerSettings(migrationInfo, ref dynamicSettings, cancelMigration);
+            this.SaveLastSourceRecordId(ref dynamicSettings, cancelMigration);
+            this.ApplyPinnedTags(ref dynamicSettings, cancelMigration);
+            this.ApplyTagShortcuts(ref dynamicSettings, cancelMigration);
             await this.settingsDatabase.SaveDynamicSettings(dynamicSettings, cancelMigration).ConfigureAwait(false);
         }
     }
@@ -66,7 +66,7 @@ internal partial class MigrationStartupService : IStartupService
         using (ScopeFactory.Create(StringResolver.GetString(5501), null))
         {
             ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source recent search document"));
-            var recentSearches = this.SourceReader.GetRecentSearchesDocument(migrationInfo, cancelMigration);
+            var recentSearches = RecentSearchesMapper.Map(this.SourceReader, migrationInfo, cancelMigration);
             // No recent searches in the source means nothing is written, and the step still ends
             // without error.
             if (recentSearches == null)
@@ -83,7 +83,7 @@ internal partial class MigrationStartupService : IStartupService
         using (ScopeFactory.Create(StringResolver.GetString(5421), null))
         {
             ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source quickbooks settings document"));
-            var settings = this.SourceReader.GetQuickbooksSettingsDocument(cancelMigration);
+            var settings = QuickBooksSettingsMapper.MapQuickBooksSettings(this.SourceReader, cancelMigration);
             // The cast to object checks for a null reference directly, bypassing any equality
             // operator the settings type might define.
             if ((object)settings == null)

@@ -15,6 +15,7 @@ using Shared.Storage.Databases;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.PinnedTags;
 using Oblatix.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag;
 using Oblatix.ManicTime.Shared.DeviceInformation;
 using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
@@ -97,177 +98,55 @@ internal partial class MigrationStartupService : IStartupService
             SourceKeyProvider.dss(migrateConfiguration),
             PasswordProvider.dsu(migrateConfiguration)
         );
-        // The target database is opened through the SQLite provider, using a value read from the
-        // global app settings snapshot together with the same password used for the source, so
-        // both sides must agree on that password.
+        // The target database is opened through the SQLite provider, using the connection string
+        // the configuration step wrote into the global app settings; that store was created
+        // without a password.
         sqlDatabase = SqlDatabaseFactory.dvs
         (
             sqlDatabaseProvider,
             SettingsValueWriter.dvq(
-                GlobalAppSettingsSnapshotExtensions.Get<string>(AppSettingsSnapshotProvider.des(globalAppSettings), StringResolver.GetString(5735)),
-                PasswordProvider.dsu(migrateConfiguration),
+                GlobalAppSettingsSnapshotExtensions.Get<string>(AppSettingsSnapshotProvider.GetSnapshot(globalAppSettings), "DatabaseConnectionString"),
+                string.Empty,
                 null)
         );
-    }
-
-    /// <summary>
-    /// Entry point called at application start. Each async method in this class only seeds its
-    /// state machine with the owner, its inputs and the token, sets State to -1 (not yet started)
-    /// and starts it; the real work lives in the state machine's MoveNext.
-    /// </summary>
-    public Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
-    {
-        StartStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder<StartupServiceStartResult>.Create();
-        // -1 marks the state machine as not yet started; starting with any other value would
-        // resume it at an await that never ran.
-        stateMachine.State = -1;
-        // Start runs the body synchronously up to the first incomplete await, so exceptions thrown
-        // before that point surface through the returned task, not at the call site.
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    private Task LoadDocumentsAsync(CancellationToken cancellationToken)
-    {
-        MigrateDatabaseStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
     }
 
     /// <summary>
     /// Produces one tuple per timeline: the source record, the matching new timeline and its view,
     /// so later steps can pair old and new data without looking them up again.
     /// </summary>
-    private Task<Tuple<SourceTimeline, Timeline, ViewTimeline>[]> ReadTimelinesAsync(MigrationInfo info, CancellationToken cancellationToken)
+    private async Task<Tuple<SourceTimeline, Timeline, ViewTimeline>[]> ReadTimelinesAsync(MigrationInfo info, CancellationToken cancellationToken)
     {
-        ReadTimelinesStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.MigrationInfo = info;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder<Tuple<SourceTimeline, Timeline, ViewTimeline>[]>.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
+        var timelines = new List<Tuple<SourceTimeline, Timeline, ViewTimeline>>();
+        using (ScopeFactory.dug("Migrating timelines", null))
+        {
+            foreach (var sourceTimeline in SortTimelines(SourceReader.GetTimelines(cancellationToken)).ToArray())
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                // A timeline whose plugin values cannot be migrated is left out.
+                if (!TimelinePluginsHelper.MigrateTargetValues(sourceTimeline, Guid.NewGuid().ToString(), info, out var timelineKey, out var sourceAddress, out var schemaName, out var properties))
+                {
+                    continue;
+                }
 
-    /// <summary>
-    /// Reads one batch of a timeline's change log inside the given transaction. batchIndex and
-    /// batchCount drive progress reporting; sourceIdMap carries old ids to new ids across batches,
-    /// so the same dictionary must be passed for every batch of one timeline.
-    /// </summary>
-    private Task<Tuple<ChangeLog, EntityKeyItem[]>> ReadChangeLogAsync(IDatabaseTransaction transaction,
-                                                                        SourceTimeline sourceTimeline,
-                                                                        Timeline timeline,
-                                                                        int batchIndex,
-                                                                        int batchCount,
-                                                                        Dictionary<int, int> sourceIdMap,
-                                                                        CancellationToken cancellationToken)
-    {
-        MigrateTimelineStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.Transaction = transaction;
-        stateMachine.SourceTimeline = sourceTimeline;
-        stateMachine.Timeline = timeline;
-        stateMachine.BatchIndex = batchIndex;
-        stateMachine.BatchCount = batchCount;
-        stateMachine.SourceIdMap = sourceIdMap;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder<Tuple<ChangeLog, EntityKeyItem[]>>.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    private Task MigrateInfoAsync(MigrationInfo info, CancellationToken cancellationToken)
-    {
-        MigrationInfoStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.MigrationInfo = info;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    private Task ConvertAsync(CancellationToken cancellationToken)
-    {
-        StatisticsMigrationStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    private Task ConvertInfoAsync(MigrationInfo info, CancellationToken cancellationToken)
-    {
-        TimesheetMigrationStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.MigrationInfo = info;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    private Task FinalizeAsync(CancellationToken cancellationToken)
-    {
-        ActiveTagMigrationStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.CancellationToken = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    /// <summary>
-    /// Runs after the other steps for the given migration info; it receives the token through its
-    /// Cancellation field.
-    /// </summary>
-    private Task FinalizeForAsync(MigrationInfo info, CancellationToken cancellationToken)
-    {
-        MigrationCleanupStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.Info = info;
-        stateMachine.Cancellation = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    private Task ValidateAsync(CancellationToken cancellationToken)
-    {
-        LoadQuickBooksSettingsStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.Cancellation = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
-    }
-
-    private Task ValidateForAsync(MigrationInfo info, CancellationToken cancellationToken)
-    {
-        LoadDynamicSettingsStateMachine stateMachine = default;
-        stateMachine.Owner = this;
-        stateMachine.Info = info;
-        stateMachine.Cancellation = cancellationToken;
-        stateMachine.Builder = AsyncTaskMethodBuilder.Create();
-        stateMachine.State = -1;
-        stateMachine.Builder.Start(ref stateMachine);
-        return stateMachine.Builder.Task;
+                using (var transaction = await sqlDatabase.BeginTransactionAsync(cancellationToken).ConfigureAwait(false))
+                {
+                    var timeline = await timelineService.CreateTimelineAsync(transaction, schemaName, cancellationToken).ConfigureAwait(false);
+                    // The view record reads the change log key and properties of this timeline from info.
+                    info.ChangeLogKey = timeline.FileName;
+                    info.TimelineProperties = properties ?? new Dictionary<string, object>();
+                    var viewTimeline = await targetCoreDatabase.CreateViewTimelineAsync(transaction, sourceTimeline, timelineKey, info, cancellationToken).ConfigureAwait(false);
+                    transaction.Commit();
+                    if (viewTimeline != null)
+                    {
+                        info.ViewTimelines.Add(viewTimeline);
+                        info.TimelineIds[sourceTimeline.TimelineId] = viewTimeline.TimelineId;
+                    }
+                    timelines.Add(Tuple.Create(sourceTimeline, timeline, viewTimeline));
+                }
+            }
+        }
+        return timelines.ToArray();
     }
 
     /// <summary>

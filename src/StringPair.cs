@@ -6,4 +6,9 @@ internal class StringPair
     public string First { get; set; }
 
     public string Second { get; set; }
+
+    /// <summary>The document key (the environment id of the environment document).</summary>
+    public string Key { get; set; }
+
+    public void SetDocumentKey(string key) => Key = key;
 }

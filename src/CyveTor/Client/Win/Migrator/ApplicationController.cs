@@ -38,7 +38,7 @@ namespace CyveTor.Client.Win.Migrator
           .StartAsync(cancellationToken)
           .ConfigureAwait(false);
 
-        return result == StartupServiceStartResult.Succeeded
+        return result == StartupServiceStartResult.Success
           ? 0
           : 1;
       }

@@ -20,7 +20,7 @@ namespace CyveTor.Client.Win.Migrator
         {
             // Runs synchronously; the returned task is already completed and the cancellation
             // token is not observed.
-            SettingsSourceUpdater.Update(this, settings);
+            Settings = settings;
             return Task.FromResult<bool>(true);
         }
     }

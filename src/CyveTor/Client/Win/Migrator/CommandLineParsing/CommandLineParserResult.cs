@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace CyveTor.Client.Win.Migrator.CommandLineParsing
@@ -16,6 +17,12 @@ namespace CyveTor.Client.Win.Migrator.CommandLineParsing
 
         /// <summary>Gets parsed parameters.</summary>
         public IReadOnlyDictionary<string, string> Parameters => _parameters;
+
+        /// <summary>Gets or sets whether no known command was given.</summary>
+        public bool HasError { get; set; }
+
+        /// <summary>Gets or sets the startup service whose stop ends the command.</summary>
+        public Type StartupServiceType { get; set; }
 
         /// <summary>
         /// Creates an new instance.

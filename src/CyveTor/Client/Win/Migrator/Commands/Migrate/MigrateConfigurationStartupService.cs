@@ -3,9 +3,10 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.AppSettings;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.StartupServices;
+using CyveTor.Client.Win.Migrator.Infrastructure;
 using CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Storage.Sqlite;
 
@@ -50,7 +51,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
         {
             IGlobalAppSettingsSnapshot snapshot = _appSettings.GetSnapshot();
 
-            string sourceFileName = snapshot[AppSettingKeys.DEFAULT_APPLICATION_CONFIGURATION_DIRECTORY]?.ToString();
+            string sourceFileName = snapshot[AppSettingKeys.SOURCE_DATABASE_FILE_NAME]?.ToString();
             // Falls back to the default file name when no setting is stored.
             if (sourceFileName == null)
             {
@@ -94,7 +95,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
                     Directory.CreateDirectory(snapshot.DatabaseDirectory);
                 }
 
-                await SourceDatabaseMigrator.MigrateAsync(_sourceDatabasePath, _targetDatabasePath, true, progress, cancellationToken).ConfigureAwait(false);
+                await FileHelper.CopyAsync(_sourceDatabasePath, _targetDatabasePath, true, progress, cancellationToken).ConfigureAwait(false);
             }
 
             // Cancellation after migration leaves settings untouched.
@@ -138,9 +139,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
                 MigratorConsoleWriter.Write(new ConsoleEntry.Info("Copying migrated database..."));
                 // File.Copy without overwrite throws if the configuration database already exists.
                 File.Copy(_temporaryDatabasePath, _configurationDatabasePath);
-                // Boolean.Parse throws on null or any text other than "True" or "False", ignoring
-                // case.
-                bool deleteSource = Boolean.Parse((string) snapshot[AppSettingKeys.DEFAULT_APPLICATION_CONFIGURATION_DIRECTORY]);
+                // Boolean.Parse throws on any text other than "True" or "False", ignoring case; an
+                // unset flag keeps the source.
+                bool deleteSource = Boolean.Parse(snapshot[AppSettingKeys.DELETE_SOURCE_AFTER_MIGRATION]?.ToString() ?? Boolean.FalseString);
 
                 if (deleteSource)
                 {

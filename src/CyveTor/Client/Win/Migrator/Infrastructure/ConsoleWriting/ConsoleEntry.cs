@@ -11,6 +11,10 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting
 	{
 	}
 
+	public DateTime CreateDate { get; } = DateTime.UtcNow;
+
+	public virtual string ToConsoleString() => string.Empty;
+
 	public class Error : ConsoleEntry
 	{
 	  public string Message { get; }
@@ -19,6 +23,8 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting
 	  {
 		Message = message;
 	  }
+
+	  public override string ToConsoleString() => Message;
 	}
 	
 	public class Info : ConsoleEntry
@@ -29,6 +35,8 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting
 	  {
 		Message = message;
 	  }
+
+	  public override string ToConsoleString() => Message;
 	}
   
 	public class Progress : ConsoleEntry
@@ -42,6 +50,8 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting
 	  {
 		Value = value;
 	  }
+
+	  public override string ToConsoleString() => Value + "%";
 	}
   }
 }

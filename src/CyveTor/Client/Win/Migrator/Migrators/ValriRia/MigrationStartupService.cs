@@ -4,9 +4,9 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.Helpers;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.Helpers;
+using Oblatix.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using Shared.Storage;
 using Shared.Storage.Databases;
@@ -15,8 +15,6 @@ using Shared.Storage.Timelines;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 
-namespace CyveTor.Client.Win.Migrator.Migrators.ValriRia
-{
     internal partial class MigrationStartupService : IStartupService
     {
         /// <summary>
@@ -36,7 +34,7 @@ namespace CyveTor.Client.Win.Migrator.Migrators.ValriRia
                 // total steps gives 25.
                 var progress = this.progressReport.CreateStep(stepsEstimate, 100 * stepsEstimate / stepsTotal);
 
-                SqlChangeLog changeLog = await this.targetCoreDatabase.GetChangeLog(transaction, timeline.FileName, cancellationToken).ConfigureAwait(false);
+                SqlChangeLog changeLog = await this.targetCoreDatabase.GetChangeLogAsync(transaction, timeline.FileName, cancellationToken).ConfigureAwait(false);
                 Dictionary<int, int> tagIdMap = new Dictionary<int, int>();
                 Dictionary<int, int> shortcutIdMap = new Dictionary<int, int>();
                 Dictionary<int, int> activityIdMap = new Dictionary<int, int>();
@@ -47,17 +45,17 @@ namespace CyveTor.Client.Win.Migrator.Migrators.ValriRia
                 int activityCount = 0;
                 int processedBatches = 0;
                 List<EntityKeyItem> importedKeys = new List<EntityKeyItem>();
-                Action<Change> handleItem = change => this.AddChange(pendingChanges, importedKeys, change);
-                Change[] updates = this.GetSyncItemsUpdateItemsFromLastImportedChangeLog(sourceTimeline.Database, timeline.Key, tagIdMap, shortcutIdMap, tagNameMap, tagNameToIdMap, cancellationToken);
+                Action<Change> handleItem = change => this.AddChange(pendingChanges, importedKeys, change, timeline.Schema);
+                Change[] updates = this.BuildChangeLogs(sourceTimeline.TypeName, timeline.Schema, tagIdMap, shortcutIdMap, tagNameMap, tagNameToIdMap, cancellationToken);
                 // The sequence range and max id are carried through three phases (updates, sync
                 // items, activity batches), so the change log can cover everything imported in one
                 // range.
                 RandomSequence firstUpdatesChangeId = updates.FirstOrDefault() == null ? null : updates.FirstOrDefault().Sequence;
                 RandomSequence lastUpdatesChangeId = updates.LastOrDefault() == null ? null : updates.LastOrDefault().Sequence;
-                int maxUpdateItemId = updates.Any() ? updates.Max(x => x.Id) : 0;
+                int maxUpdateItemId = updates.Any() ? updates.Max(x => x.LogId) : 0;
                 EnumerableHelper.Each(updates, handleItem);
 
-                Change[] syncItems = this.GetSyncItems(sourceTimeline.Database, sourceTimeline.Id, tagIdMap, lastUpdatesChangeId, maxUpdateItemId, cancellationToken);
+                Change[] syncItems = this.BuildFolderChanges(sourceTimeline.TypeName, sourceTimeline.TimelineId, tagIdMap, lastUpdatesChangeId, maxUpdateItemId, cancellationToken);
                 // Keeps the first sequence seen in any earlier phase and only falls back to the
                 // sync items when the updates were empty.
                 firstUpdatesChangeId = firstUpdatesChangeId ?? (syncItems.FirstOrDefault() == null ? null : syncItems.FirstOrDefault().Sequence);
@@ -65,14 +63,14 @@ namespace CyveTor.Client.Win.Migrator.Migrators.ValriRia
                 lastUpdatesChangeId = syncItemsRandomSequence == null ? lastUpdatesChangeId : syncItemsRandomSequence;
                 // When there are no sync items, the max id from the updates is kept rather than
                 // reset to 0.
-                maxUpdateItemId = syncItems.Any() ? syncItems.Max(x => x.Id) : maxUpdateItemId;
+                maxUpdateItemId = syncItems.Any() ? syncItems.Max(x => x.LogId) : maxUpdateItemId;
                 EnumerableHelper.Each(syncItems, handleItem);
 
                 IDisposable fetchMeasure = Log.Measure("Creating ItemsMap");
                 Task progressTask = null;
                 try
                 {
-                    foreach (SourceActivity[] activities in EnumerableHelper.Batch(this.SourceReader.GetActivities(sourceTimeline.Id, cancellationToken), BatchSize))
+                    foreach (SourceActivity[] activities in EnumerableHelper.Batch(this.SourceReader.GetActivities(sourceTimeline.TimelineId, cancellationToken), BatchSize))
                     {
                         // The "Creating ItemsMap" measure times the reader producing the next
                         // batch, so it is closed as soon as a batch arrives and reopened after the
@@ -84,12 +82,11 @@ namespace CyveTor.Client.Win.Migrator.Migrators.ValriRia
                         {
                             // Each batch receives the last sequence and max id from the previous
                             // phase or batch, so the changes it creates continue the same order.
-                            Change[] changes = this.GetSyncItems(sourceTimeline.Database, timeline.Key, activities, tagIdMap, shortcutIdMap, activityIdMap, tagNameMap, tagNameToIdMap, shortcutNameToIdMap, sourceIdMap, lastUpdatesChangeId, maxUpdateItemId, cancellationToken);
-                            // First and Last assume a non-empty batch yields at least one change;
-                            // an empty result would throw here.
-                            firstUpdatesChangeId = firstUpdatesChangeId ?? changes.First().Sequence;
-                            lastUpdatesChangeId = changes.Last().Sequence;
-                            maxUpdateItemId = changes.Max(x => x.Id);
+                            Change[] changes = this.BuildChanges(sourceTimeline.TypeName, timeline.Schema, activities, tagIdMap, shortcutIdMap, activityIdMap, tagNameMap, tagNameToIdMap, shortcutNameToIdMap, sourceIdMap, lastUpdatesChangeId, maxUpdateItemId, cancellationToken);
+                            // A batch that yields no change keeps the previous values.
+                            firstUpdatesChangeId = firstUpdatesChangeId ?? changes.FirstOrDefault()?.Sequence;
+                            lastUpdatesChangeId = changes.LastOrDefault()?.Sequence ?? lastUpdatesChangeId;
+                            maxUpdateItemId = changes.Any() ? changes.Max(x => x.LogId) : maxUpdateItemId;
                             EnumerableHelper.Each(changes, handleItem);
                         }
 
@@ -136,17 +133,16 @@ namespace CyveTor.Client.Win.Migrator.Migrators.ValriRia
                 if (firstUpdatesChangeId != null)
                 {
                     SqlChangeLog log = changeLog.ChangeLog.WithSequenceRange(firstUpdatesChangeId, lastUpdatesChangeId, null).WithMaxId(maxUpdateItemId).ToSqlChangeLog(changeLog.TimelineKey);
-                    changeLog = await this.targetCoreDatabase.SaveChangeLog(transaction, log, cancellationToken).ConfigureAwait(false);
+                    changeLog = await this.targetCoreDatabase.UpdateChangeLogAsync(transaction, log, cancellationToken).ConfigureAwait(false);
                 }
                 // The counter is changed only when activities were stored, so a timeline with no
                 // activities leaves it alone.
                 if (activityCount > 0)
                 {
-                    await this.targetCoreDatabase.UpdateCounter(transaction, string.Concat(StringResolver.GetString(5352), changeLog.ChangeLog.Key, StringResolver.GetString(5254)), activityCount, cancellationToken).ConfigureAwait(false);
+                    await this.targetCoreDatabase.SetSequenceAsync(transaction, string.Concat(StringResolver.GetString(5352), changeLog.ChangeLog.Key, StringResolver.GetString(5254)), activityCount, cancellationToken).ConfigureAwait(false);
                 }
 
                 return Tuple.Create(changeLog.ChangeLog, importedKeys.ToArray());
             }
         }
     }
-}

@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server;
-using ManicTime.Shared.Storage.Sqlite;
+using Shared.Storage.Sqlite;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -62,7 +62,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						// bounds may be null.
 						current = new SourceTimelineShare
 						{
-							ShareId = (int)row[0],
+							Id = (int)row[0],
 							TimelineId = (int)row[1],
 							SharedByUserId = (int)row[2],
 							ExportStart = row[3] as DateTime?,

@@ -1,30 +1,9 @@
 using Oblatix.ManicTime.Shared.Database;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.CustomApplicationRule;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.CustomTupleRule;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.CustomUrlRule;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.CustomWindowRule;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ExportAction;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ExportSchema;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ManualTimeSchema;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.Freshdesk;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.Harvest;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.JiraCloud;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.JiraServer;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.ZohoAccounting;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.ZohoCRM;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.ZohoDesk;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.ZohoProjects;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.PrivacySettings;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ProjectInfoFtpUploadSchema;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ProjectInfoFtpUploadSchema.ProjectRowRule;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.ProjectInfoFtpUploadSchema.ProjectTableColumnRule;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.QuickBooksExport;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.RecentSearch;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Sequence;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Settings;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using Newtonsoft.Json;
@@ -83,7 +62,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             }
         }
 
-        public IEnumerable<SourceTagSourceInstanceDocument> GetTagSourceInstanceDocuments(CancellationToken cancellationToken)
+        public IEnumerable<SourceTagSourceInstanceDocument> GetTagSourceInstanceDocumentsByColumns(CancellationToken cancellationToken)
         {
             // The query runs only when the caller starts enumerating, and the connection and
             // reader stay open until enumeration ends or the enumerator is disposed. Enumerating
@@ -115,7 +94,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             }
         }
 
-        public IEnumerable<SourceTagSourceInstanceCacheDocument> GetTagSourceInstanceCacheDocuments(CancellationToken cancellationToken)
+        public IEnumerable<SourceTagSourceInstanceCacheDocument> GetTagSourceInstanceCacheDocumentsByColumns(CancellationToken cancellationToken)
         {
             using (var connection = OpenConnection(cancellationToken))
             using (var reader = connection.ExecuteReader(@"select InstanceId, Kind, CacheData, StartTime, Id from TagSourceInstancesCache", System.Array.Empty<KeyValuePair<string, object>>()))

@@ -1,5 +1,4 @@
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
-using Shared.Storage.Sqlite.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
@@ -31,8 +30,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         cancelToken.ThrowIfCancellationRequested();
                         yield return new SourceDbGroupStatisticsGroup
                         {
-                            Id = Convert.ToInt32(col[0]),
-                            StatisticsGroupId = Convert.ToInt32(col[1]),
+                            GroupStatisticsGroupId = Convert.ToInt32(col[0]),
+                            GroupStatisticsId = Convert.ToInt32(col[1]),
                             Name = Convert.ToString(col[2]),
                             Color = Convert.ToString(col[3]),
                         };
@@ -56,13 +55,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         cancelToken.ThrowIfCancellationRequested();
                         yield return new SourceDbStatistics
                         {
-                            Id = Convert.ToInt32(col[0]),
+                            StatisticsId = Convert.ToInt32(col[0]),
                             Comment = col[1] as string,
                             TimelineTagId = Convert.ToInt32(col[2]),
                             GroupId = col[3] == DBNull.Value ? (int?)null : Convert.ToInt32(col[3]),
                             Name = col[4] as string,
                             StatisticsDefault = Convert.ToInt32(col[5]),
-                            Color = Convert.ToString(col[6]),
+                            Color = Convert.ToInt32(col[6]),
                         };
                     }
                 }

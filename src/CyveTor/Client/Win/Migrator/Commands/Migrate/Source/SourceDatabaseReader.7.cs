@@ -16,7 +16,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         /// the cancellation check and the connection are all opened lazily and stay open until
         /// enumeration finishes or the enumerator is disposed.
         /// </summary>
-        private IEnumerable<SourceDbStatisticsGroup> GetStatisticsGroups(CancellationToken cancellationToken)
+        public IEnumerable<SourceDbStatisticsGroup> GetStatisticsGroups(CancellationToken cancellationToken)
         {
             using (ScopeFactory.Create(SourceQueries.GetStatisticsScope, null))
             {
@@ -33,7 +33,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         cancellationToken.ThrowIfCancellationRequested();
                         yield return new SourceDbStatisticsGroup
                         {
-                            Id = Convert.ToInt32(statistics[0]),
+                            StatisticsGroupId = Convert.ToInt32(statistics[0]),
                             Name = Convert.ToString(statistics[4], null),
                             TimelineId = Convert.ToInt32(statistics[3]),
                             Color = Convert.ToInt32(statistics[6]),
@@ -49,7 +49,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
         #region Tag shortcut
 
-        private IEnumerable<SourceTagShortcut> GetTagShortcuts(CancellationToken cancellationToken)
+        public IEnumerable<SourceTagShortcut> GetTagShortcuts(CancellationToken cancellationToken)
         {
             using (ScopeFactory.Create(SourceQueries.GetTagShortcutScope, null))
             {
@@ -72,7 +72,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
         #region Timesheets
 
-        private IEnumerable<SourceTimeSheet> GetTimeSheets(CancellationToken cancellationToken)
+        public IEnumerable<SourceTimeSheet> GetTimeSheets(CancellationToken cancellationToken)
         {
             using (ScopeFactory.Create(SourceQueries.GetTimeSheetsScope, null))
             {

@@ -49,13 +49,13 @@ SELECT [TimelineGuid]
                 foreach (var row in conn.Query(query))
                 {
                     var server = new SourceServer();
-                    server.Id = SourceSqlCeValueHelper.GetInt(row[0]);
+                    server.ServerId = SourceSqlCeValueHelper.GetInt(row[0]);
                     server.ServerKey = SourceSqlCeValueHelper.GetString(row[1]);
                     server.Url = SourceSqlCeValueHelper.GetString(row[2]);
                     server.WebServerUrl = SourceSqlCeValueHelper.GetString(row[3]);
                     // Index 7 is UseTags and index 6 is ApproveServerTags; they are assigned out
                     // of order, so check both indexes if the SELECT list changes.
-                    server.UseTags = SourceSqlCeValueHelper.GetBoolean(row[7]);
+                    server.SyncTagsFromServer = SourceSqlCeValueHelper.GetBoolean(row[7]);
                     // The cast accepts any stored integer, including one with no named
                     // ApproveServerTagsType member; no range check is made here.
                     server.ApproveServerTagsType = (ApproveServerTagsType)SourceSqlCeValueHelper.GetInt(row[6]);

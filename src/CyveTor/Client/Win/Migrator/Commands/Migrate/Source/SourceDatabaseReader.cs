@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Finkit.ManicTime.Shared.Database;
+using Oblatix.ManicTime.Shared.Database;
 using CyveTor.Client.Win.Migrator.Helpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -776,7 +776,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		/// 'DataModel_Realtime' has that timeline as its Instance. The activity counts are split
 		/// between realtime and other timelines on that basis.
 		/// </summary>
-		public IEnumerable<Statistics.SourceDbStatistics> GetStatistics(CancellationToken cancellationToken)
+		public IEnumerable<Statistics.SourceDbStatistics> GetStatisticsByColumns(CancellationToken cancellationToken)
 		{
 			const string sql = @"
 				WITH GroupActInstance AS (
@@ -897,7 +897,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		/// Produces one row per GroupKey. GroupPreset counts the Group rows with that key that have
 		/// a non-null DefaultConfiguration.
 		/// </summary>
-		public IEnumerable<Statistics.SourceDbStatisticsGroup> GetStatisticsGroups(CancellationToken cancellationToken)
+		public IEnumerable<Statistics.SourceDbStatisticsGroup> GetStatisticsGroupsByColumns(CancellationToken cancellationToken)
 		{
 			const string sql = @"
 				SELECT
@@ -956,7 +956,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			}
 		}
 
-		public IEnumerable<TagShortcuts.SourceTagShortcut> GetTagShortcuts(CancellationToken cancellationToken)
+		public IEnumerable<TagShortcuts.SourceTagShortcut> GetTagShortcutsByColumns(CancellationToken cancellationToken)
 		{
 			const string sql = @"
 				SELECT ShortcutId, TagId, Shortcut

@@ -30,5 +30,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             this.color = color;
             this.groupIds = groupIds;
         }
+
+        /// <summary>
+        /// A statistics group read as a list: its id and the group ids under it.
+        /// </summary>
+        public SourceGroupList(Int32 id, Int32 type, Int32 privateFlag, Int32[] groups)
+            : this(id, false, null, groups)
+        {
+        }
     }
 }

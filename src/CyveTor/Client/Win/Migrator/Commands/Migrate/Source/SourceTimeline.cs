@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -23,6 +25,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         public int UpdateInterval { get; }
 
         public string TextData { get; }
+
+        // The source's Timeline rows hold no file type, merge type, filtering flag or options, so
+        // these keep their defaults.
+        public string FileType { get; }
+
+        public int MergeType { get; }
+
+        public bool SkipFiltering { get; }
+
+        public Dictionary<string, object> Options { get; }
 
         /// <summary>
         /// Arguments are stored as given with no checks, so null strings and any integer values

@@ -1,4 +1,4 @@
-using Oblatix.ManicTime.Common.Server;
+using System;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
 {
@@ -21,5 +21,25 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
         public bool SyncTagsFromServer { get; set; }
 
         public ApproveServerTagsType ApproveServerTagsType { get; set; }
+
+        public DateTime? OfflineSince { get; set; }
+
+        public string LastConnectionError { get; set; }
+
+        public int? SettingsId { get; set; }
+
+        public DateTime? LastSyncDocuments { get; set; }
+
+        public bool? NeedSendZip { get; set; }
+
+        public DateTime? LastSaveUserUninstall { get; set; }
+
+        public string ManagementUrl { get; set; }
+
+        public int? PluginId { get; set; }
+
+        public string ServerKey { get; set; }
+
+        public string WebServerUrl { get; set; }
     }
 }

@@ -15,5 +15,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
         public int? GroupId { get; set; }
 
         public int? FolderId { get; set; }
+
+        public string Name { get; set; }
+
+        public string Color { get; set; }
     }
 }

@@ -21,5 +21,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
         /// Null when the statistics entry is not tied to one timeline.
         /// </summary>
         public int? TimelineId { get; set; }
+
+        public string Comment { get; set; }
+
+        public int TimelineTagId { get; set; }
+
+        public int? GroupId { get; set; }
+
+        public int StatisticsDefault { get; set; }
     }
 }

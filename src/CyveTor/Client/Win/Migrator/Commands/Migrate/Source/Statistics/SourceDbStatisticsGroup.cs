@@ -26,5 +26,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Statistics
         /// Null when the group is not tied to one timeline.
         /// </summary>
         public int? TimelineId { get; set; }
+
+        public int Color { get; set; }
+
+        public bool IsEnabled { get; set; }
+
+        public int ParentId { get; set; }
+
+        public bool IsHidden { get; set; }
     }
 }

@@ -13,5 +13,15 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public string Timestamp { get; set; }
 
         public int TagSourceInstanceId { get; set; }
+
+        public int? Id { get; set; }
+
+        public int? InstanceId { get; set; }
+
+        public int? Kind { get; set; }
+
+        public string XElementCacheData { get; set; }
+
+        public string StartTime { get; set; }
     }
 }

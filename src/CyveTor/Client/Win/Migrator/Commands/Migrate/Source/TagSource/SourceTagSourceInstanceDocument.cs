@@ -1,3 +1,6 @@
+using System;
+using System.Xml.Linq;
+
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
 {
     /// <summary>
@@ -19,5 +22,19 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public string SerializedSettings { get; set; }
     
         public int DocumentId { get; set; }
+
+        public int? Id { get; set; }
+
+        public int? Kind { get; set; }
+
+        public int? InstanceId { get; set; }
+
+        public string SettingsXml { get; set; }
+
+        public DateTime? CreationDate { get; set; }
+
+        public XElement XElementSettings { get; set; }
+
+        public string StringEndDate { get; set; }
     }
 }

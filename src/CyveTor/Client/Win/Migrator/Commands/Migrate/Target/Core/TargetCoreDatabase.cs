@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Shared.Storage.Databases.Sql.Timelines;
 using Shared.Storage.Databases.Sql.Timelines.Dto;
 using Shared.Storage.Databases.Sql.Timelines.Reocrds;
-using CyveTor.Client.Win.Migrator.Infrastructure.Storage;
 using Newtonsoft.Json;
 using Shared;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Json;
@@ -24,6 +23,29 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
     {
         private readonly SqlDocumentDatabase documentDatabase;
         private readonly ISqlTimelineDatabaseProvider databaseProvider;
+
+        public TargetCoreDatabase(SqlDocumentDatabase documentDatabase, ISqlTimelineDatabaseProvider databaseProvider)
+        {
+            this.documentDatabase = documentDatabase;
+            this.databaseProvider = databaseProvider;
+            // Change logs are keyed by their change log key, the environment document by the
+            // environment id; view timelines are numbered by the store.
+            documentDatabase.Configure(DocumentConfiguration.Create<ChangeLogDto>()
+                .UsingKey(changeLog => changeLog.Key));
+            documentDatabase.Configure(DocumentConfiguration.Create<StringPair>()
+                .UsingKey(pair => pair.Key));
+            documentDatabase.Configure(DocumentConfiguration.Create<ViewTimeline>()
+                .UsingKey(viewTimeline => viewTimeline.TimelineId, false)
+                .WithTimestamp(viewTimeline => viewTimeline.Timestamp)
+                .WithUpdatedTime(viewTimeline => viewTimeline.UpdatedUtcTime, false)
+                .WithInitializer((viewTimeline, metadata) =>
+                {
+                    viewTimeline.TimelineId = int.Parse(metadata.Id);
+                    viewTimeline.Timestamp = metadata.Timestamp;
+                    viewTimeline.UpdatedUtcTime = metadata.UpdatedUtcTime;
+                    return viewTimeline;
+                }));
+        }
 
         public async Task<SqlChangeLog> GetChangeLogAsync(IDatabaseTransaction transaction, string changeLogKey, CancellationToken cancellationToken)
         {
@@ -78,10 +100,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             using (CallLogger.LogMethodCall())
             {
                 var viewTimeline = new ViewTimeline();
-                viewTimeline.MigratedId = sourceTimeline.SourceDatabaseId;
+                viewTimeline.MigratedId = sourceTimeline.TimelineId;
                 viewTimeline.ChangeLogKey = migrationInfo.ChangeLogKey;
                 viewTimeline.TimelineKey = timelineKey;
-                viewTimeline.AdapterSourceType = sourceTimeline.AdapterSourceType.ToString();
+                viewTimeline.SourceType = sourceTimeline.SourceTypeName;
                 // An empty file type is stored as null, so empty and missing file types are
                 // recorded the same way.
                 viewTimeline.FileType = (string.IsNullOrEmpty(sourceTimeline.FileType)) ? null : sourceTimeline.FileType;
@@ -89,7 +111,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
                 viewTimeline.SkipFiltering = sourceTimeline.SkipFiltering;
                 // Options are kept as a JSON string in the view record, not as separate fields.
                 viewTimeline.Options = JsonConvert.SerializeObject(sourceTimeline.Options);
-                viewTimeline.CustomProperties = migrationInfo.TimelineProperties;
+                viewTimeline.Properties = migrationInfo.TimelineProperties;
                 // As above, the logging scope closes before the create task finishes.
                 return documentDatabase.CreateAsync(transaction, viewTimeline, cancellationToken);
             }

@@ -32,5 +32,18 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
         public DateTime UpdatedUtcTime { get; set; }
 
         public Dictionary<string, object> Properties { get; set; }
+
+        /// <summary>Id of the timeline in the source database.</summary>
+        public int MigratedId { get; set; }
+
+        public string ChangeLogKey { get; set; }
+
+        public string FileType { get; set; }
+
+        public string MergeType { get; set; }
+
+        public bool SkipFiltering { get; set; }
+
+        public string Options { get; set; }
     }
 }

@@ -26,9 +26,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
 
             sourceAddress = sourceTimeline.SourceAddress;
 
-            var sourceType = sourceTimeline.SourceType;
+            var sourceType = sourceTimeline.SourceTypeName;
 
-            schemaName = sourceTimeline.SchemaName;
+            schemaName = sourceTimeline.TypeName;
 
             // Stays null unless a helper builds properties, so server, SkypeCalls and unknown
             // types return no properties.
@@ -37,11 +37,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
             switch (sourceType)
             {
                 case SourceTypeOutlookCalendar:
-                    isTargetTimelineSet = OutlookCalendarHelper.MigrateTargetValues(sourceTimeline.GetResourceValue(), out properties);
+                    isTargetTimelineSet = OutlookCalendarHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
                     break;
 
                 case SourceTypeMovesCalendar:
-                    isTargetTimelineSet = MovesHelper.MigrateTargetValues(sourceTimeline.GetResourceValue(), out properties);
+                    isTargetTimelineSet = MovesHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
                     break;
 
                 // This helper gets the whole timeline and the migration info, because it rewrites
@@ -51,7 +51,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
                     break;
 
                 case SourceTypeGoogleCalendar:
-                    isTargetTimelineSet = GoogleCalendarHelper.MigrateTargetValues(sourceTimeline.GetResourceValue(), out viewTimelineKey, out properties);
+                    isTargetTimelineSet = GoogleCalendarHelper.MigrateTargetValues(sourceTimeline.TextData, out viewTimelineKey, out properties);
                     break;
 
                 // Matched by a literal string, unlike the other cases, which use named constants.
@@ -60,15 +60,15 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
                     break;
 
                 case SourceTypeExchangeCalendar:
-                    isTargetTimelineSet = ExchangeCalendarHelper.MigrateTargetValues(sourceTimeline.GetResourceValue(), out properties);
+                    isTargetTimelineSet = ExchangeCalendarHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
                     break;
 
                 case SourceTypeRdpConversationHistoryCalls:
-                    isTargetTimelineSet = ExchangeConversationHistoryCallsHelper.MigrateTargetValues(sourceTimeline.GetResourceValue(), out properties);
+                    isTargetTimelineSet = ExchangeConversationHistoryCallsHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
                     break;
 
                 case SourceTypeAutoTagTimeline:
-                    isTargetTimelineSet = AutoTagTimelineHelper.MigrateTargetValues(sourceTimeline.GetResourceValue(), out properties);
+                    isTargetTimelineSet = AutoTagTimelineHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
                     break;
 
                 // Unknown source types keep the source key, address and schema and still return

@@ -6,13 +6,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
   public class TagCombinationListDto
   {
     private int tagCombinationListId;
+    private int tagSourceInstanceId;
     /// <summary>
     /// Timestamp is the member configured as the document's timestamp, so it changes when the
     /// database writes the document.
     /// </summary>
     private string timestamp;
     /// <summary>
-    /// CacheTimestamp is filled from document metadata when a document is read.
+    /// CacheTimestamp is the timestamp of the source cache the combinations came from.
     /// </summary>
     private string cacheTimestamp;
     private TagCombinationDto[] tagCombinations;
@@ -26,6 +27,21 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
       set
       {
         this.tagCombinationListId = value;
+      }
+    }
+
+    /// <summary>
+    /// The tag source instance whose cache this list holds; the list's secondary key.
+    /// </summary>
+    public int TagSourceInstanceId
+    {
+      get
+      {
+        return this.tagSourceInstanceId;
+      }
+      set
+      {
+        this.tagSourceInstanceId = value;
       }
     }
 

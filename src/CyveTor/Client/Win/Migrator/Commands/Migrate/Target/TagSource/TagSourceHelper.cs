@@ -1,5 +1,7 @@
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -19,27 +21,27 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             var sourceTagSourceInstanceDocuments = sourceDatabaseReader.GetTagSourceInstanceDocuments(cancellationToken).CreateTagSourceInstanceDocuments(sourceDatabaseReader, migrationInfo, cancellationToken);
             // Each new document is paired with its old source id so callers can build the
             // old-to-new map passed to CreateTagSourceInstanceCacheDocuments.
-            return sourceTagSourceInstanceDocuments.Select(a => Tuple.Create(a.Id, CreateTagSourceInstanceDocument(a))).ToArray();
+            return sourceTagSourceInstanceDocuments.Select(a => Tuple.Create(a.DocumentId, CreateTagSourceInstanceDocument(a))).ToArray();
         }
 
         private static IEnumerable<SourceTagSourceInstanceDocument> CreateTagSourceInstanceDocuments(this IEnumerable<SourceTagSourceInstanceDocument> sourceTagSourceInstanceDocuments, SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
         {
             foreach (var sourceTagSourceInstanceDocument in sourceTagSourceInstanceDocuments)
             {
-                var kind = sourceTagSourceInstanceDocument.Kind;
+                var kind = sourceTagSourceInstanceDocument.ServiceProviderId;
                 SourceTagSourceInstanceDocument result;
 
                 switch (kind)
                 {
                     case "manicTime/application":
                         {
-                            result = sourceTagSourceInstanceDocument.TransformProgramTracking(migrationInfo);
+                            result = ServerTagsHelper.MigrateDocument(sourceTagSourceInstanceDocument, migrationInfo);
                         }
                         break;
 
                     case "manicTime/tag":
                         {
-                            result = sourceTagSourceInstanceDocument.TransformInAppUsageTracking(sourceDatabaseReader, cancellationToken);
+                            result = FreshBooksHelper.MigrateDocument(sourceTagSourceInstanceDocument, sourceDatabaseReader, cancellationToken);
                         }
                         break;
 
@@ -61,13 +63,13 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         private static TagSourceInstanceDocument CreateTagSourceInstanceDocument(SourceTagSourceInstanceDocument sourceTagSourceInstanceDocument)
         {
             var tagSourceInstanceDocument = new TagSourceInstanceDocument();
-            tagSourceInstanceDocument.Kind = sourceTagSourceInstanceDocument.Kind;
-            tagSourceInstanceDocument.Category = sourceTagSourceInstanceDocument.Category;
-            tagSourceInstanceDocument.Caption = sourceTagSourceInstanceDocument.Caption;
-            tagSourceInstanceDocument.Description = sourceTagSourceInstanceDocument.Description;
-            // Null Parameters become an empty string, which Json.NET deserializes to null rather
-            // than throwing, so the target gets null Parameters instead of an empty object.
-            tagSourceInstanceDocument.Parameters = JsonConvert.DeserializeObject<ExpandoObject>(sourceTagSourceInstanceDocument.Parameters ?? string.Empty, new ExpandoObjectConverter());
+            tagSourceInstanceDocument.ServiceProviderId = sourceTagSourceInstanceDocument.ServiceProviderId;
+            tagSourceInstanceDocument.StartingTags = sourceTagSourceInstanceDocument.StartingTags;
+            tagSourceInstanceDocument.Name = sourceTagSourceInstanceDocument.Name;
+            tagSourceInstanceDocument.IsApprovedTagSource = sourceTagSourceInstanceDocument.IsApprovedTagSource;
+            // Null settings become an empty string, which Json.NET deserializes to null rather
+            // than throwing, so the target gets null Settings instead of an empty object.
+            tagSourceInstanceDocument.Settings = JsonConvert.DeserializeObject<ExpandoObject>(sourceTagSourceInstanceDocument.SerializedSettings ?? string.Empty, new ExpandoObjectConverter());
 
             return tagSourceInstanceDocument;
         }
@@ -82,7 +84,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             {
                 // Cache entries are looked up by old source id; sources with no cache entry yield
                 // null and are filtered out below, so the output can be shorter than the id map.
-                var sourceTagSourceInstanceCacheDocument = sourceTagSourceInstanceCacheDocuments.FirstOrDefault(a => a.Id == item.Key);
+                var sourceTagSourceInstanceCacheDocument = sourceTagSourceInstanceCacheDocuments.FirstOrDefault(a => a.TagSourceInstanceId == item.Key);
                 return CreateTagCombinationApiDocument(sourceTagSourceInstanceCacheDocument, item.Value);
             }).Where(a => a != null);
 
@@ -97,9 +99,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             var tagCombinationApiDocument = new TagCombinationListDto();
             // Links the cached combinations to the newly assigned source id, not the old one.
             tagCombinationApiDocument.TagSourceInstanceId = tagSourceInstanceId;
-            tagCombinationApiDocument.Combinations = sourceTagSourceInstanceCacheDocument.Combinations.Select(a => new TagCombinationDto(a.Tags, a.Description)).ToArray();
+            tagCombinationApiDocument.TagCombinations = sourceTagSourceInstanceCacheDocument.Tags.Select(a => new TagCombinationDto(a.Tags, a.Notes)).ToArray();
 
-            tagCombinationApiDocument.RunDuration = sourceTagSourceInstanceCacheDocument.RunDuration;
+            tagCombinationApiDocument.CacheTimestamp = sourceTagSourceInstanceCacheDocument.Timestamp;
             return tagCombinationApiDocument;
         }
     }

@@ -3,6 +3,7 @@ using System.Threading;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Json;
 using Newtonsoft.Json;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks
@@ -20,7 +21,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
             CancellationToken cancellationToken
         )
         {
-            var settings = (SourceFreshBooksTagSourceSettings) JsonConvert.DeserializeObject(document.Settings,
+            var settings = (SourceFreshBooksTagSourceSettings) JsonConvert.DeserializeObject(document.SerializedSettings,
                 typeof(SourceFreshBooksTagSourceSettings));
 
             // Reads every daily entry from the source database, not only those for this instance,
@@ -45,7 +46,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
                         return new FreshBooksDailyTimeEntryPerProjectDocument
                         {
                             PluginOwnedTimeEntryIds = freshBooksDocument.PluginOwnedTimeEntryIds,
-                            Index = freshBooksDocument.Date + "-" + freshBooksDocument.ProjectId
+                            Index = FreshBooksDailyTimeEntryPerProjectDocument.CreateIndex(freshBooksDocument.ProjectId.ToString(), freshBooksDocument.DateReported.GetValueOrDefault())
                         };
                     })
                     .ToArray()
@@ -53,7 +54,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
 
             // Settings are stored as serialized JSON text, so the shared serializer options decide
             // the field names in the target store.
-            document.Settings = JsonConvert.SerializeObject(targetSettings, JsonConvertSettingsHelper.Default);
+            document.SerializedSettings = JsonConvert.SerializeObject(targetSettings, JsonConvertSettingsHelper.Default);
 
             return document;
         }

@@ -1,6 +1,6 @@
 using System;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
-using Finkit.ManicTime.Shared.TimeSheet;
+using Oblatix.ManicTime.Shared.TimeSheet;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks
 {

@@ -1,4 +1,5 @@
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Json;
 using Newtonsoft.Json;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags
@@ -15,7 +16,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTa
             MigrationInfo migrationInfo
         )
         {
-            var settings = (SourceServerTagSourceSettings) JsonConvert.DeserializeObject(document.Settings,
+            var settings = (SourceServerTagSourceSettings) JsonConvert.DeserializeObject(document.SerializedSettings,
                 typeof(SourceServerTagSourceSettings));
 
             // Only settings that target the migration server are reset; any other server keeps its
@@ -27,7 +28,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTa
             // everything the source settings held.
             var targetSettings = new ServerTagSourceSettings(string.Empty);
 
-            document.Settings = JsonConvert.SerializeObject(targetSettings, JsonConvertSettingsHelper.Default);
+            document.SerializedSettings = JsonConvert.SerializeObject(targetSettings, JsonConvertSettingsHelper.Default);
 
             return document;
         }

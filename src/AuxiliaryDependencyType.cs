@@ -1,0 +1,11 @@
+/// <summary>
+/// Protects texts (such as server passwords) for the new store; DpapiStringProtector serves it.
+/// </summary>
+internal interface AuxiliaryDependencyType
+{
+    string Protect(string text);
+
+    string Unprotect(string protectedText);
+
+    string TryUnprotect(string protectedText);
+}

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CyveTor.Client.Win.Migrator.Tests
+{
+    /// <summary>
+    /// Runs the program as its user does, in a configuration directory of its own, and keeps what it printed.
+    /// </summary>
+    public sealed class MigratorRun : IDisposable
+    {
+        public string ConfigurationDirectory { get; } = Path.Combine(Path.GetTempPath(), "migrator-test-" + Guid.NewGuid().ToString("N"));
+
+        public MigratorRun()
+        {
+            Directory.CreateDirectory(ConfigurationDirectory);
+        }
+
+        public string SourcePath => Path.Combine(ConfigurationDirectory, "ManicTime.sdf");
+
+        public string StorePath => Path.Combine(ConfigurationDirectory, "ManicTimeCore.db");
+
+        /// <summary>Makes the source file from the sample script, as the README does with sqlite3.</summary>
+        public MigratorRun WithSampleSource()
+        {
+            var script = File.ReadAllText(Path.Combine(FindRepository(), "stubs", "sample-source.sql"));
+            using (var connection = new SqliteConnection("Data Source=" + SourcePath + ";Pooling=False"))
+            {
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = script;
+                command.ExecuteNonQuery();
+            }
+            return this;
+        }
+
+        public int Run(params string[] args)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            var directory = Environment.GetEnvironmentVariable("CYVETOR_CONFIGURATION_DIRECTORY");
+            Environment.SetEnvironmentVariable("CYVETOR_CONFIGURATION_DIRECTORY", ConfigurationDirectory);
+            Console.SetOut(output);
+            try
+            {
+                var main = typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+                return (int)main.Invoke(null, new object[] { args });
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Environment.SetEnvironmentVariable("CYVETOR_CONFIGURATION_DIRECTORY", directory);
+                Output = output.ToString();
+            }
+        }
+
+        public string Output { get; private set; }
+
+        public SqliteConnection OpenStore()
+        {
+            var connection = new SqliteConnection("Data Source=" + StorePath + ";Mode=ReadOnly;Pooling=False");
+            connection.Open();
+            return connection;
+        }
+
+        private static string FindRepository()
+        {
+            var directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(directory.FullName, "stubs")))
+                directory = directory.Parent;
+            return directory.FullName;
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(ConfigurationDirectory, true); } catch (IOException) { }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Xunit;
+
+namespace CyveTor.Client.Win.Migrator.Tests
+{
+    public class StartTests
+    {
+        [Theory]
+        [InlineData]
+        [InlineData("unknown")]
+        public void A_missing_or_unknown_command_prints_help_and_exits_1(params string[] args)
+        {
+            using (var run = new MigratorRun())
+            {
+                Assert.Equal(1, run.Run(args));
+                Assert.Contains("migrate", run.Output);
+            }
+        }
+    }
+}
