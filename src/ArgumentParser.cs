@@ -49,8 +49,6 @@ internal static class ArgumentParser
             var serviceLocator = configurator
                 .WithInstance(commandLineParserResult)
                 .WithInstance<IStartupServiceRegistry>(registry)
-                // Keeps the dynamic settings pushed through IDynamicSettingsSourceUpdater.
-                .WithInstance(new MigratorSettingsSourceSource(new DynamicSettings()), typeof(MemorySettingsSource), typeof(IDynamicSettingsSourceUpdater))
                 .Configure();
 
             return await serviceLocator.Resolve<ApplicationController>().RunAsync(cancellationToken).ConfigureAwait(false);

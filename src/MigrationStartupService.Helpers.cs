@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -82,11 +81,13 @@ internal static class MigrationInProgressLockManager { public static void Releas
 
 internal static class SourceRecordReader { public static int? ReadValue(SourceDatabaseReader reader, string name, CancellationToken cancellationToken) => reader.GetSequenceValue(name, cancellationToken); }
 
-internal static class SourceFolderLoader { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, string[] folderKeys, CancellationToken cancellationToken) => reader.GetFolders(folderKeys, cancellationToken); }
+// The folder queries by key and by id also give a '__root__' row for each timeline folder in the
+// set; a folder read twice is kept once, as its first row.
+internal static class SourceFolderLoader { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, string[] folderKeys, CancellationToken cancellationToken) => reader.GetFolders(folderKeys, cancellationToken).GroupBy(f => f.FolderId).Select(g => g.First()); }
 
 internal static class SourceGroupLoader { public static IEnumerable<SourceGroup> Load(SourceDatabaseReader reader, string[] groupKeys, CancellationToken cancellationToken) => reader.GetGroups(groupKeys, cancellationToken); }
 
-internal static class SourceFolderLoaderByIds { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, int[] folderIds, CancellationToken cancellationToken) => reader.GetFolders(folderIds, cancellationToken); }
+internal static class SourceFolderLoaderByIds { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, int[] folderIds, CancellationToken cancellationToken) => reader.GetFolders(folderIds, cancellationToken).GroupBy(f => f.FolderId).Select(g => g.First()); }
 
 // A folder that is both the timeline's root and linked to it is read twice; it is kept once.
 internal static class FolderLoader { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, int timelineId, CancellationToken cancellationToken) => reader.GetFolders(timelineId, cancellationToken).GroupBy(f => f.FolderId).Select(g => g.First()); }
@@ -124,21 +125,8 @@ internal static class ServerSettingsFetcher
 // The servers table numbers its rows in SettingsId.
 internal static class ServerIdReader { public static int Read(SourceServer server) => server.SettingsId ?? server.ServerId; }
 
-// The old store kept server passwords as its cipher text; a password that does not decrypt is taken as it is.
-internal static class ServerPasswordReader
-{
-    public static string Read(string password)
-    {
-        try
-        {
-            return Encoding.UTF8.GetString(Convert.FromBase64String(TripleDesStringCipher.Decrypt(password)));
-        }
-        catch (Exception exception) when (exception is CryptographicException || exception is ArgumentException)
-        {
-            return password;
-        }
-    }
-}
+// The old store kept server passwords as its cipher text (of the base64 of the password).
+internal static class ServerPasswordReader { public static string Read(string password) => Encoding.UTF8.GetString(Convert.FromBase64String(TripleDesStringCipher.Decrypt(password))); }
 
 internal static class ServerSettingsStore { public static void Save(MigrationInfo info, int lastId) => info.ServerId = lastId; }
 
@@ -270,7 +258,7 @@ internal static class TargetStatisticsTaskFactory
 {
     public static Timesheet[] Create(SourceDatabaseReader reader, MigrationInfo info, CancellationToken cancellationToken)
     {
-        return reader.GetTimesheets(cancellationToken).Select(t => new Timesheet
+        return reader.GetTimeSheets(cancellationToken).Select(t => new Timesheet
         {
             Name = t.Name,
             NameTranslationKey = t.NameTranslationKey,

@@ -135,7 +135,7 @@ internal partial class MigrationStartupService : IStartupService
                     // The view record reads the change log key and properties of this timeline from info.
                     info.ChangeLogKey = timeline.FileName;
                     info.TimelineProperties = properties ?? new Dictionary<string, object>();
-                    var viewTimeline = await targetCoreDatabase.CreateViewTimelineAsync(transaction, sourceTimeline, timelineKey, info, cancellationToken).ConfigureAwait(false);
+                    var viewTimeline = await targetCoreDatabase.CreateViewTimelineAsync(transaction, sourceTimeline, timelineKey, sourceAddress, schemaName, info, cancellationToken).ConfigureAwait(false);
                     transaction.Commit();
                     if (viewTimeline != null)
                     {

@@ -80,6 +80,7 @@ INSERT INTO FolderRelation VALUES (23, 21, '23');
 CREATE TABLE FolderLink (FolderId INT, TimelineId INT);
 INSERT INTO FolderLink VALUES (300, 1);
 INSERT INTO FolderLink VALUES (301, 2);
+INSERT INTO FolderLink VALUES (302, 1);
 
 -- Groups. By position: GroupTreeId = group id, GroupKey = display name, GroupId = color (groups are
 -- gathered by it, so each is unique), TimelineId = 16px icon, ListId = 32px icon,
@@ -104,24 +105,27 @@ INSERT INTO GroupNode VALUES (41, '88dafae23a39fd0fc2f4543964747895');
 INSERT INTO GroupNode VALUES (42, '0ff4bafa0edcc29954dbfff650a42128');
 
 -- Group lists. By position: GroupListId, [Key] = delete when not used, Name = color, GroupId = the
--- list's group ids ("30,31").
+-- list's group ids ("30,31"). 302 has the members of 300, so the two become one group list.
 CREATE TABLE GroupList (GroupListId INT, [Key] BIT, Name INT, GroupId NVARCHAR(256), TimelineId INT, ListType INT, Options NVARCHAR(256), [Order] INT);
 INSERT INTO GroupList VALUES (300, 0, 16711680, '30,31', 1, 0, NULL, 1);
 INSERT INTO GroupList VALUES (301, 1, NULL, '40,41', 2, 0, NULL, 2);
+INSERT INTO GroupList VALUES (302, 0, 16711680, '30,31', 1, 0, NULL, 3);
 
 -- Activities. By position: ActivityId, Key = display name, TimelineId = group id, FolderId = group list
 -- id, ActivityType = start time, StartTime = end time, EndTime = text data (XML). The query takes a
 -- timeline's activities by TimelineId (so their group is the timeline's own group, same id) and, through
 -- FolderLink, those of its group lists (these need text data, which the query compares with the end time).
+-- A foreignkey element in the text data names an activity of the Applications timeline.
 CREATE TABLE Activity (ActivityId INT, [Key] NVARCHAR(256), TimelineId INT, FolderId INT, ActivityType DATETIME, StartTime DATETIME, EndTime NTEXT, Text NVARCHAR(256), Tag NVARCHAR(256), Context NVARCHAR(256), HasContext BIT, Source NVARCHAR(256), Deleted BIT, ContentRevision INT, UpdateTime DATETIME);
 INSERT INTO Activity VALUES (1001, 'Editing code', 1, NULL, '2024-03-04 09:00:00', '2024-03-04 09:45:00', '<d><title>main.cs - editor</title><process>editor</process></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 09:45:00');
 INSERT INTO Activity VALUES (1002, 'Code review', 1, NULL, '2024-03-04 10:00:00', '2024-03-04 10:30:00', NULL, NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 10:30:00');
 INSERT INTO Activity VALUES (1003, 'Standup', 30, 300, '2024-03-04 10:30:00', '2024-03-04 10:45:00', '<d><location>Room 2</location></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 10:45:00');
 INSERT INTO Activity VALUES (1004, 'Sprint planning', 31, 300, '2024-03-04 11:00:00', '2024-03-04 12:00:00', '<d><location>Room 1</location></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 12:00:00');
+INSERT INTO Activity VALUES (1005, 'Retrospective', 31, 302, '2024-03-04 16:00:00', '2024-03-04 16:30:00', '<d><location>Room 1</location></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 16:30:00');
 INSERT INTO Activity VALUES (2001, 'Active', 2, NULL, '2024-03-04 08:55:00', '2024-03-04 12:00:00', NULL, NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 12:00:00');
 INSERT INTO Activity VALUES (2002, 'Away', 40, 301, '2024-03-04 12:00:00', '2024-03-04 12:40:00', '<d><note>lunch</note></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 12:40:00');
 INSERT INTO Activity VALUES (2003, 'Session locked', 41, 301, '2024-03-04 12:40:00', '2024-03-04 12:45:00', '<d><note>locked</note></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 12:45:00');
-INSERT INTO Activity VALUES (3001, 'report.docx', 3, NULL, '2024-03-04 13:00:00', '2024-03-04 14:00:00', '<d><path>/home/sample/Reports/report.docx</path></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 14:00:00');
+INSERT INTO Activity VALUES (3001, 'report.docx', 3, NULL, '2024-03-04 13:00:00', '2024-03-04 14:00:00', '<d><path>/home/sample/Reports/report.docx</path><foreignkey>1001</foreignkey></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-04 14:00:00');
 INSERT INTO Activity VALUES (4001, 'Weekly planning', 4, NULL, '2024-03-05 09:00:00', '2024-03-05 10:00:00', '<d><subject>Weekly planning</subject></d>', NULL, NULL, NULL, 0, NULL, 0, 1, '2024-03-05 10:00:00');
 
 -- Statistics (as the statistics readers select them).
@@ -165,20 +169,21 @@ INSERT INTO TagShortcuts VALUES ('{"TagGroups":["Internal","Meetings"],"Notes":n
 CREATE TABLE TagShortcut (ShortcutId INT, TagId INT, Shortcut NVARCHAR(16));
 INSERT INTO TagShortcut VALUES (1, 1, 'w');
 
--- Servers: the first (with a password) is the primary one.
+-- Servers: the first (with a password, "pass994" in the old store's cipher) is the primary one.
 CREATE TABLE Servers (OfflineSince DATETIME, Url NVARCHAR(512), LastConnectionError NVARCHAR(512), Password NVARCHAR(256), SettingsId INT, LastSyncDocuments DATETIME, NeedSendZip BIT, LastSaveUserUninstall DATETIME, ManagementUrl NVARCHAR(512), PluginId INT);
-INSERT INTO Servers VALUES (NULL, 'https://time.example.com', NULL, 'sample-server-password', 1, '2024-03-04 08:00:00', 0, NULL, 'https://time.example.com/manage', 1);
+INSERT INTO Servers VALUES (NULL, 'https://time.example.com', NULL, 'Q=oWx$Us', 1, '2024-03-04 08:00:00', 0, NULL, 'https://time.example.com/manage', 1);
 INSERT INTO Servers VALUES ('2024-02-01 10:00:00', 'https://old.example.com', 'Connection refused', NULL, 2, NULL, 1, NULL, NULL, 2);
 CREATE TABLE ServerSettings ([Key] NVARCHAR(256), Value NTEXT, Id INT);
 INSERT INTO ServerSettings VALUES ('SyncInterval', '300', 1);
 INSERT INTO ServerSettings VALUES ('UploadScreenshots', 'false', 1);
 
--- Tag source instances and their tag caches: a JSON document and its id, plus the plain columns.
-CREATE TABLE TagSourceInstances (jsonData NTEXT, Id INT, InstanceId INT, Kind NVARCHAR(256), SettingsXml NTEXT, CreationDate DATETIME);
-INSERT INTO TagSourceInstances VALUES ('{"ServiceProviderId":"sample/csv-tags","Name":"Project list","StartingTags":["Acme Ltd"],"IsApprovedTagSource":true,"SerializedSettings":"{\"Path\":\"/home/sample/projects.csv\"}"}', 1, 1, 'sample/csv-tags', '<settings path="/home/sample/projects.csv" />', '2024-01-10 09:00:00');
-INSERT INTO TagSourceInstances VALUES ('{"ServiceProviderId":"sample/calendar-tags","Name":"Calendar tags","StartingTags":[],"IsApprovedTagSource":false,"SerializedSettings":null}', 2, 2, 'sample/calendar-tags', NULL, '2024-02-01 09:00:00');
-CREATE TABLE TagSourceInstancesCache (jsonData NTEXT, Id INT, InstanceId INT, Kind NVARCHAR(256), CacheData NTEXT, StartTime DATETIME);
-INSERT INTO TagSourceInstancesCache VALUES ('{"Tags":[{"Tags":["Acme Ltd","Website"],"Notes":"homepage"},{"Tags":["Acme Ltd","Support"],"Notes":null}],"Timestamp":"2024-03-04T12:00:00Z","TagSourceInstanceId":1}', 1, 1, 'sample/csv-tags', NULL, '2024-03-04 12:00:00');
+-- Tag source instances and their tag caches, laid out for the plain SQL: each instance's members are the
+-- elements of its settings XML; a cache points at its instance through InstanceId.
+CREATE TABLE TagSourceInstances (InstanceId INT, Kind INT, SettingsXml NTEXT, CreationDate DATETIME, Id INT);
+INSERT INTO TagSourceInstances VALUES (11, 3, '<TagSourceInstance><ServiceProviderId>sample/csv-tags</ServiceProviderId><Name>Project list</Name><StartingTags>Acme Ltd</StartingTags><StartingTags>Website</StartingTags><IsApprovedTagSource>true</IsApprovedTagSource><SerializedSettings>{"Path":"/home/sample/projects.csv"}</SerializedSettings></TagSourceInstance>', '2024-01-10 09:00:00', 1);
+INSERT INTO TagSourceInstances VALUES (12, 5, '<TagSourceInstance><ServiceProviderId>sample/calendar-tags</ServiceProviderId><Name>Calendar tags</Name><IsApprovedTagSource>false</IsApprovedTagSource></TagSourceInstance>', '2024-02-01 09:00:00', 2);
+CREATE TABLE TagSourceInstancesCache (InstanceId INT, Kind INT, CacheData NTEXT, StartTime DATETIME, Id INT);
+INSERT INTO TagSourceInstancesCache VALUES (11, 3, '<Cache><Tags><Tags>Acme Ltd</Tags><Tags>Website</Tags><Notes>homepage</Notes></Tags><Tags><Tags>Acme Ltd</Tags><Tags>Support</Tags></Tags></Cache>', '2024-03-04 12:00:00', 1);
 
 CREATE TABLE FreshBooksDailyTimeEntryPerProjectDocuments (ProjectId INT, Hours NVARCHAR(32), DateReported DATETIME, Id INT);
 INSERT INTO FreshBooksDailyTimeEntryPerProjectDocuments VALUES (7, '2.5', '2024-03-04 00:00:00', 1);

@@ -20,9 +20,13 @@ namespace CyveTor.Client.Win.Migrator.Tests
             Directory.CreateDirectory(ConfigurationDirectory);
         }
 
-        public string SourcePath => Path.Combine(ConfigurationDirectory, "ManicTime.sdf");
+        public string SourcePath => Path.Combine(ConfigurationDirectory, FileName("SdfFileName"));
 
-        public string StorePath => Path.Combine(ConfigurationDirectory, "ManicTimeCore.db");
+        public string StorePath => Path.Combine(ConfigurationDirectory, FileName("DatabaseFileName"));
+
+        // The file names the program uses, as MigrateConfigurationStartupService names them.
+        private static string FileName(string constant) =>
+            (string)typeof(Commands.Migrate.MigrateConfigurationStartupService).GetField(constant, BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
 
         /// <summary>Makes the source file from the sample script, as the README does with sqlite3.</summary>
         public MigratorRun WithSampleSource()

@@ -22,12 +22,17 @@ namespace Oblatix.ManicTime.Shared.Database
             using (var command = CreateCommand(connection, sql, parameters ?? Enumerable.Empty<KeyValuePair<string, object>>()))
             using (var reader = command.ExecuteReader())
             {
-                var values = new object[reader.FieldCount];
-                while (reader.Read())
+                // A batch gives one result set per statement; the rows of all of them are read.
+                do
                 {
-                    reader.GetValues(values);
-                    result.Add((T)CreateItem(typeof(T), values));
+                    var values = new object[reader.FieldCount];
+                    while (reader.Read())
+                    {
+                        reader.GetValues(values);
+                        result.Add((T)CreateItem(typeof(T), values));
+                    }
                 }
+                while (reader.NextResult());
             }
 
             return result;

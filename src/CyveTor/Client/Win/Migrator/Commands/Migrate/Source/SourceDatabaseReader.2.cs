@@ -80,7 +80,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     // Each row is parsed while it is read, so one malformed SettingsXml row throws
                     // out of the enumeration and stops the rows after it; SettingsXml keeps the
                     // raw text and XElementSettings holds the parsed form.
-                    yield return new SourceTagSourceInstanceDocument
+                    var document = new SourceTagSourceInstanceDocument
                     {
                         InstanceId = reader[0] == DBNull.Value ? (int?)null : (int)reader[0],
                         Kind = reader[1] == DBNull.Value ? (int?)null : (int)reader[1],
@@ -90,6 +90,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         XElementSettings = reader[2] == DBNull.Value ? null : System.Xml.Linq.XElement.Parse((string) reader[2]),
                         StringEndDate = reader[3] == DBNull.Value ? null : ((DateTime)reader[3]).ToString("o"),
                     };
+                    // The document's own members are the settings XML's elements, read as JSON.
+                    JsonConvert.PopulateObject(JsonConvert.SerializeXNode(document.XElementSettings, Formatting.None, true), document, JsonHelpers.CommonJsonSerializerSettings);
+                    document.DocumentId = document.InstanceId.GetValueOrDefault();
+                    yield return document;
                 }
             }
         }
@@ -106,7 +110,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     // StartTime is kept as a round-trip "o" string rather than a DateTime, so the
                     // stored value keeps every fraction of a second. CacheData is copied as
                     // unparsed text even though the property is named XElementCacheData.
-                    yield return new SourceTagSourceInstanceCacheDocument
+                    var document = new SourceTagSourceInstanceCacheDocument
                     {
                         InstanceId = reader[0] == DBNull.Value ? (int?)null : (int)reader[0],
                         Kind = reader[1] == DBNull.Value ? (int?)null : (int)reader[1],
@@ -114,6 +118,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         StartTime = reader[3] == DBNull.Value ? (string)null : ((DateTime)reader[3]).ToString("o"),
                         Id = reader[4] == DBNull.Value ? (int?)null : (int)reader[4],
                     };
+                    // The cached tags come the same way, from the cache XML's elements.
+                    JsonConvert.PopulateObject(JsonConvert.SerializeXNode(System.Xml.Linq.XElement.Parse(document.XElementCacheData), Formatting.None, true), document, JsonHelpers.CommonJsonSerializerSettings);
+                    document.TagSourceInstanceId = document.InstanceId.GetValueOrDefault();
+                    document.Timestamp = document.StartTime;
+                    yield return document;
                 }
             }
         }

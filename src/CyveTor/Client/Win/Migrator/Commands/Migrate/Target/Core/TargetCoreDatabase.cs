@@ -88,7 +88,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
         }
 
         public Task<ViewTimeline> CreateViewTimelineAsync(IDatabaseTransaction transaction, SourceTimeline sourceTimeline,
-            string timelineKey, MigrationInfo migrationInfo, CancellationToken cancellationToken)
+            string timelineKey, string sourceAddress, string schemaName, MigrationInfo migrationInfo, CancellationToken cancellationToken)
         {
             // The last-update dummy timeline gets no view record; callers receive a null
             // ViewTimeline and must handle it.
@@ -104,6 +104,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
                 viewTimeline.ChangeLogKey = migrationInfo.ChangeLogKey;
                 viewTimeline.TimelineKey = timelineKey;
                 viewTimeline.SourceType = sourceTimeline.SourceTypeName;
+                viewTimeline.SourceAddress = sourceAddress;
+                viewTimeline.SchemaName = schemaName;
                 // An empty file type is stored as null, so empty and missing file types are
                 // recorded the same way.
                 viewTimeline.FileType = (string.IsNullOrEmpty(sourceTimeline.FileType)) ? null : sourceTimeline.FileType;

@@ -18,7 +18,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         {
             // The chain is lazy; the switch and transforms run only when ToArray below enumerates,
             // so cancellation is observed during that call.
-            var sourceTagSourceInstanceDocuments = sourceDatabaseReader.GetTagSourceInstanceDocuments(cancellationToken).CreateTagSourceInstanceDocuments(sourceDatabaseReader, migrationInfo, cancellationToken);
+            var sourceTagSourceInstanceDocuments = sourceDatabaseReader.GetTagSourceInstanceDocumentsByColumns(cancellationToken).CreateTagSourceInstanceDocuments(sourceDatabaseReader, migrationInfo, cancellationToken);
             // Each new document is paired with its old source id so callers can build the
             // old-to-new map passed to CreateTagSourceInstanceCacheDocuments.
             return sourceTagSourceInstanceDocuments.Select(a => Tuple.Create(a.DocumentId, CreateTagSourceInstanceDocument(a))).ToArray();
@@ -78,7 +78,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
         {
             // Materialized once because every id-map entry scans it; the lookup is linear per
             // entry.
-            var sourceTagSourceInstanceCacheDocuments = sourceDatabaseReader.GetTagSourceInstanceCacheDocuments(cancellationToken).ToArray();
+            var sourceTagSourceInstanceCacheDocuments = sourceDatabaseReader.GetTagSourceInstanceCacheDocumentsByColumns(cancellationToken).ToArray();
             // Output order follows the id map, not the order cache documents were read in.
             var result = migratedTagSourceInstanceIdMap.Select(item =>
             {
