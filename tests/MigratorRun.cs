@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using Microsoft.Data.Sqlite;
 using Xunit;
 
@@ -44,6 +45,20 @@ namespace CyveTor.Client.Win.Migrator.Tests
 
         public int Run(params string[] args)
         {
+            var main = typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            return Capture(() => (int)main.Invoke(null, new object[] { args }));
+        }
+
+        /// <summary>Starts the command as Main does, with a token already cancelled (Ctrl+C).</summary>
+        public int RunCancelled(params string[] args)
+        {
+            return Capture(() => ArgumentParser.Run(args, new CancellationToken(true)).GetAwaiter().GetResult());
+        }
+
+        private int Capture(Func<int> run)
+        {
+            // Each run stands for a new process.
+            MigrationStatus.Completed = false;
             var output = new StringWriter();
             var console = Console.Out;
             var directory = Environment.GetEnvironmentVariable("CYVETOR_CONFIGURATION_DIRECTORY");
@@ -51,8 +66,7 @@ namespace CyveTor.Client.Win.Migrator.Tests
             Console.SetOut(output);
             try
             {
-                var main = typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-                return (int)main.Invoke(null, new object[] { args });
+                return run();
             }
             finally
             {

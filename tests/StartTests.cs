@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace CyveTor.Client.Win.Migrator.Tests
@@ -13,6 +14,16 @@ namespace CyveTor.Client.Win.Migrator.Tests
             {
                 Assert.Equal(1, run.Run(args));
                 Assert.Contains("migrate", run.Output);
+            }
+        }
+
+        [Fact]
+        public void A_cancelled_migrate_stops_and_exits_1()
+        {
+            using (var run = new MigratorRun().WithSampleSource())
+            {
+                Assert.Equal(1, run.RunCancelled("migrate"));
+                Assert.False(File.Exists(run.StorePath));
             }
         }
     }
