@@ -8,8 +8,6 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Infrastructure;
 using CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Oblatix.ManicTime.Common.Logging;
-using Oblatix.ManicTime.Shared;
-using Oblatix.ManicTime.Shared.AppSettings;
 using Oblatix.ManicTime.Shared.StartupServices;
 
 /// <summary>
@@ -41,10 +39,9 @@ internal static class ArgumentParser
             }
 
             var configurator = new ApplicationConfigurator()
-                .WithAssembly(typeof(MigratorModule).Assembly);
-            // The library's modules; one assembly with the program's own when built together.
-            if (typeof(StartupServiceController).Assembly != typeof(MigratorModule).Assembly)
-                configurator.WithAssembly(typeof(StartupServiceController).Assembly);
+                .WithAssembly(typeof(MigratorModule).Assembly)
+                // The libraries' modules register their services.
+                .WithAssembly(typeof(StartupServiceController).Assembly);
 
             var serviceLocator = configurator
                 .WithInstance(commandLineParserResult)

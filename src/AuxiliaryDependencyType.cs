@@ -4,8 +4,4 @@
 internal interface AuxiliaryDependencyType
 {
     string Protect(string text);
-
-    string Unprotect(string protectedText);
-
-    string TryUnprotect(string protectedText);
 }

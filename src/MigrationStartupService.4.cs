@@ -6,7 +6,6 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server.Dtos;
 using Oblatix.ManicTime.Common.Proxies.Interfaces;
 using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 using Oblatix.ManicTime.Shared;
-using Oblatix.ManicTime.Shared.AppSettings;
 using Oblatix.ManicTime.Shared.StartupServices;
 using Shared.Storage.Databases;
 using Shared.Storage.Timelines.ChangeLogs;
@@ -35,8 +34,7 @@ internal partial class MigrationStartupService : IStartupService
         migrationInfo.Timelines = await ReadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         await MigrateTimelines(migrationInfo, cancellationToken).ConfigureAwait(false);
         await MigrateTagCombinationList(migrationInfo, cancellationToken).ConfigureAwait(false);
-        // Recent searches, QuickBooks, statistics, timesheets and active tags read the timeline
-        // map in info, so they run after the timelines.
+        // Timesheets read the timeline map in info, so these steps run after the timelines.
         await MigrateAsync(migrationInfo, cancellationToken).ConfigureAwait(false);
         MigrationInProgressLockManager.Release(true);
         return StartupServiceStartResult.Success;

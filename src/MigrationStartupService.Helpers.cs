@@ -41,6 +41,7 @@ using Shared.Storage.Timelines.ChangeLogs.Schema;
 internal static class ScopeFactory
 {
     public static IDisposable Create(string name, object data) => OperationScope.Begin(name, data);
+    public static IDisposable Begin(string name, object data) => OperationScope.Begin(name, data);
     public static IDisposable Start(string name, object data) => OperationScope.Begin(name, data);
     public static IDisposable dug(string name, object data) => OperationScope.Begin(name, data);
 }
@@ -81,16 +82,19 @@ internal static class MigrationInProgressLockManager { public static void Releas
 
 internal static class SourceRecordReader { public static int? ReadValue(SourceDatabaseReader reader, string name, CancellationToken cancellationToken) => reader.GetSequenceValue(name, cancellationToken); }
 
-// The folder queries by key and by id also give a '__root__' row for each timeline folder in the
-// set; a folder read twice is kept once, as its first row.
-internal static class SourceFolderLoader { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, string[] folderKeys, CancellationToken cancellationToken) => reader.GetFolders(folderKeys, cancellationToken).GroupBy(f => f.FolderId).Select(g => g.First()); }
+// A folder the folder queries read twice (as a timeline's '__root__' row and as itself) is kept
+// once, as its first row.
+internal static class SourceFolderLoader
+{
+    public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, string[] folderKeys, CancellationToken cancellationToken) => Once(reader.GetFolders(folderKeys, cancellationToken));
+    public static IEnumerable<SourceFolder> Once(IEnumerable<SourceFolder> folders) => folders.GroupBy(f => f.FolderId).Select(g => g.First());
+}
 
 internal static class SourceGroupLoader { public static IEnumerable<SourceGroup> Load(SourceDatabaseReader reader, string[] groupKeys, CancellationToken cancellationToken) => reader.GetGroups(groupKeys, cancellationToken); }
 
-internal static class SourceFolderLoaderByIds { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, int[] folderIds, CancellationToken cancellationToken) => reader.GetFolders(folderIds, cancellationToken).GroupBy(f => f.FolderId).Select(g => g.First()); }
+internal static class SourceFolderLoaderByIds { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, int[] folderIds, CancellationToken cancellationToken) => SourceFolderLoader.Once(reader.GetFolders(folderIds, cancellationToken)); }
 
-// A folder that is both the timeline's root and linked to it is read twice; it is kept once.
-internal static class FolderLoader { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, int timelineId, CancellationToken cancellationToken) => reader.GetFolders(timelineId, cancellationToken).GroupBy(f => f.FolderId).Select(g => g.First()); }
+internal static class FolderLoader { public static IEnumerable<SourceFolder> Load(SourceDatabaseReader reader, int timelineId, CancellationToken cancellationToken) => SourceFolderLoader.Once(reader.GetFolders(timelineId, cancellationToken)); }
 
 internal static class TagShortcutReader { public static TagShortcut[] dvu(SourceDatabaseReader reader, CancellationToken cancellationToken) => reader.GetTagShortcuts(cancellationToken).Select(s => new TagShortcut { Tags = s.TagGroups, Notes = s.Notes, Key = s.Key }).ToArray(); }
 

@@ -140,7 +140,6 @@ internal partial class MigrationStartupService : IStartupService
                     if (viewTimeline != null)
                     {
                         info.ViewTimelines.Add(viewTimeline);
-                        info.TimelineIds[sourceTimeline.TimelineId] = viewTimeline.TimelineId;
                     }
                     timelines.Add(Tuple.Create(sourceTimeline, timeline, viewTimeline));
                 }

@@ -5,10 +5,7 @@ namespace Oblatix.ManicTime.Shared.Database
 {
     public static class DatabaseConnectionStringHelper
     {
-        /// <summary>
-        /// An empty user or password is left out; SQL CE files have no users, so the user is carried
-        /// along and ignored when the file is opened.
-        /// </summary>
+        // An empty user or password is left out; the user is ignored when the file is opened.
         public static string Create(string databaseType, string databasePath, string user, string password)
         {
             var builder = new DbConnectionStringBuilder();

@@ -13,13 +13,10 @@ namespace Oblatix.ManicTime.Shared.Database
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
             return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime)
-                || type == typeof(DateTimeOffset) || type == typeof(TimeSpan) || type == typeof(Guid) || type == typeof(byte[]);
+                || type == typeof(DateTimeOffset) || type == typeof(byte[]);
         }
 
-        /// <summary>
-        /// NULL gives the type's default. Text is parsed (numbers, dates, enums by name or number,
-        /// "1"/"true" for bool, "a,b" for arrays, JSON for other classes); numbers are narrowed.
-        /// </summary>
+        // NULL gives the type's default; text is parsed ("1"/"true" for bool, "a,b" for arrays, JSON for other classes).
         public static object Convert(object value, Type type)
         {
             if (value == null || value == DBNull.Value)
@@ -50,24 +47,9 @@ namespace Oblatix.ManicTime.Shared.Database
                 return text != null ? text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase) : System.Convert.ToInt64(value, culture) != 0;
             }
 
-            if (type == typeof(DateTime))
-            {
-                return text != null ? DateTime.Parse(text, culture, DateTimeStyles.RoundtripKind) : System.Convert.ToDateTime(value, culture);
-            }
-
             if (type == typeof(DateTimeOffset))
             {
-                return text != null ? DateTimeOffset.Parse(text, culture) : new DateTimeOffset((DateTime)Convert(value, typeof(DateTime)));
-            }
-
-            if (type == typeof(TimeSpan))
-            {
-                return text != null ? TimeSpan.Parse(text, culture) : TimeSpan.FromTicks(System.Convert.ToInt64(value, culture));
-            }
-
-            if (type == typeof(Guid))
-            {
-                return value is byte[] bytes ? new Guid(bytes) : Guid.Parse(text);
+                return text != null ? DateTimeOffset.Parse(text, culture) : new DateTimeOffset(System.Convert.ToDateTime(value, culture));
             }
 
             if (type == typeof(char))

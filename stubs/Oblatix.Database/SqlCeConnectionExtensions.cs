@@ -1,10 +1,7 @@
 // Stands in for the maker's query helpers (shared database library): run SQL on a SQL CE connection and turn rows into objects.
-// Row rule, the same for every caller: BY POSITION, as the code's other readers read row[0], row[1] ...
-// Column i goes to constructor parameter i of the type's public constructor (the first declared one with
-// as many parameters as there are columns, else the first with the most); a type with only a parameterless
-// constructor gets column i in its i-th settable property, in declaration order. Column names are not
-// looked at. Extra columns are dropped, missing ones give the parameter's default. Each value is
-// converted to the parameter's type by DbValueConverter.
+// Rows map BY POSITION, as the code's other readers read row[0], row[1] ...: column i goes to parameter i of the first
+// public constructor with as many parameters as columns (else the one with most), or to the i-th settable property
+// of a type with only a parameterless constructor. Extra columns are dropped, missing ones give defaults.
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -11,9 +11,7 @@ namespace Oblatix.ManicTime.Shared.Database
             return new SqlCeConnection(connectionString);
         }
 
-        /// <summary>
-        /// Returns false instead of throwing when the connection cannot be opened.
-        /// </summary>
+        // False instead of an exception when the connection cannot be opened.
         public static bool TryOpenConnection(SqlCeConnection connection)
         {
             try

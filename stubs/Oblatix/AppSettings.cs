@@ -27,7 +27,6 @@ namespace Oblatix.ManicTime.Shared.AppSettings
 
     public interface IGlobalAppSettingsUpdater : IDisposable
     {
-        // A null value removes the key.
         void SetValue(string key, object value);
 
         Task SaveAsync(CancellationToken cancellationToken);
@@ -35,7 +34,7 @@ namespace Oblatix.ManicTime.Shared.AppSettings
 
     public class GlobalAppSettings
     {
-        public const string FileName = "settings.json";
+        private const string FileName = "settings.json";
 
         private readonly Directories directories = Directories.Default;
         private readonly SemaphoreSlim updateLock = new SemaphoreSlim(1, 1);
@@ -45,7 +44,7 @@ namespace Oblatix.ManicTime.Shared.AppSettings
 
         public IGlobalAppSettingsSnapshot GetSnapshot()
         {
-            return new Snapshot(directories, new Dictionary<string, object>(Load()));
+            return new Snapshot(directories, Load());
         }
 
         // One update at a time; the updater holds the lock until it is disposed.
@@ -89,7 +88,6 @@ namespace Oblatix.ManicTime.Shared.AppSettings
         {
             private readonly GlobalAppSettings owner;
             private readonly Dictionary<string, object> changes = new Dictionary<string, object>();
-            private bool disposed;
 
             public Updater(GlobalAppSettings owner)
             {
@@ -106,25 +104,16 @@ namespace Oblatix.ManicTime.Shared.AppSettings
                 cancellationToken.ThrowIfCancellationRequested();
                 var values = new Dictionary<string, object>(owner.Load());
                 foreach (var change in changes)
-                {
-                    if (change.Value == null)
-                        values.Remove(change.Key);
-                    else
-                        values[change.Key] = change.Value;
-                }
+                    values[change.Key] = change.Value;
 
                 Directory.CreateDirectory(owner.directories.ConfigurationFolder);
                 File.WriteAllText(owner.FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
                 owner.values = values;
-                changes.Clear();
                 return Task.FromResult(true);
             }
 
             public void Dispose()
             {
-                if (disposed)
-                    return;
-                disposed = true;
                 owner.updateLock.Release();
             }
         }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using Newtonsoft.Json;
 
 namespace Oblatix.ManicTime.Shared
 {
@@ -44,7 +43,6 @@ namespace Oblatix.ManicTime.Shared
         {
         }
 
-        [JsonConstructor]
         private DynamicSettings(Dictionary<string, object> values)
         {
             this.values = values;

@@ -1,4 +1,4 @@
-// Stands in for SQL Server Compact's SqlCeCommand: runs the given SQL on SQLite after SqlCeSyntax.Rewrite.
+// Stands in for SQL Server Compact's SqlCeCommand and its parameters: runs the given SQL on SQLite after SqlCeSyntax.Rewrite.
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -81,11 +81,6 @@ namespace System.Data.SqlServerCe
 
         private SqliteCommand CreateInnerCommand()
         {
-            if (Connection?.Inner == null)
-            {
-                throw new InvalidOperationException("The command requires an open connection.");
-            }
-
             var values = new List<KeyValuePair<string, object>>();
             foreach (SqlCeParameter parameter in parameters)
             {

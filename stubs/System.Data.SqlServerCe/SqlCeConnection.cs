@@ -8,7 +8,7 @@ namespace System.Data.SqlServerCe
     public class SqlCeConnection : DbConnection
     {
         // The password a file was made with is kept in this table; no table means no password.
-        public const string PasswordTable = "__SqlCePassword";
+        private const string PasswordTable = "__SqlCePassword";
 
         static SqlCeConnection()
         {
@@ -40,18 +40,14 @@ namespace System.Data.SqlServerCe
 
         public override void Open()
         {
-            if (Inner != null)
-            {
-                throw new InvalidOperationException("The connection is already open.");
-            }
-
             var settings = ReadConnectionString(connectionString);
             if (!File.Exists(settings.DataSource))
             {
                 throw new SqlCeException("The database file cannot be found. Check the path to the database. [ Data Source = " + settings.DataSource + " ]");
             }
 
-            var inner = OpenFile(settings.DataSource, settings.ReadOnly ? SqliteOpenMode.ReadOnly : SqliteOpenMode.ReadWrite);
+            var inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = settings.DataSource, Mode = SqliteOpenMode.ReadWrite, Pooling = false }.ToString());
+            inner.Open();
             if (ReadPassword(inner) != settings.Password)
             {
                 inner.Dispose();
@@ -97,14 +93,7 @@ namespace System.Data.SqlServerCe
             base.Dispose(disposing);
         }
 
-        internal static SqliteConnection OpenFile(string dataSource, SqliteOpenMode mode)
-        {
-            var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = dataSource, Mode = mode, Pooling = false }.ToString());
-            connection.Open();
-            return connection;
-        }
-
-        internal static string ReadPassword(SqliteConnection connection)
+        private static string ReadPassword(SqliteConnection connection)
         {
             using (var command = connection.CreateCommand())
             {
@@ -119,11 +108,11 @@ namespace System.Data.SqlServerCe
             }
         }
 
-        // Reads the SQL CE keywords the callers use: data source, password, file mode; others are ignored.
-        internal static (string DataSource, string Password, bool ReadOnly) ReadConnectionString(string connectionString)
+        // Reads the keywords the callers use: data source and password; others are ignored.
+        private static (string DataSource, string Password) ReadConnectionString(string connectionString)
         {
             var builder = new DbConnectionStringBuilder { ConnectionString = connectionString ?? string.Empty };
-            string dataSource = null, password = string.Empty, fileMode = string.Empty;
+            string dataSource = null, password = string.Empty;
             foreach (string key in builder.Keys)
             {
                 var value = Convert.ToString(builder[key]);
@@ -133,23 +122,12 @@ namespace System.Data.SqlServerCe
                         dataSource = value;
                         break;
                     case "password":
-                    case "pwd":
-                    case "ssce:databasepassword":
                         password = value;
-                        break;
-                    case "filemode":
-                    case "ssce:mode":
-                        fileMode = value;
                         break;
                 }
             }
 
-            if (string.IsNullOrEmpty(dataSource))
-            {
-                throw new ArgumentException("The connection string has no data source.");
-            }
-
-            return (dataSource, password, fileMode.Replace(" ", string.Empty).Equals("readonly", StringComparison.OrdinalIgnoreCase));
+            return (dataSource, password);
         }
     }
 }

@@ -45,10 +45,7 @@ namespace System.Data.SqlServerCe
 
         public override bool IsDBNull(int ordinal) => reader.IsDBNull(ordinal);
 
-        /// <summary>
-        /// SQLite keeps integers as Int64 and dates as text; SQL CE gives int, bit, datetime etc. as
-        /// Int32, Boolean, DateTime, so the value is turned into the type its column was declared with.
-        /// </summary>
+        // SQLite gives Int64 and text where SQL CE gives Int32, Boolean, DateTime: the value gets its column's declared type.
         public override object GetValue(int ordinal)
         {
             var value = reader.GetValue(ordinal);

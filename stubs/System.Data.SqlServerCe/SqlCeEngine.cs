@@ -1,47 +1,19 @@
-// Stands in for SQL Server Compact's SqlCeEngine: creates and upgrades (opens and checks) .sdf files that are SQLite files.
-using System.IO;
-using Microsoft.Data.Sqlite;
-
+// Stands in for SQL Server Compact's SqlCeEngine: upgrades (opens and checks) .sdf files that are SQLite files.
 namespace System.Data.SqlServerCe
 {
     public class SqlCeEngine : IDisposable
     {
+        private readonly string connectionString;
+
         public SqlCeEngine(string connectionString)
         {
-            LocalConnectionString = connectionString;
+            this.connectionString = connectionString;
         }
 
-        public string LocalConnectionString { get; set; }
-
-        /// <summary>
-        /// Makes an empty database file; the password of the connection string is stored in it.
-        /// </summary>
-        public void CreateDatabase()
-        {
-            var settings = SqlCeConnection.ReadConnectionString(LocalConnectionString);
-            if (File.Exists(settings.DataSource))
-            {
-                throw new SqlCeException("File already exists. Try using a different database name. [ File name = " + settings.DataSource + " ]");
-            }
-
-            using (var connection = SqlCeConnection.OpenFile(settings.DataSource, SqliteOpenMode.ReadWriteCreate))
-            {
-                if (settings.Password.Length > 0)
-                {
-                    var command = connection.CreateCommand();
-                    command.CommandText = "CREATE TABLE " + SqlCeConnection.PasswordTable + " (Value NVARCHAR(256)); INSERT INTO " + SqlCeConnection.PasswordTable + " VALUES (@password)";
-                    command.Parameters.AddWithValue("@password", settings.Password);
-                    command.ExecuteNonQuery();
-                }
-            }
-        }
-
-        /// <summary>
-        /// SQLite files need no format upgrade: the file is opened with its password and checked.
-        /// </summary>
+        // SQLite files need no format upgrade: the file is opened with its password and checked.
         public void Upgrade()
         {
-            using (var connection = new SqlCeConnection(LocalConnectionString))
+            using (var connection = new SqlCeConnection(connectionString))
             {
                 connection.Open();
                 var command = connection.Inner.CreateCommand();

@@ -13,11 +13,8 @@ namespace System.Data.SqlServerCe
             return name.StartsWith("@") ? name : "@" + name;
         }
 
-        /// <summary>
-        /// A batch of statements is split with ';' (each keeping the batch's leading WITH clause),
-        /// dbo./[dbo]. prefixes go, ISNULL becomes IFNULL, SELECT TOP n becomes a LIMIT n subquery and
-        /// "IN @list" with an array value becomes "IN (@list0, @list1, ...)", one parameter per item.
-        /// </summary>
+        // Splits a batch with ';' (each statement keeps the leading WITH), drops dbo., ISNULL -> IFNULL,
+        // SELECT TOP n -> a LIMIT n subquery, "IN @list" with a list value -> "IN (@list_0, @list_1, ...)".
         public static string Rewrite(string sql, List<KeyValuePair<string, object>> parameters)
         {
             sql = SplitBatch(sql);

@@ -76,10 +76,7 @@ namespace Shared.Storage.Databases
             command.Transaction = transaction;
             command.CommandText = sql;
             foreach (var parameter in parameters)
-            {
-                var name = parameter.Name.StartsWith("@") ? parameter.Name : "@" + parameter.Name;
-                command.Parameters.AddWithValue(name, parameter.Value ?? DBNull.Value);
-            }
+                command.Parameters.AddWithValue("@" + parameter.Name, parameter.Value ?? DBNull.Value);
             return command;
         }
 

@@ -121,8 +121,6 @@ namespace Shared.Storage.DocumentDb
         // The key of a stored document, for updates.
         public string GetKey(T document)
         {
-            if (updateKey == null)
-                throw new InvalidOperationException($"No key configured for {typeof(T).Name}");
             return updateKey(document);
         }
 

@@ -30,11 +30,7 @@ namespace Shared.Storage.DocumentDb
         protected DocumentConfiguration<T> GetConfiguration<T>()
         {
             lock (configurations)
-            {
-                if (configurations.TryGetValue(typeof(T), out var configuration))
-                    return (DocumentConfiguration<T>)configuration;
-            }
-            throw new InvalidOperationException($"Document type {typeof(T).Name} is not configured");
+                return (DocumentConfiguration<T>)configurations[typeof(T)];
         }
 
         // Both return the stored copy, its id and metadata filled in through the configured initializer.
@@ -54,21 +50,21 @@ namespace Shared.Storage.DocumentDb
             this.sequence = sequence;
         }
 
-        public override async Task<T> CreateAsync<T>(T document, CancellationToken cancellationToken)
+        public override Task<T> CreateAsync<T>(T document, CancellationToken cancellationToken)
         {
-            using (var transaction = databaseProvider.BeginTransaction())
-            {
-                var result = await CreateAsync(transaction, document, cancellationToken).ConfigureAwait(false);
-                transaction.Commit();
-                return result;
-            }
+            return InTransactionAsync(transaction => CreateAsync(transaction, document, cancellationToken));
         }
 
-        public override async Task<T> UpdateAsync<T>(T document, CancellationToken cancellationToken)
+        public override Task<T> UpdateAsync<T>(T document, CancellationToken cancellationToken)
+        {
+            return InTransactionAsync(transaction => UpdateAsync(transaction, document, cancellationToken));
+        }
+
+        private async Task<T> InTransactionAsync<T>(Func<IDatabaseTransaction, Task<T>> action)
         {
             using (var transaction = databaseProvider.BeginTransaction())
             {
-                var result = await UpdateAsync(transaction, document, cancellationToken).ConfigureAwait(false);
+                var result = await action(transaction).ConfigureAwait(false);
                 transaction.Commit();
                 return result;
             }

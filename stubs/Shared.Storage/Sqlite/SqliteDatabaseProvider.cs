@@ -1,5 +1,4 @@
 // Stands in for the maker's storage library: the SQLite store the storage classes work on.
-using System;
 using Microsoft.Data.Sqlite;
 
 namespace Shared.Storage.Sqlite
@@ -13,10 +12,12 @@ namespace Shared.Storage.Sqlite
 
     public class SqliteDatabaseProvider : ISqliteDatabaseProvider
     {
-        private static readonly object InitLock = new object();
-        private static bool initialized;
-
         private string connectionString;
+
+        static SqliteDatabaseProvider()
+        {
+            SQLitePCL.Batteries.Init();
+        }
 
         public void Configure(string connectionString)
         {
@@ -25,22 +26,11 @@ namespace Shared.Storage.Sqlite
 
         public SqliteConnection OpenConnection()
         {
-            if (connectionString == null)
-                throw new InvalidOperationException("The SQLite store has not been configured");
             return Open(connectionString);
         }
 
         public static SqliteConnection Open(string connectionString)
         {
-            lock (InitLock)
-            {
-                if (!initialized)
-                {
-                    SQLitePCL.Batteries.Init();
-                    initialized = true;
-                }
-            }
-
             var connection = new SqliteConnection(connectionString);
             connection.Open();
             return connection;

@@ -23,9 +23,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
         /// <summary>Source server id to server name (the new address of its timelines).</summary>
         public Dictionary<int, string> Servers { get; } = new Dictionary<int, string>();
 
-        /// <summary>Source timeline id to the id of the new timeline.</summary>
-        public Dictionary<int, int> TimelineIds { get; } = new Dictionary<int, int>();
-
         public Tuple<SourceTimeline, Timeline, ViewTimeline>[] Timelines { get; set; } = new Tuple<SourceTimeline, Timeline, ViewTimeline>[0];
     }
 }

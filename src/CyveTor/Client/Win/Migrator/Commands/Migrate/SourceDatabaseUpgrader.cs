@@ -1,15 +1,12 @@
-using System;
 using System.Data.SqlServerCe;
 using System.Threading;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
-using CyveTor.Client.Win.Migrator.Helpers;
-using Oblatix.ManicTime.Shared.Database;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate
 {
     /// <summary>
-    /// Brings the source database up to the engine's current format, in place. It is opened as
-    /// SourceDatabaseReader opens it, with the hashed password.
+    /// Brings the source database up to the engine's current format, in place, opened as
+    /// SourceDatabaseReader opens it.
     /// </summary>
     public static class SourceDatabaseUpgrader
     {
@@ -17,13 +14,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
         {
             cancellationToken.ThrowIfCancellationRequested();
 
-            string connectionString = DatabaseConnectionStringHelper.Create(
-                SourceDatabaseDefaults.DatabaseTypeName,
-                options.DatabasePath,
-                SourceDatabaseDefaults.DatabaseUser,
-                !String.IsNullOrEmpty(options.DatabasePassword) ? options.DatabasePassword.GetMd5String("\x0") : String.Empty);
-
-            using (var engine = new SqlCeEngine(connectionString))
+            using (var engine = new SqlCeEngine(new SourceDatabaseReader(options.DatabasePath, options.DatabasePassword).ConnectionString))
             {
                 engine.Upgrade();
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Oblatix.ManicTime.Shared;
 using Oblatix.ManicTime.Shared.Helpers;
 using Oblatix.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server;
-using Shared.Storage.Sqlite;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {

@@ -1,4 +1,3 @@
-using System;
 using System.Data.SqlServerCe;
 using System.Threading;
 using CyveTor.Client.Win.Migrator.Helpers;
@@ -19,23 +18,15 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			return OpenConnection(cancellationToken);
 		}
 
+		internal string ConnectionString => connectionString;
+
 		private static JsonSerializerSettings JsonSerializerSettings
 		{
 			get { return JsonSerializerSettingsFactory.CreateRaw(); }
 		}
 
-		// Nested so that they shadow the global scope helper, System.IO.Path and Newtonsoft's
-		// JsonTextReader only inside the reader.
-		private static class ScopeFactory
-		{
-			public static IDisposable Create(string name, object data) => Oblatix.ManicTime.Shared.OperationScope.Begin(name, data);
-
-			public static IDisposable Begin(string name, object data) => Oblatix.ManicTime.Shared.OperationScope.Begin(name, data);
-		}
-
-		/// <summary>
-		/// The server-sync and local database files the readers of the 9 piece open; the host sets them.
-		/// </summary>
+		// Nested so that they shadow System.IO.Path and Newtonsoft's JsonTextReader only inside the reader.
+		// Path holds the server-sync and local database files the readers of the 9 piece open; nothing sets them yet.
 		internal static class Path
 		{
 			public static string ServerDatabaseFile { get; set; }
