@@ -182,8 +182,10 @@ INSERT INTO ServerSettings VALUES ('UploadScreenshots', 'false', 1);
 CREATE TABLE TagSourceInstances (InstanceId INT, Kind INT, SettingsXml NTEXT, CreationDate DATETIME, Id INT);
 INSERT INTO TagSourceInstances VALUES (11, 3, '<TagSourceInstance><ServiceProviderId>sample/csv-tags</ServiceProviderId><Name>Project list</Name><StartingTags>Acme Ltd</StartingTags><StartingTags>Website</StartingTags><IsApprovedTagSource>true</IsApprovedTagSource><SerializedSettings>{"Path":"/home/sample/projects.csv"}</SerializedSettings></TagSourceInstance>', '2024-01-10 09:00:00', 1);
 INSERT INTO TagSourceInstances VALUES (12, 5, '<TagSourceInstance><ServiceProviderId>sample/calendar-tags</ServiceProviderId><Name>Calendar tags</Name><IsApprovedTagSource>false</IsApprovedTagSource></TagSourceInstance>', '2024-02-01 09:00:00', 2);
+INSERT INTO TagSourceInstances VALUES (13, 3, '<TagSourceInstance><ServiceProviderId>ann/jira-tags</ServiceProviderId><Name>Jira issues</Name><StartingTags>Globex</StartingTags><IsApprovedTagSource>true</IsApprovedTagSource></TagSourceInstance>', '2024-03-01 09:00:00', 3);
 CREATE TABLE TagSourceInstancesCache (InstanceId INT, Kind INT, CacheData NTEXT, StartTime DATETIME, Id INT);
 INSERT INTO TagSourceInstancesCache VALUES (11, 3, '<Cache><Tags><Tags>Acme Ltd</Tags><Tags>Website</Tags><Notes>homepage</Notes></Tags><Tags><Tags>Acme Ltd</Tags><Tags>Support</Tags></Tags></Cache>', '2024-03-04 12:00:00', 1);
+INSERT INTO TagSourceInstancesCache VALUES (13, 3, '<Cache><Tags><Tags>GLX-12</Tags></Tags></Cache>', '2024-03-06 12:00:00', 2);
 
 CREATE TABLE FreshBooksDailyTimeEntryPerProjectDocuments (ProjectId INT, Hours NVARCHAR(32), DateReported DATETIME, Id INT);
 INSERT INTO FreshBooksDailyTimeEntryPerProjectDocuments VALUES (7, '2.5', '2024-03-04 00:00:00', 1);

@@ -26,15 +26,18 @@ namespace CyveTor.Client.Win.Migrator.Tests
         public void Migrate_saves_each_tag_source_under_a_new_id_and_points_its_combination_list_at_it()
         {
             var sources = sample.Query($"select Id, Content from \"Document_{StringResolver.GetString(6872)}\"");
-            Assert.Equal(2, sources.Count);
+            Assert.Equal(3, sources.Count);
             var projectList = sources.Single(row => (string)JObject.Parse((string)row[1])["Name"] == "Project list");
             Assert.Equal("/home/sample/projects.csv", (string)JObject.Parse((string)projectList[1])["Settings"]["Path"]);
+            var jiraIssues = sources.Single(row => (string)JObject.Parse((string)row[1])["Name"] == "Jira issues");
+            Assert.Equal(new[] { "Globex" }, JObject.Parse((string)jiraIssues[1])["StartingTags"].ToObject<string[]>());
 
-            var list = Assert.Single(sample.Query($"select SecondaryKey, Content from \"Document_{StringResolver.GetString(6660)}\""));
-            Assert.Equal(projectList[0], list[0]);
-            var combination = JObject.Parse((string)list[1])["TagCombinations"][0];
+            var lists = sample.Query($"select SecondaryKey, Content from \"Document_{StringResolver.GetString(6660)}\"");
+            var combination = JObject.Parse((string)lists.Single(list => Equals(list[0], projectList[0]))[1])["TagCombinations"][0];
             Assert.Equal(new[] { "Acme Ltd", "Website" }, combination["Tags"].ToObject<string[]>());
             Assert.Equal("homepage", (string)combination["Notes"]);
+            var single = Assert.Single(JObject.Parse((string)lists.Single(list => Equals(list[0], jiraIssues[0]))[1])["TagCombinations"]);
+            Assert.Equal(new[] { "GLX-12" }, single["Tags"].ToObject<string[]>());
         }
 
         [Fact]
@@ -54,18 +57,19 @@ namespace CyveTor.Client.Win.Migrator.Tests
         }
 
         [Fact]
-        public void Combination_lists_follow_the_old_to_new_id_map_and_sources_without_a_cache_get_none()
+        public void Combination_lists_follow_the_old_to_new_id_map_sources_without_a_cache_get_none_and_no_starting_tag_gives_an_empty_list()
         {
             using (var run = new MigratorRun().WithSampleSource())
             {
                 var reader = new SourceDatabaseReader(run.SourcePath, null);
                 var pairs = TagSourceHelper.CreateTagSourceInstanceDocuments(reader, new MigrationInfo(), CancellationToken.None);
-                Assert.Equal(new[] { 11, 12 }, pairs.Select(pair => pair.Item1));
+                Assert.Equal(new[] { 11, 12, 13 }, pairs.Select(pair => pair.Item1));
                 Assert.Equal(new[] { "Acme Ltd", "Website" }, pairs[0].Item2.StartingTags);
+                Assert.Empty(pairs[1].Item2.StartingTags);
 
-                var list = Assert.Single(TagSourceHelper.CreateTagSourceInstanceCacheDocuments(reader, new Dictionary<int, int> { { 11, 40 }, { 12, 41 } }, CancellationToken.None));
-                Assert.Equal(40, list.TagSourceInstanceId);
-                Assert.Equal(2, list.TagCombinations.Length);
+                var lists = TagSourceHelper.CreateTagSourceInstanceCacheDocuments(reader, new Dictionary<int, int> { { 11, 40 }, { 12, 41 }, { 13, 42 } }, CancellationToken.None);
+                Assert.Equal(new[] { 40, 42 }, lists.Select(list => list.TagSourceInstanceId));
+                Assert.Equal(2, lists[0].TagCombinations.Length);
             }
         }
 

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -90,8 +91,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         XElementSettings = reader[2] == DBNull.Value ? null : System.Xml.Linq.XElement.Parse((string) reader[2]),
                         StringEndDate = reader[3] == DBNull.Value ? null : ((DateTime)reader[3]).ToString("o"),
                     };
-                    // The document's own members are the settings XML's elements, read as JSON.
-                    JsonConvert.PopulateObject(JsonConvert.SerializeXNode(document.XElementSettings, Formatting.None, true), document, JsonHelpers.CommonJsonSerializerSettings);
+                    // The document's own members are the settings XML's elements, read as JSON; the
+                    // starting tags are read from the elements themselves, so one or none is still an array.
+                    var settings = new XElement(document.XElementSettings);
+                    settings.Elements("StartingTags").Remove();
+                    JsonConvert.PopulateObject(JsonConvert.SerializeXNode(settings, Formatting.None, true), document, JsonHelpers.CommonJsonSerializerSettings);
+                    document.StartingTags = document.XElementSettings.Elements("StartingTags").Select(tag => tag.Value).ToArray();
                     document.DocumentId = document.InstanceId.GetValueOrDefault();
                     yield return document;
                 }
@@ -118,8 +123,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         StartTime = reader[3] == DBNull.Value ? (string)null : ((DateTime)reader[3]).ToString("o"),
                         Id = reader[4] == DBNull.Value ? (int?)null : (int)reader[4],
                     };
-                    // The cached tags come the same way, from the cache XML's elements.
-                    JsonConvert.PopulateObject(JsonConvert.SerializeXNode(System.Xml.Linq.XElement.Parse(document.XElementCacheData), Formatting.None, true), document, JsonHelpers.CommonJsonSerializerSettings);
+                    // The cached combinations and their tags come from the cache XML's elements, so one or none is still an array.
+                    document.Tags = XElement.Parse(document.XElementCacheData).Elements("Tags").Select(item => new SourceTagSourceItem { Tags = item.Elements("Tags").Select(tag => tag.Value).ToArray(), Notes = (string)item.Element("Notes") }).ToArray();
                     document.TagSourceInstanceId = document.InstanceId.GetValueOrDefault();
                     document.Timestamp = document.StartTime;
                     yield return document;
