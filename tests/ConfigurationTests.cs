@@ -40,6 +40,17 @@ namespace CyveTor.Client.Win.Migrator.Tests
         }
 
         [Fact]
+        public void Migrate_copies_a_source_that_another_reader_holds_open()
+        {
+            using (var run = new MigratorRun().WithSampleSource())
+            using (File.Open(run.SourcePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal(0, run.Run("migrate"));
+                Assert.Contains("Migration complete.", run.Output);
+            }
+        }
+
+        [Fact]
         public void Migrate_deletes_the_source_when_the_settings_say_so()
         {
             using (var run = new MigratorRun().WithSampleSource())

@@ -23,9 +23,9 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
             if (!time.HasValue)
                 throw new ArgumentNullException(nameof(time));
 
-            // Invariant culture keeps the quoted text independent of the machine's regional
-            // settings.
-            return String.Format(CultureInfo.InvariantCulture, "'{0}'", time);
+            // Year-first text with milliseconds orders and compares as the times do, whatever the
+            // machine's regional settings.
+            return String.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss.fff}'", time);
         }
         public static string ToSqlString(this DateTimeOffset time) => ((DateTimeOffset?)time).ToSqlString();
         public static string ToSqlString(this DateTimeOffset? time)
@@ -33,7 +33,7 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
             if (!time.HasValue)
                 throw new ArgumentNullException(nameof(time));
 
-            return String.Format(CultureInfo.InvariantCulture, "'{0}'", time);
+            return String.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss.fffffff zzz}'", time);
         }
 
         /// <summary>

@@ -13,9 +13,9 @@ namespace CyveTor.Client.Win.Migrator.Infrastructure
 	{
 		cancellationToken.ThrowIfCancellationRequested();
 
-		// The source must already exist; with overwrite false an existing destination makes the
-		// open throw instead of being replaced.
-		using (var source = File.Open(sourceFileName, FileMode.Open))
+		// The source must already exist and is only read, so it may be read-only or open elsewhere; with
+		// overwrite false an existing destination makes the open throw instead of being replaced.
+		using (var source = File.Open(sourceFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 		using (var destination = overwrite
 		  ? File.Open(destinationFileName, FileMode.Create)
 		  : File.Open(destinationFileName, FileMode.CreateNew))

@@ -133,26 +133,31 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate
         /// </summary>
         public Task StopAsync(CancellationToken cancellationToken)
         {
-            if (MigrationStatus.Completed)
+            try
             {
-                IGlobalAppSettingsSnapshot snapshot = _appSettings.GetSnapshot();
-                MigratorConsoleWriter.Write(new ConsoleEntry.Info("Copying migrated database..."));
-                // File.Copy without overwrite throws if the configuration database already exists.
-                File.Copy(_temporaryDatabasePath, _configurationDatabasePath);
-                // Boolean.Parse throws on any text other than "True" or "False", ignoring case; an
-                // unset flag keeps the source.
-                bool deleteSource = Boolean.Parse(snapshot[AppSettingKeys.DELETE_SOURCE_AFTER_MIGRATION]?.ToString() ?? Boolean.FalseString);
-
-                if (deleteSource)
+                if (MigrationStatus.Completed)
                 {
-                    MigratorConsoleWriter.Write(new ConsoleEntry.Info("Deleting source directory..."));
-                    File.Delete(_sourceDatabasePath);
+                    IGlobalAppSettingsSnapshot snapshot = _appSettings.GetSnapshot();
+                    MigratorConsoleWriter.Write(new ConsoleEntry.Info("Copying migrated database..."));
+                    // File.Copy without overwrite throws if the configuration database already exists.
+                    File.Copy(_temporaryDatabasePath, _configurationDatabasePath);
+                    // Boolean.Parse throws on any text other than "True" or "False", ignoring case; an
+                    // unset flag keeps the source.
+                    bool deleteSource = Boolean.Parse(snapshot[AppSettingKeys.DELETE_SOURCE_AFTER_MIGRATION]?.ToString() ?? Boolean.FalseString);
+
+                    if (deleteSource)
+                    {
+                        MigratorConsoleWriter.Write(new ConsoleEntry.Info("Deleting source directory..."));
+                        File.Delete(_sourceDatabasePath);
+                    }
+
+                    MigratorConsoleWriter.Write(new ConsoleEntry.Info("Migration complete."));
                 }
-
-                MigratorConsoleWriter.Write(new ConsoleEntry.Info("Migration complete."));
             }
-
-            _progressReport.Dispose();
+            finally
+            {
+                _progressReport.Dispose();
+            }
 
             return Task.FromResult(true);
         }
