@@ -24,8 +24,8 @@ CREATE TABLE QuickBooksExportSettings (id INT, jsonData NTEXT);
 INSERT INTO QuickBooksExportSettings VALUES (0, '{"IncludePendingInvoices":true,"CommisionItemReference":"41","TipsItemReference":"42","FuelChargeItemReference":"43","TransportationChargeItemReference":"44","ValuationChargeItemReference":"45","SurchargeInsuranceItemReference":"46","CODChargeItemReference":"47","NonBarCodeChargeItemReference":"48","HandlingChargeItemReference":"49","BookingFeeItemReference":"50","PackingFeeItemReference":"51","MultipleShipmentChargeItemReference":"52"}');
 
 -- Sequence start values, by name.
-CREATE TABLE Users (colName NVARCHAR(256), startValue INT);
-INSERT INTO Users VALUES ('#5843', 1200);
+CREATE TABLE Sequences (colName NVARCHAR(256), startValue INT);
+INSERT INTO Sequences VALUES ('#5843', 1200);
 
 -- Timelines. By position: TimelineId, TimelineKey = type (schema) name, FolderId = display name (it
 -- joins Folder.FolderId, so it is that folder's number), ShortName = display order, Name = generic type

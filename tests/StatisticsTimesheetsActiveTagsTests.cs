@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Threading;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -30,6 +32,15 @@ namespace CyveTor.Client.Win.Migrator.Tests
             Assert.Equal(key, (string)statistics["Key"]);
             Assert.Equal(groupKeys, statistics["GroupKeys"] == null ? null : string.Join(",", statistics["GroupKeys"].Select(k => (string)k["Key"])));
             Assert.Equal(topCount, (int?)statistics["TopCount"]);
+        }
+
+        [Fact]
+        public void The_group_statistics_readers_run_on_the_source()
+        {
+            var reader = new SourceDatabaseReader(sample.Run.SourcePath, null);
+            // One row per group of a timeline (the sample's group ids are in GroupTree.GroupId); no ids give no groups.
+            Assert.Equal(new[] { 3381759, 16711680 }, reader.GetGroupStatistics(CancellationToken.None).Select(s => s.GroupStatisticsId));
+            Assert.Empty(reader.GetInterestingGroups(CancellationToken.None, new int[0]));
         }
 
         [Fact]

@@ -105,6 +105,27 @@ namespace CyveTor.Client.Win.Migrator.Tests
             }
         }
 
+        [Fact]
+        public void Document_folders_are_read_by_name_and_computer_usage_keys_by_their_source_hash()
+        {
+            using (var run = new MigratorRun().WithSampleSource())
+            {
+                using (var connection = new SqliteConnection("Data Source=" + run.SourcePath + ";Pooling=False"))
+                {
+                    connection.Open();
+                    var command = connection.CreateCommand();
+                    command.CommandText = "create table folders (FolderCode INT, ParentFolderCode INT, Name NVARCHAR(256), ParentPath NVARCHAR(256)); insert into folders values (23, 21, 'Reports', 'Files')";
+                    command.ExecuteNonQuery();
+                }
+
+                var folder = Assert.Single(new SourceDatabaseReader(run.SourcePath, null).GetDocuments(CancellationToken.None, "Reports"));
+                Assert.Equal(new object[] { 23, "Reports", "Files" }, new object[] { folder.FolderId, folder.DisplayName, folder.Key });
+            }
+            // The sample's hash of Away (group 40) gives its key, as a document folder hash gives the folder's key.
+            Assert.Equal(ComputerUsageKeys.Away, ComputerUsageKeys.GetDisplayNameFromKeyHash("fe3018ed18c697203caad563bcba2c38"));
+            Assert.Equal(DocumentFolderKeys.Files, DocumentFolderKeys.GetDisplayNameFromKeyHash("24478fd6bb4b3edb9c168920bba4d5ad"));
+        }
+
         // The service with only its source reader set, which is all the change builders use.
         private static MigrationStartupService Service(MigratorRun run, out SourceDatabaseReader reader)
         {

@@ -13,11 +13,9 @@ namespace System.Data.SqlServerCe
             return name.StartsWith("@") ? name : "@" + name;
         }
 
-        // Splits a batch with ';' (each statement keeps the leading WITH), drops dbo., ISNULL -> IFNULL,
-        // SELECT TOP n -> a LIMIT n subquery, "IN @list" with a list value -> "IN (@list_0, @list_1, ...)".
+        // Drops dbo., ISNULL -> IFNULL, SELECT TOP n -> a LIMIT n subquery, "IN @list" with a list value -> "IN (@list_0, @list_1, ...)".
         public static string Rewrite(string sql, List<KeyValuePair<string, object>> parameters)
         {
-            sql = SplitBatch(sql);
             sql = Regex.Replace(sql, @"(\[dbo\]|\bdbo)\s*\.\s*", string.Empty, RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             sql = RewriteTop(sql);
@@ -36,45 +34,6 @@ namespace System.Data.SqlServerCe
             }
 
             return sql;
-        }
-
-        // T-SQL runs "SELECT ... SELECT ..." as two statements: every SELECT at the outer level after
-        // the first one that no set operator joins starts a new statement.
-        private static string SplitBatch(string sql)
-        {
-            var starts = new List<int>();
-            var depth = 0;
-            for (var i = 0; i < sql.Length; i++)
-            {
-                var c = sql[i];
-                if (c == '\'' || c == '[')
-                {
-                    i = sql.IndexOf(c == '[' ? ']' : '\'', i + 1);
-                    if (i < 0)
-                    {
-                        break;
-                    }
-                }
-                else if (c == '(' || c == ')')
-                {
-                    depth += c == '(' ? 1 : -1;
-                }
-                else if (depth == 0 && Regex.IsMatch(sql.Substring(i, Math.Min(7, sql.Length - i)), @"^SELECT\b", RegexOptions.IgnoreCase)
-                    && (i == 0 || !char.IsLetterOrDigit(sql[i - 1]))
-                    && !Regex.IsMatch(sql.Substring(0, i), @"(\b(UNION|ALL|EXCEPT|INTERSECT)|;)\s*$", RegexOptions.IgnoreCase))
-                {
-                    starts.Add(i);
-                }
-            }
-
-            if (starts.Count < 2)
-            {
-                return sql;
-            }
-
-            var with = Regex.IsMatch(sql, @"^\s*WITH\b", RegexOptions.IgnoreCase) ? sql.Substring(0, starts[0]) : string.Empty;
-            var statements = starts.Select((start, n) => sql.Substring(start, (n + 1 < starts.Count ? starts[n + 1] : sql.Length) - start));
-            return with + string.Join(";\n" + with, statements);
         }
 
         private static string RewriteTop(string sql)

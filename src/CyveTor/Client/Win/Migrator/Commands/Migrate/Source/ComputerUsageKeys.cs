@@ -50,10 +50,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
 			_keyHashByDisplayName = new Dictionary<string, string>
 			{
-				{_active, Active.GetSourceComputerUsageKeyHash()},
-				{_away, Away.GetSourceComputerUsageKeyHash()},
-				{_sessionLocked, SessionLocked.GetSourceComputerUsageKeyHash()},
-				{_powerOff, PowerOff.GetSourceComputerUsageKeyHash()}
+				{_active, Active},
+				{_away, Away},
+				{_sessionLocked, SessionLocked},
+				{_powerOff, PowerOff}
 			};
 		}
 

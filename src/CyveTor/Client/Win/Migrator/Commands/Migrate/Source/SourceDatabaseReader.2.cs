@@ -244,7 +244,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
-                var queryString = @"select startValue from Users WHERE colName=@colName";
+                var queryString = @"select startValue from Sequences WHERE colName=@colName";
                 // The name is passed as a parameter rather than built into the SQL text, so any
                 // character in sequenceName is safe to use.
                 return connection.ExecuteScalar<int?>(queryString, new KeyValuePair<string, object>("@colName", sequenceName));

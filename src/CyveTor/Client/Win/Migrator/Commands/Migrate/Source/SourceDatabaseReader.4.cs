@@ -59,7 +59,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				string sql = "select FolderCode, ParentFolderCode, Name, ParentPath from folders where Name in (" + string.Join(",", parameters.Select(parameter => parameter.Key)) + ")";
 				foreach (object[] row in CommandBuilder.Query(connection, sql, parameters)) {
 					cancellationToken.ThrowIfCancellationRequested();
-					yield return new SourceFolder(IntConverter.Convert(row[0]), NullableValueConverter.Convert(row[1], null), IntConverter.Convert(row[2]), NullableValueConverter.Convert(row[3], null));
+					yield return new SourceFolder(IntConverter.Convert(row[0]), NullableValueConverter.Convert(row[2], null), IntConverter.Convert(row[1]), NullableValueConverter.Convert(row[3], null));
 				}
 			}
 		}

@@ -20,6 +20,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         public IEnumerable<SourceGroupList> GetInterestingGroups(CancellationToken cancellationToken,
             int[] statisticsGroupIds)
         {
+            // No ids give no groups; an empty IN list is not valid SQL.
+            if (statisticsGroupIds.Length == 0)
+            {
+                yield break;
+            }
+
             using (SqlCeConnection connection = CreateConnection(cancellationToken))
             {
                 Dictionary<int, int[]> pathDict;

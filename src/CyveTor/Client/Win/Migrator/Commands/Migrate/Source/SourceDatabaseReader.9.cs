@@ -36,7 +36,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 string query = @"
 SELECT [TimelineGuid]
       ,[ServerKey]
-      ,[Server),Url]
+      ,[ServerUrl]
       ,[WebServerUrl]
       ,[ApiServerUrl]
       ,[UserName]
@@ -49,10 +49,11 @@ SELECT [TimelineGuid]
                 foreach (var row in conn.Query(query))
                 {
                     var server = new SourceServer();
-                    server.ServerId = SourceSqlCeValueHelper.GetInt(row[0]);
+                    server.TimelineGuid = SourceSqlCeValueHelper.GetString(row[0]);
                     server.ServerKey = SourceSqlCeValueHelper.GetString(row[1]);
                     server.Url = SourceSqlCeValueHelper.GetString(row[2]);
                     server.WebServerUrl = SourceSqlCeValueHelper.GetString(row[3]);
+                    server.Username = SourceSqlCeValueHelper.GetString(row[5]);
                     // Index 7 is UseTags and index 6 is ApproveServerTags; they are assigned out
                     // of order, so check both indexes if the SELECT list changes.
                     server.SyncTagsFromServer = SourceSqlCeValueHelper.GetBoolean(row[7]);
@@ -86,7 +87,7 @@ SELECT [TimelineGuid]
                     // Each row's text is parsed as a whole SourceServerDocument with the shared
                     // serializer settings. DocumentType is then overwritten from its own column,
                     // so the column wins over any value in the JSON.
-                    var document = JsonConvert.DeserializeObject<SourceServerDocument>(SourceSqlCeValueHelper.GetString(row[0]), JsonSerialization.Settings);
+                    var document = JsonConvert.DeserializeObject<SourceServerDocument>(SourceSqlCeValueHelper.GetString(row[2]), JsonSerialization.Settings);
                     document.DocumentType = SourceSqlCeValueHelper.GetInt(row[1]);
                     yield return document;
                 }

@@ -152,9 +152,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			}
 			String folderIdRelationList = String.Join(",", folderIdRelationNames);
 			// The recursive CTE starts at the matching FolderRelation rows and follows ParentId
-			// links downward, so every descendant folder is included. The second SELECT adds one
-			// synthetic '__root__' row, with FolderType 1, for each non-deleted timeline whose
-			// folder is in that set.
+			// links downward, so every descendant folder is included. The UNION adds one synthetic
+			// '__root__' row, with FolderType 1, for each non-deleted timeline whose folder is in
+			// that set.
 			String sql = @"
 				WITH RecursiveCTE AS (
 				    SELECT
@@ -179,7 +179,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					'' AS Relation
 				FROM [Folder] f
 				WHERE EXISTS (SELECT FolderId FROM RecursiveCTE WHERE RecursiveCTE.FolderId=f.FolderId)
-				ORDER BY f.[Order]
+				UNION
 				SELECT
 					t.FolderId,
 					'__root__' AS FolderKey,
@@ -189,7 +189,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					0 AS [Order],
 					'' AS Relation
 				FROM Timeline t
-				WHERE t.IsDeleted=0 AND EXISTS (SELECT FolderId FROM RecursiveCTE WHERE RecursiveCTE.FolderId=t.FolderId)";
+				WHERE t.IsDeleted=0 AND EXISTS (SELECT FolderId FROM RecursiveCTE WHERE RecursiveCTE.FolderId=t.FolderId)
+				ORDER BY [Order]";
 
 			using(var connection = this.OpenConnection(cancellationToken))
 			{
@@ -238,7 +239,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					'' AS Relation
 				FROM [Folder] f
 				WHERE EXISTS (SELECT FolderId FROM RecursiveCTE WHERE RecursiveCTE.FolderId=f.FolderId)
-				ORDER BY f.[Order]
+				UNION
 				SELECT
 					t.FolderId,
 					'__root__' AS FolderKey,
@@ -248,7 +249,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					0 AS [Order],
 					'' AS Relation
 				FROM Timeline t
-				WHERE t.IsDeleted=0 AND EXISTS (SELECT FolderId FROM RecursiveCTE WHERE RecursiveCTE.FolderId=t.FolderId)";
+				WHERE t.IsDeleted=0 AND EXISTS (SELECT FolderId FROM RecursiveCTE WHERE RecursiveCTE.FolderId=t.FolderId)
+				ORDER BY [Order]";
 
 			using(var connection = this.OpenConnection(cancellationToken))
 			{
@@ -440,8 +442,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
 		/// <summary>
 		/// The first branch returns the timeline's own activities and is capped at TOP 100000 rows.
-		/// The second branch adds activities from folders linked to the timeline through
-		/// FolderLink. The combined result is ordered by StartTime.
+		/// The second branch adds other timelines' activities from folders linked to the timeline
+		/// through FolderLink. The combined result is ordered by StartTime.
 		/// </summary>
 		public IEnumerable<SourceActivity> GetActivities(int timelineId, CancellationToken cancellationToken)
 		{
@@ -485,7 +487,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						a.ContentRevision,
 						a.UpdateTime
 					FROM Activity a
-					WHERE StartTime<a.EndTime AND EndTime>@timelineId AND FolderId IN (
+					WHERE StartTime<a.EndTime AND TimelineId<>@timelineId AND FolderId IN (
 						SELECT FolderId FROM FolderLink WHERE TimelineId=@timelineId
 					)
 				)
@@ -563,7 +565,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				),
 				ActivityChildCountCte AS (
 					SELECT
-						g.GroupId,
+						ag.GroupId,
 						COUNT(DISTINCT a.ActivityId) AS TimelineActivityChildCount
 					FROM (
 						SELECT DISTINCT ActivityId, GroupId
@@ -594,7 +596,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						INNER JOIN [Timeline] t ON (gt.TimelineId=t.TimelineId)
 						INNER JOIN [Folder] f ON (t.FolderId=f.FolderId)
 					) gt ON (gt.GroupId=ag.GroupId)
-					GROUP BY g.GroupId
+					GROUP BY ag.GroupId
 				)
 				SELECT
 					g.GroupId,
@@ -663,9 +665,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						(
 							SELECT COUNT(a.ActivityId)
 							FROM Activity a
-							INNER JOIN [Timeline] t ON (a.TimelineId=t.TimelineId)
-							INNER JOIN [Folder] f ON (t.FolderId=f.FolderId)
-							WHERE f.FolderId=t.FolderId AND t.TimelineId=t.TimelineId
+							INNER JOIN [Timeline] tl ON (a.TimelineId=tl.TimelineId)
+							INNER JOIN [Folder] f ON (tl.FolderId=f.FolderId)
+							WHERE f.FolderId=tl.FolderId AND tl.TimelineId=t.TimelineId
 						) AS CountActivityUsed,
 						(
 							SELECT ISNULL(SUM(AffectedCount), 0)
@@ -680,8 +682,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
 								SELECT ActivityTotal AS AffectedCount
 								FROM TimelineImport
-								INNER JOIN [Timeline] t ON (TimelineImport.TimelineId=t.TimelineId)
-								INNER JOIN [Folder] f ON (t.FolderId=f.FolderId)
+								INNER JOIN [Timeline] it ON (TimelineImport.TimelineId=it.TimelineId)
+								INNER JOIN [Folder] f ON (it.FolderId=f.FolderId)
 								WHERE TimelineKey=t.[Key] AND [State]<>0
 							) x
 						) AS RowCountProcessed,
@@ -692,15 +694,15 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 								FROM Job
 								INNER JOIN Timeline ON (Job.TimelineId=Timeline.TimelineId)
 								INNER JOIN [Folder] f ON (Timeline.FolderId=f.FolderId)
-								WHERE TimelineKey=t.[Key] AND [State]<>0
+								WHERE TimelineKey=t.[Key]
 
 								UNION ALL
 
 								SELECT ActivityTotal AS AffectedCount
 								FROM TimelineImport
-								INNER JOIN [Timeline] t ON (TimelineImport.TimelineId=t.TimelineId)
-								INNER JOIN [Folder] f ON (t.FolderId=f.FolderId)
-								WHERE TimelineKey=t.[Key] AND [State]<>0
+								INNER JOIN [Timeline] it ON (TimelineImport.TimelineId=it.TimelineId)
+								INNER JOIN [Folder] f ON (it.FolderId=f.FolderId)
+								WHERE TimelineKey=t.[Key]
 							) x
 						) AS RowCountTotal
 					FROM [Timeline] t
@@ -805,7 +807,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					WHERE TimelineId IN (SELECT TimelineId FROM GroupActInstance)
 				),
 				ActivityCountCte2 AS (
-					SELECT ActivityCount
+					SELECT CAST(SUM(ActivityCount) AS INT) AS ActivityCount
 					FROM ActivityCountCte
 				),
 				ActivityCountCte3 AS (
@@ -814,8 +816,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				),
 				ActivityCountCte4 AS (
 					SELECT TimelineId, ActivityCount
-					FROM ActivityCount
-					WHERE TimelineId IN (SELECT TimelineId FROM GroupActInstance)
+					FROM GroupActCountCte
+					WHERE TimelineId Not IN (SELECT TimelineId FROM GroupActInstance)
 				),
 				ActivityCountCte5 AS (
 					SELECT CAST(SUM(ActivityCount) AS INT) AS ActivityCountOther
@@ -863,7 +865,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					db.UpdateTime AS UpdateTime,
 					CAST(DATABASEPROPERTYEX(DB_NAME(), 'MaxSizeInBytes') AS BIGINT) AS CapacityInBytes,
 					CAST(DATABASEPROPERTYEX(DB_NAME(), 'MaxSizeInBytes') AS BIGINT) -
-						(SELECT convert(int, sum(size)*8.0)
+						(SELECT convert(bigint, sum(size)*8.0*1024)
 						FROM sys.master_files
 						WHERE database_id = db_id()) AS RemainingCapacityInBytes,
 					(SELECT SUM(convert(bigint, df.size) * 8.0 * 1024) FROM sys.database_files df) AS UsedCapacityInBytes,

@@ -41,5 +41,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server
         public string ServerKey { get; set; }
 
         public string WebServerUrl { get; set; }
+
+        public string TimelineGuid { get; set; }
     }
 }
