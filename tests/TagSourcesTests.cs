@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -99,6 +100,7 @@ namespace CyveTor.Client.Win.Migrator.Tests
                 Assert.True((bool)settings["EnableRounding"]);
                 Assert.Equal(15, (int)settings["RoundingPrecisionInMinutes"]);
                 Assert.Equal("20240304-7", (string)Assert.Single(settings["Documents"])["Index"]);
+                Assert.Equal(new DateTime(2024, 3, 4), new FreshBooksDailyTimeEntryPerProjectDocument { Index = "20240304-7" }.GetDate());
             }
         }
     }

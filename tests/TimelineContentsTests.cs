@@ -5,9 +5,12 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Shared.Storage;
+using Shared.Storage.Databases;
+using Shared.Storage.Sqlite;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
 using Xunit;
@@ -102,6 +105,20 @@ namespace CyveTor.Client.Win.Migrator.Tests
                     new Dictionary<int, int>(), new Dictionary<int, int>(), new Dictionary<int, string>(), new Dictionary<string, int>(), CancellationToken.None));
                 Assert.Contains(missing, error.Message);
                 Assert.DoesNotContain(present, error.Message);
+            }
+        }
+
+        [Fact]
+        public void Setting_a_sequence_that_exists_overwrites_its_value()
+        {
+            var target = (TargetCoreDatabase)FormatterServices.GetUninitializedObject(typeof(TargetCoreDatabase));
+            var name = (string)sample.Query("select name from Sequences").First()[0];
+            // Rolled back when disposed, so the shared store stays as migrated.
+            using (var transaction = new SqliteDatabaseTransaction(SqliteDatabaseProvider.Open("Data Source=" + sample.Run.StorePath + ";Pooling=False")))
+            {
+                target.SetSequenceAsync(transaction, name, 42, CancellationToken.None).GetAwaiter().GetResult();
+                using (var command = transaction.CreateCommand("select value from Sequences where name = @name", DbQueryParameter.Create("name", name)))
+                    Assert.Equal(42L, command.ExecuteScalar());
             }
         }
 

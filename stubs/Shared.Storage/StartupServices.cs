@@ -57,7 +57,7 @@ namespace Shared.Storage.DatabaseInitialization
             {
                 foreach (var sql in new[]
                 {
-                    $"create table if not exists {SequenceSchema.Name} ({SequenceSchema.NameColumn} text not null primary key on conflict ignore, {SequenceSchema.ValueColumn} integer not null)",
+                    $"create table if not exists {SequenceSchema.Name} ({SequenceSchema.NameColumn} text not null primary key, {SequenceSchema.ValueColumn} integer not null)",
                     SqliteChangeLogEntityKeyIndexDatabase.CreateTableSql
                 })
                 {

@@ -34,7 +34,7 @@ namespace Shared.Storage.Databases.Sql.Timelines.Reocrds
         }
     }
 
-    // Named counters; inserting a name that exists is ignored (no row affected).
+    // Named counters, one row a name.
     public static class SequenceSchema
     {
         public const string Name = "Sequences";

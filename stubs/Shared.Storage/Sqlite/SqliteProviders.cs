@@ -43,7 +43,7 @@ namespace Shared.Storage.Sqlite.Sequences
         public async Task<int> NextAsync(IDatabaseTransaction transaction, string name, CancellationToken cancellationToken)
         {
             var parameters = new[] { DbQueryParameter.Create("name", name) };
-            await transaction.ExecuteSqlAsync($"insert into {SequenceSchema.Name} ({SequenceSchema.NameColumn}, {SequenceSchema.ValueColumn}) values (@name, 0)", parameters, cancellationToken).ConfigureAwait(false);
+            await transaction.ExecuteSqlAsync($"insert or ignore into {SequenceSchema.Name} ({SequenceSchema.NameColumn}, {SequenceSchema.ValueColumn}) values (@name, 0)", parameters, cancellationToken).ConfigureAwait(false);
             await transaction.ExecuteSqlAsync($"update {SequenceSchema.Name} set {SequenceSchema.ValueColumn} = {SequenceSchema.ValueColumn} + 1 where {SequenceSchema.NameColumn} = @name", parameters, cancellationToken).ConfigureAwait(false);
             using (var command = ((SqliteDatabaseTransaction)transaction).CreateCommand($"select {SequenceSchema.ValueColumn} from {SequenceSchema.Name} where {SequenceSchema.NameColumn} = @name", parameters))
                 return System.Convert.ToInt32(await command.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false));

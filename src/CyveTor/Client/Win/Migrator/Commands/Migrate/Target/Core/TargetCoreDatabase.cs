@@ -154,10 +154,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
         public async Task SetSequenceAsync(IDatabaseTransaction transaction, string name, int value, CancellationToken cancellationToken)
         {
             {
-                // The value is inserted first; the update below runs only when the insert reports
-                // zero affected rows, so an existing sequence row is overwritten rather than
-                // duplicated.
-                var query = $"insert into {SequenceSchema.Name} ({SequenceSchema.NameColumn}, {SequenceSchema.ValueColumn}) values (@name, @value)";
+                // The value is inserted first; an existing name is ignored with zero affected rows,
+                // and only then the update below runs, so an existing sequence row is overwritten
+                // rather than duplicated.
+                var query = $"insert or ignore into {SequenceSchema.Name} ({SequenceSchema.NameColumn}, {SequenceSchema.ValueColumn}) values (@name, @value)";
                 var rowEffected = await transaction.ExecuteSqlAsync(query, new[]
                 {
                     DbQueryParameter.Create("name", name),

@@ -28,8 +28,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
         {
             var splitted = Index.Split('-');
 
-            // DateTime.Parse uses the current culture and may reject the compact yyyyMMdd form.
-            return DateTime.Parse(splitted[0]);
+            // Read in the compact yyyyMMdd form that CreateIndex writes.
+            return DateTime.ParseExact(splitted[0], "yyyyMMdd", CultureInfo.InvariantCulture);
         }
 
         public int GetProjectId()
