@@ -1,5 +1,4 @@
 using System.Linq;
-using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -54,13 +53,7 @@ namespace CyveTor.Client.Win.Migrator.Tests
         {
             using (var run = new MigratorRun().WithSampleSource())
             {
-                using (var connection = new SqliteConnection("Data Source=" + run.SourcePath + ";Pooling=False"))
-                {
-                    connection.Open();
-                    var command = connection.CreateCommand();
-                    command.CommandText = sourceChange;
-                    command.ExecuteNonQuery();
-                }
+                run.ExecuteOnSource(sourceChange);
                 Assert.Equal(0, run.Run("migrate"));
                 var settings = Settings(run);
                 Assert.All(keys, key => Assert.Equal(expected, settings[Key(key)]?.ToString(Newtonsoft.Json.Formatting.None)));

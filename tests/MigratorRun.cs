@@ -32,15 +32,20 @@ namespace CyveTor.Client.Win.Migrator.Tests
         /// <summary>Makes the source file from the sample script, as the README does with sqlite3.</summary>
         public MigratorRun WithSampleSource()
         {
-            var script = File.ReadAllText(Path.Combine(FindRepository(), "stubs", "sample-source.sql"));
+            ExecuteOnSource(File.ReadAllText(Path.Combine(FindRepository(), "stubs", "sample-source.sql")));
+            return this;
+        }
+
+        /// <summary>Runs SQL on the source file (made if missing).</summary>
+        public void ExecuteOnSource(string sql)
+        {
             using (var connection = new SqliteConnection("Data Source=" + SourcePath + ";Pooling=False"))
             {
                 connection.Open();
                 var command = connection.CreateCommand();
-                command.CommandText = script;
+                command.CommandText = sql;
                 command.ExecuteNonQuery();
             }
-            return this;
         }
 
         public int Run(params string[] args)

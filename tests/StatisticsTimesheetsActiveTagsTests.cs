@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
-using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -68,13 +67,7 @@ namespace CyveTor.Client.Win.Migrator.Tests
         {
             using (var run = new MigratorRun().WithSampleSource())
             {
-                using (var connection = new SqliteConnection("Data Source=" + run.SourcePath + ";Pooling=False"))
-                {
-                    connection.Open();
-                    var command = connection.CreateCommand();
-                    command.CommandText = "DELETE FROM Setting WHERE Name LIKE 'ActiveTagController%'; DELETE FROM LastPomodoroTags;";
-                    command.ExecuteNonQuery();
-                }
+                run.ExecuteOnSource("DELETE FROM Setting WHERE Name LIKE 'ActiveTagController%'; DELETE FROM LastPomodoroTags;");
                 Assert.Equal(0, run.Run("migrate"));
                 using (var store = run.OpenStore())
                 {

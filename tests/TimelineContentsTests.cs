@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Threading;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
-using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Shared.Storage;
 using Shared.Storage.Databases;
@@ -92,13 +91,7 @@ namespace CyveTor.Client.Win.Migrator.Tests
         {
             using (var run = new MigratorRun().WithSampleSource())
             {
-                using (var connection = new SqliteConnection("Data Source=" + run.SourcePath + ";Pooling=False"))
-                {
-                    connection.Open();
-                    var command = connection.CreateCommand();
-                    command.CommandText = removal;
-                    command.ExecuteNonQuery();
-                }
+                run.ExecuteOnSource(removal);
 
                 var schema = new[] { ChangeLogSchemas.Document, ChangeLogSchemas.ComputerUsage }.Single(s => s.Id.Value == schemaName);
                 var error = Assert.Throws<InvalidOperationException>(() => Call(Service(run, out _), "BuildChangeLogs", schemaName, schema,
@@ -127,13 +120,7 @@ namespace CyveTor.Client.Win.Migrator.Tests
         {
             using (var run = new MigratorRun().WithSampleSource())
             {
-                using (var connection = new SqliteConnection("Data Source=" + run.SourcePath + ";Pooling=False"))
-                {
-                    connection.Open();
-                    var command = connection.CreateCommand();
-                    command.CommandText = "create table folders (FolderCode INT, ParentFolderCode INT, Name NVARCHAR(256), ParentPath NVARCHAR(256)); insert into folders values (23, 21, 'Reports', 'Files')";
-                    command.ExecuteNonQuery();
-                }
+                run.ExecuteOnSource("create table folders (FolderCode INT, ParentFolderCode INT, Name NVARCHAR(256), ParentPath NVARCHAR(256)); insert into folders values (23, 21, 'Reports', 'Files')");
 
                 var folder = Assert.Single(new SourceDatabaseReader(run.SourcePath, null).GetDocuments(CancellationToken.None, "Reports"));
                 Assert.Equal(new object[] { 23, "Reports", "Files" }, new object[] { folder.FolderId, folder.DisplayName, folder.Key });
