@@ -26,7 +26,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		}
 
 		// Nested so that they shadow System.IO.Path and Newtonsoft's JsonTextReader only inside the reader.
-		// Path holds the server-sync and local database files the readers of the 9 piece open; nothing sets them yet.
+		// Path holds the server-sync and local database files the server-sync readers open; nothing sets them yet.
 		internal static class Path
 		{
 			public static string ServerDatabaseFile { get; set; }
