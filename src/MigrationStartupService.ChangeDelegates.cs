@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 using Oblatix.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
 using Shared.Storage.Databases;
@@ -19,66 +20,42 @@ internal partial class MigrationStartupService : IStartupService
 {
   private sealed partial class DelegateCache
   {
-    internal Pair<int, Change[]> PairChangesWithKey(Change[] changes, int key) => PairFactory.efc(key, changes);
+    internal Tuple<int, Change[]> PairChangesWithKey(Change[] changes, int key) => Tuple.Create(key, changes);
 
     /// <summary>
     /// The third element is computed from the same change list as the second element, converted to
     /// ChangeDto, so both stay in step when the pair changes.
     /// </summary>
-    internal Triple<int, Change[], byte[]> SerializeChanges(Pair<int, Change[]> pair) => ChangePacker.efk(ChangeKeyBuilder.efe(pair), ChangeListBuilder.efg(pair),
-      ChangeHashBuilder.efi(ChangeListBuilder.efg(pair)
+    internal Tuple<int, Change[], byte[]> SerializeChanges(Tuple<int, Change[]> pair) => Tuple.Create(pair.Item1, pair.Item2,
+      ChangeSerializer.Serialize(pair.Item2
         .Select(ChangeDto.CreateFrom)
         .ToArray()));
 
-    internal int MeasurePayload(Triple<int, Change[], byte[]> triple) => PayloadMeasurer.efm(triple);
+    internal int MeasurePayload(Tuple<int, Change[], byte[]> triple) => triple.Item3.Length;
 
-    internal bool IsActivityChange(Change change) => SchemaMatcher.dws(ChangeEntityResolver.ebu(change), EntityTypes.Activity);
+    internal bool IsActivityChange(Change change) => change.LogType == EntityTypes.Activity;
 
-    internal bool HasActivityId(SourceActivity activity)
-    {
-      int? id = SourceIdReader.dze(activity);
-      return NullableHelper.dwa(ref id);
-    }
+    internal bool HasActivityGroupId(SourceActivity activity) => activity.GroupId.HasValue;
 
-    internal int GetActivityId(SourceActivity activity)
-    {
-      int? id = SourceIdReader.dze(activity);
-      return ValueConverter.dwe(ref id);
-    }
+    internal int GetActivityGroupId(SourceActivity activity) => activity.GroupId.Value;
 
     /// <summary>
-    /// Unlike HasActivityId, this reads through ActivityIdReader, so the two Has/Get pairs can
+    /// Unlike HasActivityGroupId, this reads the group list id, so the two Has/Get pairs can
     /// answer differently for the same activity.
     /// </summary>
-    internal bool HasSourceActivityId(SourceActivity activity)
-    {
-      int? id = ActivityIdReader.dzc(activity);
-      return NullableHelper.dwa(ref id);
-    }
+    internal bool HasActivityGroupListId(SourceActivity activity) => activity.GroupListId.HasValue;
 
-    internal int GetSourceActivityId(SourceActivity activity)
-    {
-      int? id = ActivityIdReader.dzc(activity);
-      return ValueConverter.dwe(ref id);
-    }
+    internal int GetActivityGroupListId(SourceActivity activity) => activity.GroupListId.Value;
 
-    internal IEnumerable<int> GetGroupIds(SourceGroupList groupList) => GroupIdLister.eaa(groupList);
+    internal IEnumerable<int> GetGroupIds(SourceGroupList groupList) => groupList.GroupIds;
 
-    internal bool HasGroupId(SourceGroup group)
-    {
-      int? id = GroupIdReader.eaw(group);
-      return NullableHelper.dwa(ref id);
-    }
+    internal bool HasGroupId(SourceGroup group) => ((int?)group.GroupId).HasValue;
 
-    internal int GetGroupId(SourceGroup group)
-    {
-      int? id = GroupIdReader.eaw(group);
-      return ValueConverter.dwe(ref id);
-    }
+    internal int GetGroupId(SourceGroup group) => group.GroupId;
 
-    internal int GetTimelineMigrationStatus(SourceTimeline timeline) => EqualityHelper.dkg(TimelineTagReader.efo(timeline), StringResolver.GetString(6105)) ? IntConstants.daq(0) : IntConstants.daq(4);
+    internal int GetTimelineMigrationStatus(SourceTimeline timeline) => timeline.SourceTypeName == StringResolver.GetString(6105) ? 0 : 4;
 
-    internal int GetTimelineApplicationStatus(SourceTimeline timeline) => EqualityHelper.dkg(TimelineAppReader.ees(timeline), SchemaFlagMapper.dwq(SchemaIdMapper.dwo(ChangeLogSchemas.Application))) ? IntConstants.daq(0) : IntConstants.daq(4);
+    internal int GetTimelineApplicationStatus(SourceTimeline timeline) => timeline.TypeName == ChangeLogSchemas.Application.Id.Value ? 0 : 4;
   }
 
   private sealed class MigrationContext
@@ -101,31 +78,30 @@ internal partial class MigrationStartupService : IStartupService
     /// </summary>
     internal void ProcessChange(Change change)
     {
-      ChangeQueueDrainer.ejq(PendingChanges, change);
-      if (ActivityFilter.edw(ChangeEntityResolver.ebu(change), EntityTypes.Activity))
-        EntityKeyAppender.ejw(EntityKeys, EntityKeyFactory.eju(change, ConnectionSource.ejs(TargetTimeline)));
+      PendingChanges.Enqueue(change);
+      if (change.LogType != EntityTypes.Activity)
+        EntityKeys.Add(CreateEntityKey(change, TargetTimeline.Schema));
     }
 
     internal async Task ProcessChangesAsync()
     {
       // Writing and the progress report both run inside this scope.
-      using (ScopeFactory.dug(StringResolver.GetString(5138), null))
+      using (Logger.BeginScope(StringResolver.GetString(5138), null))
       {
-        Tuple<int, int> result = await global::ChangeBatchWriter.ekc(Owner,
-                        Transaction,
+        Tuple<int, int> result = await Owner.StoreChanges(Transaction,
                         PendingChanges,
                         ChangeCount,
-                        SqlCacheReader.ejy(SqlLog),
-                        FlagMapper.eik(SqlCacheKeyBuilder.eka(SqlLog)),
-                        IntConstants.daq(0) != 0,
-                        Cancel).ConfigureAwait(IntConstants.daq(0) != 0);
+                        SqlLog.TimelineKey,
+                        SqlLog.ChangeLog.Key,
+                        false,
+                        Cancel).ConfigureAwait(false);
         // ChangeCount is replaced by the writer's result rather than added to, because the current
         // count is passed in and comes back updated.
-        ChangeCount = ChangeIdReader.ekg(result);
+        ChangeCount = result.Item1;
         // ProgressTotal keeps growing across calls, so the reporter receives a running total, not
         // a per-batch figure.
-        ProgressTotal = ProgressTotal + ChangeSizeReader.eki(result);
-        global::ProgressReporter.dqm(ProgressReporter, ProgressTotal);
+        ProgressTotal = ProgressTotal + result.Item2;
+        ProgressReporter(ProgressTotal);
       }
     }
   }

@@ -83,7 +83,7 @@ internal partial class MigrationStartupService : IStartupService
         var folders = new Dictionary<int, SourceFolder>();
 
         if (folderIds.Any()) {
-            SourceFolderLoaderByIds.Load(SourceReader, folderIds, token).Each(x => folders[x.FolderId] = x);
+            SourceFolderLoader.Load(SourceReader, folderIds, token).Each(x => folders[x.FolderId] = x);
 
             var missingFolderIds = folderIds.Where(x => folders.ContainsKey(x) == false).ToArray();
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 using Oblatix.ManicTime.Shared;
 using Oblatix.ManicTime.Shared.StartupServices;
 using Shared.Storage;
@@ -9,6 +10,7 @@ using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Timelines.ChangeLogs.Schema;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
+using Oblatix.ManicTime.Shared.Storage.Helpers;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Server.Dtos;
 
@@ -21,20 +23,20 @@ internal partial class MigrationStartupService : IStartupService
 	private void SaveLastSourceRecordId(ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
 		int? recordId;
-		var scope = ScopeFactory.Start(StringResolver.GetString(5829), null);
+		var scope = Logger.BeginScope(StringResolver.GetString(5829), null);
 		try
 		{
-			recordId = SourceRecordReader.ReadValue(SourceReader, StringResolver.GetString(5843), cancellationToken);
+			recordId = SourceReader.GetSequenceValue(StringResolver.GetString(5843), cancellationToken);
 			if (recordId.HasValue == false || recordId == 0)
 			{
 				return;
 			}
-			settings = DynamicSettingsUpdater.Set(settings, StringResolver.GetString(5861), recordId.Value);
+			settings = settings.With(StringResolver.GetString(5861), recordId.Value);
 		}
 		finally
 		{
 			if (!ReferenceEquals(scope, null))
-				((IDisposable)scope).Dispose();
+				scope.Dispose();
 		}
 	}
 
@@ -45,10 +47,10 @@ internal partial class MigrationStartupService : IStartupService
 	private void SyncServerSettings(MigrationInfo info, ref DynamicSettings settings, CancellationToken cancellationToken)
 	{
 		SettingsServerDto[] otherSettings;
-		var scope = ScopeFactory.Start(StringResolver.GetString(5887), null);
+		var scope = Logger.BeginScope(StringResolver.GetString(5887), null);
 		try
 		{
-			var result = ServerSettingsFetcher.Fetch(SourceReader, TargetServerClient, info, cancellationToken);
+			var result = ServerSettingsFetcher.Fetch(SourceReader, stringProtector, info, cancellationToken);
 			var lastId = result.Item1;
 			var serverSettings = result.Item2;
 			// With no server settings nothing is stored, not even the last id returned by the
@@ -57,18 +59,18 @@ internal partial class MigrationStartupService : IStartupService
 				return;
 			// The last id is saved before any settings are written, so it is kept even if First
 			// below throws because no entry matches IsPrimaryServerSetting.
-			ServerSettingsStore.Save(info, lastId);
+			info.ServerId = lastId;
 			var primarySetting = serverSettings.First(DelegateCache.Instance.IsPrimaryServerSetting);
-			settings = DynamicSettingsUpdater.Set(settings, StringResolver.GetString(5772), primarySetting);
+			settings = settings.With(StringResolver.GetString(5772), primarySetting);
 			// Except also drops duplicates, so equal entries among the other settings are stored
 			// once.
 			otherSettings = serverSettings.Except(new[] { primarySetting }).ToArray();
-			settings = DynamicSettingsUpdater.Set(settings, StringResolver.GetString(5781), otherSettings);
+			settings = settings.With(StringResolver.GetString(5781), otherSettings);
 		}
 		finally
 		{
 			if (!ReferenceEquals(scope, null))
-				((IDisposable)scope).Dispose();
+				scope.Dispose();
 		}
 	}
 
@@ -80,20 +82,20 @@ internal partial class MigrationStartupService : IStartupService
 	{
 		var changeLogContext = new ChangeLogContext();
 		changeLogContext.Ids = folderIdMap;
-		var scope = ScopeFactory.Start(StringResolver.GetString(5794), null);
+		var scope = Logger.BeginScope(StringResolver.GetString(5794), null);
 		try
 		{
-			if (SchemaMatcher.Matches(schemaName, SchemaFlagMapper.Map(SchemaIdMapper.Map(ChangeLogSchemas.Document))))
+			if (schemaName == ChangeLogSchemas.Document.Id.Value)
 			{
 				var documentFolders = new DocumentFolderContext();
-				var folderKeys = new[] { FolderKeyResolver.Resolve(DocumentFolderKeys.WebSites), FolderKeyResolver.Resolve(DocumentFolderKeys.Files) };
-				documentFolders.Folders = SourceFolderLoader.Load(SourceReader, folderKeys, cancellationToken).ToDictionary(DelegateCache.Instance.GetDocumentFolderId);
+				var folderKeys = new[] { DocumentFolderKeys.WebSites.GetSourceDocumentFolderKeyHash(), DocumentFolderKeys.Files.GetSourceDocumentFolderKeyHash() };
+				documentFolders.Folders = SourceFolderLoader.Load(SourceReader, folderKeys, cancellationToken).ToDictionary(DelegateCache.Instance.GetFolderId);
 				// Fails before any change is built if any expected folder is missing, listing all
 				// of them in one message.
-				var missingFolders = folderKeys.Where(documentFolders.AllFoldersMatch).Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash).ToArray();
+				var missingFolders = folderKeys.Where(documentFolders.IsMissingFolder).Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash).ToArray();
 				if (missingFolders.Any())
 				{
-					throw ExceptionFactory.Create(string.Concat(StringResolver.GetString(5957), string.Join(StringResolver.GetString(5964), missingFolders), StringResolver.GetString(5961)));
+					throw new InvalidOperationException(string.Concat(StringResolver.GetString(5957), string.Join(StringResolver.GetString(5964), missingFolders), StringResolver.GetString(5961)));
 				}
 				var folderChanges = new List<Change>();
 				RandomSequence folderSequence = null;
@@ -103,24 +105,24 @@ internal partial class MigrationStartupService : IStartupService
 				{
 					// Sequence and index are passed by reference so every folder continues one
 					// shared numbering.
-					TryMigrateFolder(schemaName, FolderIdResolver.GetId(folder), changeLogContext.Ids, documentFolders.Folders, folderChanges, ref folderSequence, ref folderChangeIndex);
+					TryMigrateFolder(schemaName, folder.FolderId, changeLogContext.Ids, documentFolders.Folders, folderChanges, ref folderSequence, ref folderChangeIndex);
 				}
 
 				return folderChanges.ToArray();
 			}
 			else
 			{
-				if (SchemaMatcher.Matches(schemaName, SchemaFlagMapper.Map(SchemaIdMapper.Map(ChangeLogSchemas.ComputerUsage))))
+				if (schemaName == ChangeLogSchemas.ComputerUsage.Id.Value)
 				{
 					var groupLookup = new SourceGroupLookup();
-					var usageKeys = new[] { UsageKeyResolver.Resolve(ComputerUsageKeys.Active), UsageKeyResolver.Resolve(ComputerUsageKeys.Away), UsageKeyResolver.Resolve(ComputerUsageKeys.SessionLocked), UsageKeyResolver.Resolve(ComputerUsageKeys.PowerOff) };
-					groupLookup.Groups = SourceGroupLoader.Load(SourceReader, usageKeys, cancellationToken).ToDictionary(DelegateCache.Instance.GetGroupId);
+					var usageKeys = new[] { ComputerUsageKeys.Active.GetSourceComputerUsageKeyHash(), ComputerUsageKeys.Away.GetSourceComputerUsageKeyHash(), ComputerUsageKeys.SessionLocked.GetSourceComputerUsageKeyHash(), ComputerUsageKeys.PowerOff.GetSourceComputerUsageKeyHash() };
+					groupLookup.Groups = SourceReader.GetGroups(usageKeys, cancellationToken).ToDictionary(DelegateCache.Instance.GetGroupId);
 					// As with folders, every missing group is reported together and nothing is
 					// built.
-					var missingGroups = usageKeys.Where(groupLookup.HasGroupWithName).Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash).ToArray();
+					var missingGroups = usageKeys.Where(groupLookup.IsMissingGroup).Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash).ToArray();
 					if (missingGroups.Any())
 					{
-						throw ExceptionFactory.Create(string.Concat(StringResolver.GetString(5981), string.Join(StringResolver.GetString(5964), missingGroups), StringResolver.GetString(5961)));
+						throw new InvalidOperationException(string.Concat(StringResolver.GetString(5981), string.Join(StringResolver.GetString(5964), missingGroups), StringResolver.GetString(5961)));
 					}
 
 					var groupChanges = new List<Change>();
@@ -128,19 +130,19 @@ internal partial class MigrationStartupService : IStartupService
 					var groupChangeIndex = 0;
 					// Only folders of ordered groups whose ids are not yet mapped are loaded, each
 					// id once; with none, no load query runs.
-					var folderIds = groupLookup.Groups.Values.Where(DelegateCache.Instance.IsGroupOrdered).Select(DelegateCache.Instance.GetGroupFolderId).Distinct().Where(changeLogContext.IsMissingId).ToArray();
+					var folderIds = groupLookup.Groups.Values.Where(DelegateCache.Instance.HasFolder).Select(DelegateCache.Instance.GetGroupFolderId).Distinct().Where(changeLogContext.IsMissingId).ToArray();
 					var groupFolders = new Dictionary<int, SourceFolder>();
 					if (folderIds.Any())
 					{
-						groupFolders.AddRange(SourceFolderLoaderByIds.Load(SourceReader, folderIds, cancellationToken).ToDictionary(DelegateCache.Instance.GetLoadedFolderId));
+						groupFolders.AddRange(SourceFolderLoader.Load(SourceReader, folderIds, cancellationToken).ToDictionary(DelegateCache.Instance.GetFolderId));
 					}
 
 					// Groups are handled in the fixed order Active, Away, SessionLocked, PowerOff,
 					// so change indexes follow that order.
-					var groups = usageKeys.Select(groupLookup.FindGroupByName);
+					var groups = usageKeys.Select(groupLookup.FindGroup);
 					foreach (var group in groups)
 					{
-						TryMigrateGroup(schemaName, schema, GroupIdResolver.GetId(group), changeLogContext.Ids, groupIdMap, groupNames, groupLookup.Groups, groupFolders, groupChanges, groupIdsByName, ref groupSequence, ref groupChangeIndex);
+						TryMigrateGroup(schemaName, schema, group.GroupId, changeLogContext.Ids, groupIdMap, groupNames, groupLookup.Groups, groupFolders, groupChanges, groupIdsByName, ref groupSequence, ref groupChangeIndex);
 					}
 
 					return groupChanges.ToArray();
@@ -152,26 +154,24 @@ internal partial class MigrationStartupService : IStartupService
 		finally
 		{
 			if (!ReferenceEquals(scope, null))
-				((IDisposable)scope).Dispose();
+				scope.Dispose();
 		}
 	}
 
 	/// <summary>
-	/// Builds changes for the folders loaded under folderId, returning an empty array when none of
+	/// Builds changes for the folders loaded for timelineId, returning an empty array when none of
 	/// their mapped keys is in idMap.
 	/// </summary>
-	private Change[] BuildFolderChanges(string schemaName, int folderId, Dictionary<int, int> idMap, RandomSequence randomSequence, int changeIndex, CancellationToken cancellationToken)
+	private Change[] BuildFolderChanges(string schemaName, int timelineId, Dictionary<int, int> idMap, RandomSequence randomSequence, int changeIndex, CancellationToken cancellationToken)
 	{
-		SourceFolder[] folderList = null;
-		int index = 0;
 		var folderContext = new FolderContext();
 		folderContext.IdMap = idMap;
-		var scope = ScopeFactory.Start(StringResolver.GetString(5989), null);
+		var scope = Logger.BeginScope(StringResolver.GetString(5989), null);
 		try
 		{
 			var folderFilter = new FolderFilterContext();
-			var folders = FolderLoader.Load(SourceReader, folderId, cancellationToken).ToArray();
-			folderFilter.FolderIds = folders.Select(DelegateCache.Instance.GetMappedFolderKey).Distinct().Where(folderContext.ContainsMappedId).ToArray();
+			var folders = SourceFolderLoader.Load(SourceReader, timelineId, cancellationToken).ToArray();
+			folderFilter.FolderIds = folders.Select(DelegateCache.Instance.GetFolderId).Distinct().Where(folderContext.IsUnmappedId).ToArray();
 
 			if (!folderFilter.FolderIds.Any())
 			{
@@ -179,13 +179,11 @@ internal partial class MigrationStartupService : IStartupService
 			}
 
 			var changes = new List<Change>();
-			folderList = folders;
-			for (; index < folderList.Length; index++)
+			foreach (var folder in folders)
 			{
-				var folder = folderList[index];
 				// The filtered dictionary is rebuilt on every pass; the loader returns each folder
 				// once, so no two filtered folders share a key.
-				TryMigrateFolder(schemaName, FolderIdResolver.GetId(folder), folderContext.IdMap, folders.Where(folderFilter.MatchesFolderId).ToDictionary(DelegateCache.Instance.GetFolderKey), changes, ref randomSequence, ref changeIndex);
+				TryMigrateFolder(schemaName, folder.FolderId, folderContext.IdMap, folders.Where(folderFilter.MatchesFolderId).ToDictionary(DelegateCache.Instance.GetFolderId), changes, ref randomSequence, ref changeIndex);
 			}
 
 			return changes.ToArray();
@@ -193,7 +191,7 @@ internal partial class MigrationStartupService : IStartupService
 		finally
 		{
 			if (!ReferenceEquals(scope, null))
-				((IDisposable)scope).Dispose();
+				scope.Dispose();
 		}
 	}
 }

@@ -28,7 +28,7 @@ internal partial class MigrationStartupService : IStartupService
         // Order matters: data folder and database settings are stored before settings, timelines,
         // changes and tags are migrated. The lock is released only after every step finishes, so a
         // thrown exception or cancellation leaves it held.
-        var migrationInfo = MigrationInfoReader.Read();
+        var migrationInfo = new MigrationInfo();
         await LoadDocumentsAsync(cancellationToken).ConfigureAwait(false);
         await MigrateDynamicSettings(migrationInfo, cancellationToken).ConfigureAwait(false);
         migrationInfo.Timelines = await ReadTimelinesAsync(migrationInfo, cancellationToken).ConfigureAwait(false);

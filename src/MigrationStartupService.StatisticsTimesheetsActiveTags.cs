@@ -1,3 +1,5 @@
+using CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 using Oblatix.ManicTime.Shared.StartupServices;
 using System;
 using System.Threading;
@@ -26,62 +28,62 @@ internal partial class MigrationStartupService : IStartupService
     {
         // The scope is disposed when the block exits, including on an exception or cancellation,
         // so progress entries for this step are closed even when a group fails to save.
-        using (ScopeFactory.Create(StringResolver.GetString(5250), null))
+        using (Logger.BeginScope(StringResolver.GetString(5250), null))
         {
-            ConsoleEntryWriter.Write(InfoEntryFactory.Create(StringResolver.GetString(5267)));
-            StatisticsGroupDto[] statistics = ActiveTagTaskFactory.Create(SourceReader, cancellationToken);
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info(StringResolver.GetString(5267)));
+            StatisticsGroupDto[] statistics = StatisticsGroupsFactory.Create(SourceReader, cancellationToken);
             // Groups are saved one at a time in the order read; an empty array writes nothing but
             // still leaves the scope's info entry.
             foreach (StatisticsGroupDto group in statistics)
             {
-                await TagEntryTaskFactory.Create(statisticsDatabase, group, cancellationToken).ConfigureAwait(false);
+                await statisticsDatabase.SaveAsync(group, cancellationToken).ConfigureAwait(false);
             }
         }
     }
 
     private async Task MigrateTimesheetsAsync(MigrationInfo migrationInfo, CancellationToken cancellationToken)
     {
-        using (ScopeFactory.Create(StringResolver.GetString(5291), null))
+        using (Logger.BeginScope(StringResolver.GetString(5291), null))
         {
-            ConsoleEntryWriter.Write(InfoEntryFactory.Create(StringResolver.GetString(5309)));
-            Timesheet[] timesheets = TargetStatisticsTaskFactory.Create(SourceReader, migrationInfo, cancellationToken);
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info(StringResolver.GetString(5309)));
+            Timesheet[] timesheets = TimesheetsFactory.Create(SourceReader, migrationInfo, cancellationToken);
             // Each timesheet is awaited before the next, so a failure leaves earlier timesheets
             // saved and later ones unsaved.
             foreach (Timesheet timesheet in timesheets)
             {
-                await TargetStatisticsEntryFactory.Create(timesheetDatabase, timesheet, cancellationToken).ConfigureAwait(false);
+                await timesheetDatabase.SaveTimesheetAsync(timesheet, cancellationToken).ConfigureAwait(false);
             }
         }
     }
 
     private async Task MigrateActiveTagsAsync(CancellationToken cancellationToken)
     {
-        using (ScopeFactory.Create(StringResolver.GetString(5461), null))
+        using (Logger.BeginScope(StringResolver.GetString(5461), null))
         {
-            ConsoleEntryWriter.Write(InfoEntryFactory.Create(StringResolver.GetString(5478)));
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info(StringResolver.GetString(5478)));
             // A null result means there is nothing of that kind to carry over, and the save is
             // skipped rather than writing an empty record.
             LastActiveTagController lastActiveTagController = ActiveTagLookupFactory.Create(SourceReader, cancellationToken);
             if (lastActiveTagController != null)
             {
-                await ActiveTagSaveFactory.Create(lastActiveTagDatabase, lastActiveTagController, cancellationToken).ConfigureAwait(false);
+                await lastActiveTagDatabase.UpdateLastActiveTagControllerAsync(lastActiveTagController, cancellationToken).ConfigureAwait(false);
             }
             // The four lookups are independent: a missing active tag does not stop the stopwatch,
             // timer or pomodoro state from being saved to the same database.
             LastStopwatchTag lastStopwatchTag = StopwatchTagLookupFactory.Create(SourceReader, cancellationToken);
             if (lastStopwatchTag != null)
             {
-                await StopwatchTagSaveFactory.Create(lastActiveTagDatabase, lastStopwatchTag, cancellationToken).ConfigureAwait(false);
+                await lastActiveTagDatabase.UpdateLastStopwatchTagAsync(lastStopwatchTag, cancellationToken).ConfigureAwait(false);
             }
             LastTimerDurations lastTimerDurations = TimerDurationsLookupFactory.Create(SourceReader, cancellationToken);
             if (lastTimerDurations != null)
             {
-                await TimerDurationsSaveFactory.Create(lastActiveTagDatabase, lastTimerDurations, cancellationToken).ConfigureAwait(false);
+                await lastActiveTagDatabase.UpdateLastTimerDurationsAsync(lastTimerDurations, cancellationToken).ConfigureAwait(false);
             }
             LastPomodoroTag lastPomodoroTag = PomodoroTagLookupFactory.Create(SourceReader, cancellationToken);
             if (lastPomodoroTag != null)
             {
-                await PomodoroTagSaveFactory.Create(lastActiveTagDatabase, lastPomodoroTag, cancellationToken).ConfigureAwait(false);
+                await lastActiveTagDatabase.UpdateLastPomodoroTagAsync(lastPomodoroTag, cancellationToken).ConfigureAwait(false);
             }
         }
     }

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Oblatix.ManicTime.Shared;
+using CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 using Oblatix.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
@@ -21,9 +23,9 @@ internal partial class MigrationStartupService : IStartupService
     /// </summary>
     private async Task MigrateTagCombinationList(MigrationInfo migrationInfo, CancellationToken cancelMigration)
     {
-        using (ScopeFactory.Create(StringResolver.GetString(5506), null))
+        using (Logger.BeginScope(StringResolver.GetString(5506), null))
         {
-            ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source tag combination list document"));
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info("Trying to get source tag combination list document"));
             var pairs = TagSourceHelper.CreateTagSourceInstanceDocuments(this.SourceReader, migrationInfo, cancelMigration);
             // Maps each source-side tag source id to the id the target database assigns on save. A
             // duplicate source id makes Add throw and stops the migration.
@@ -47,9 +49,9 @@ internal partial class MigrationStartupService : IStartupService
 
     private async Task MigrateDynamicSettings(MigrationInfo migrationInfo, CancellationToken cancelMigration)
     {
-        using (ScopeFactory.Create(StringResolver.GetString(5605), null))
+        using (Logger.BeginScope(StringResolver.GetString(5605), null))
         {
-            ConsoleEntryWriter.Write(InfoEntryFactory.Create(StringResolver.GetString(5608)));
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info(StringResolver.GetString(5608)));
             var dynamicSettings = new DynamicSettings();
             // The settings object is passed by ref through each Apply step, so every step can
             // change or replace the one instance that is saved at the end.
@@ -63,9 +65,9 @@ internal partial class MigrationStartupService : IStartupService
 
     private async Task MigrateRecentSearch(MigrationInfo migrationInfo, CancellationToken cancelMigration)
     {
-        using (ScopeFactory.Create(StringResolver.GetString(5501), null))
+        using (Logger.BeginScope(StringResolver.GetString(5501), null))
         {
-            ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source recent search document"));
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info("Trying to get source recent search document"));
             var recentSearches = RecentSearchesMapper.Map(this.SourceReader, migrationInfo, cancelMigration);
             // No recent searches in the source means nothing is written, and the step still ends
             // without error.
@@ -80,13 +82,11 @@ internal partial class MigrationStartupService : IStartupService
 
     private async Task MigrateQuickbooksSettings(CancellationToken cancelMigration)
     {
-        using (ScopeFactory.Create(StringResolver.GetString(5421), null))
+        using (Logger.BeginScope(StringResolver.GetString(5421), null))
         {
-            ConsoleEntryWriter.Write(InfoEntryFactory.Create("Trying to get source quickbooks settings document"));
+            MigratorConsoleWriter.Write(new ConsoleEntry.Info("Trying to get source quickbooks settings document"));
             var settings = QuickBooksSettingsMapper.MapQuickBooksSettings(this.SourceReader, cancelMigration);
-            // The cast to object checks for a null reference directly, bypassing any equality
-            // operator the settings type might define.
-            if ((object)settings == null)
+            if (settings == null)
             {
                 return;
             }

@@ -21,7 +21,7 @@ using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
         /// Returns null when stepsEstimate is 0, otherwise the saved change log plus every entity
         /// key added while collecting changes.
         /// </summary>
-        public async Task<Tuple<ChangeLog, EntityKeyItem[]>> TryMigrateTimeline(Timeline timeline, SourceTimeline sourceTimeline, Dictionary<int, int> sourceIdMap, IDatabaseTransaction transaction, int stepsEstimate, int stepsTotal, CancellationToken cancellationToken)
+        public async Task<Tuple<ChangeLog, EntityKeyItem[]>> TryMigrateTimeline(Timeline timeline, SourceTimeline sourceTimeline, Dictionary<int, int> activityIdMap, IDatabaseTransaction transaction, int stepsEstimate, int stepsTotal, CancellationToken cancellationToken)
         {
             using (Log.Measure("Migrate Timeline"))
             {
@@ -34,36 +34,36 @@ using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
                 var progress = this.progressReport.CreateStep(stepsEstimate, 100 * stepsEstimate / stepsTotal);
 
                 SqlChangeLog changeLog = await this.targetCoreDatabase.GetChangeLogAsync(transaction, timeline.FileName, cancellationToken).ConfigureAwait(false);
-                Dictionary<int, int> tagIdMap = new Dictionary<int, int>();
-                Dictionary<int, int> shortcutIdMap = new Dictionary<int, int>();
-                Dictionary<int, int> activityIdMap = new Dictionary<int, int>();
-                Dictionary<int, string> tagNameMap = new Dictionary<int, string>();
+                Dictionary<int, int> folderIdMap = new Dictionary<int, int>();
+                Dictionary<int, int> groupIdMap = new Dictionary<int, int>();
+                Dictionary<int, int> groupListIdMap = new Dictionary<int, int>();
+                Dictionary<int, string> groupNames = new Dictionary<int, string>();
                 List<Change> pendingChanges = new List<Change>();
-                Dictionary<string, int> tagNameToIdMap = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-                Dictionary<string, int> shortcutNameToIdMap = new Dictionary<string, int>();
+                Dictionary<string, int> groupKeyMap = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+                Dictionary<string, int> groupListKeyMap = new Dictionary<string, int>();
                 int activityCount = 0;
                 int processedBatches = 0;
-                List<EntityKeyItem> importedKeys = new List<EntityKeyItem>();
-                Action<Change> handleItem = change => this.AddChange(pendingChanges, importedKeys, change, timeline.Schema);
-                Change[] updates = this.BuildChangeLogs(sourceTimeline.TypeName, timeline.Schema, tagIdMap, shortcutIdMap, tagNameMap, tagNameToIdMap, cancellationToken);
-                // The sequence range and max id are carried through three phases (updates, sync
-                // items, activity batches), so the change log can cover everything imported in one
+                List<EntityKeyItem> entityKeys = new List<EntityKeyItem>();
+                Action<Change> addChange = change => this.AddChange(pendingChanges, entityKeys, change, timeline.Schema);
+                Change[] fixedChanges = this.BuildChangeLogs(sourceTimeline.TypeName, timeline.Schema, folderIdMap, groupIdMap, groupNames, groupKeyMap, cancellationToken);
+                // The sequence range and max id are carried through three phases (fixed changes, folder
+                // changes, activity batches), so the change log can cover everything imported in one
                 // range.
-                RandomSequence firstUpdatesChangeId = updates.FirstOrDefault() == null ? null : updates.FirstOrDefault().Sequence;
-                RandomSequence lastUpdatesChangeId = updates.LastOrDefault() == null ? null : updates.LastOrDefault().Sequence;
-                int maxUpdateItemId = updates.Any() ? updates.Max(x => x.LogId) : 0;
-                EnumerableHelper.Each(updates, handleItem);
+                RandomSequence firstSequence = fixedChanges.FirstOrDefault() == null ? null : fixedChanges.FirstOrDefault().Sequence;
+                RandomSequence lastSequence = fixedChanges.LastOrDefault() == null ? null : fixedChanges.LastOrDefault().Sequence;
+                int maxLogId = fixedChanges.Any() ? fixedChanges.Max(x => x.LogId) : 0;
+                EnumerableHelper.Each(fixedChanges, addChange);
 
-                Change[] syncItems = this.BuildFolderChanges(sourceTimeline.TypeName, sourceTimeline.TimelineId, tagIdMap, lastUpdatesChangeId, maxUpdateItemId, cancellationToken);
+                Change[] folderChanges = this.BuildFolderChanges(sourceTimeline.TypeName, sourceTimeline.TimelineId, folderIdMap, lastSequence, maxLogId, cancellationToken);
                 // Keeps the first sequence seen in any earlier phase and only falls back to the
-                // sync items when the updates were empty.
-                firstUpdatesChangeId = firstUpdatesChangeId ?? (syncItems.FirstOrDefault() == null ? null : syncItems.FirstOrDefault().Sequence);
-                RandomSequence syncItemsRandomSequence = syncItems.LastOrDefault() == null ? null : syncItems.LastOrDefault().Sequence;
-                lastUpdatesChangeId = syncItemsRandomSequence == null ? lastUpdatesChangeId : syncItemsRandomSequence;
-                // When there are no sync items, the max id from the updates is kept rather than
+                // folder changes when the fixed changes were empty.
+                firstSequence = firstSequence ?? (folderChanges.FirstOrDefault() == null ? null : folderChanges.FirstOrDefault().Sequence);
+                RandomSequence lastFolderSequence = folderChanges.LastOrDefault() == null ? null : folderChanges.LastOrDefault().Sequence;
+                lastSequence = lastFolderSequence == null ? lastSequence : lastFolderSequence;
+                // When there are no folder changes, the max id from the fixed changes is kept rather than
                 // reset to 0.
-                maxUpdateItemId = syncItems.Any() ? syncItems.Max(x => x.LogId) : maxUpdateItemId;
-                EnumerableHelper.Each(syncItems, handleItem);
+                maxLogId = folderChanges.Any() ? folderChanges.Max(x => x.LogId) : maxLogId;
+                EnumerableHelper.Each(folderChanges, addChange);
 
                 IDisposable fetchMeasure = Log.Measure("Creating ItemsMap");
                 Task progressTask = null;
@@ -81,12 +81,12 @@ using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
                         {
                             // Each batch receives the last sequence and max id from the previous
                             // phase or batch, so the changes it creates continue the same order.
-                            Change[] changes = this.BuildChanges(sourceTimeline.TypeName, timeline.Schema, activities, tagIdMap, shortcutIdMap, activityIdMap, tagNameMap, tagNameToIdMap, shortcutNameToIdMap, sourceIdMap, lastUpdatesChangeId, maxUpdateItemId, cancellationToken);
+                            Change[] changes = this.BuildChanges(sourceTimeline.TypeName, timeline.Schema, activities, folderIdMap, groupIdMap, groupListIdMap, groupNames, groupKeyMap, groupListKeyMap, activityIdMap, lastSequence, maxLogId, cancellationToken);
                             // A batch that yields no change keeps the previous values.
-                            firstUpdatesChangeId = firstUpdatesChangeId ?? changes.FirstOrDefault()?.Sequence;
-                            lastUpdatesChangeId = changes.LastOrDefault()?.Sequence ?? lastUpdatesChangeId;
-                            maxUpdateItemId = changes.Any() ? changes.Max(x => x.LogId) : maxUpdateItemId;
-                            EnumerableHelper.Each(changes, handleItem);
+                            firstSequence = firstSequence ?? changes.FirstOrDefault()?.Sequence;
+                            lastSequence = changes.LastOrDefault()?.Sequence ?? lastSequence;
+                            maxLogId = changes.Any() ? changes.Max(x => x.LogId) : maxLogId;
+                            EnumerableHelper.Each(changes, addChange);
                         }
 
                         using (Log.Measure(StringResolver.GetString(5337)))
@@ -120,8 +120,8 @@ using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
                 using (Log.Measure("Storing Change Log"))
                 {
                     // activityCount starts at 0, so the counter update below uses only what
-                    // StoreActivities reports.
-                    Tuple<int, int> storeResult = await this.StoreActivities(transaction, pendingChanges, activityCount, changeLog.TimelineKey, changeLog.ChangeLog.Key, true, cancellationToken).ConfigureAwait(false);
+                    // StoreChanges reports.
+                    Tuple<int, int> storeResult = await this.StoreChanges(transaction, pendingChanges, activityCount, changeLog.TimelineKey, changeLog.ChangeLog.Key, true, cancellationToken).ConfigureAwait(false);
                     activityCount = storeResult.Item1;
                 }
 
@@ -129,9 +129,9 @@ using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
 
                 // The sequence range is saved only when some change was produced. An empty
                 // timeline leaves the change log as it was loaded.
-                if (firstUpdatesChangeId != null)
+                if (firstSequence != null)
                 {
-                    SqlChangeLog log = changeLog.ChangeLog.WithSequenceRange(firstUpdatesChangeId, lastUpdatesChangeId, null).WithMaxId(maxUpdateItemId).ToSqlChangeLog(changeLog.TimelineKey);
+                    SqlChangeLog log = changeLog.ChangeLog.WithSequenceRange(firstSequence, lastSequence, null).WithMaxId(maxLogId).ToSqlChangeLog(changeLog.TimelineKey);
                     changeLog = await this.targetCoreDatabase.UpdateChangeLogAsync(transaction, log, cancellationToken).ConfigureAwait(false);
                 }
                 // The counter is changed only when activities were stored, so a timeline with no
@@ -141,7 +141,7 @@ using Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey;
                     await this.targetCoreDatabase.SetSequenceAsync(transaction, string.Concat(StringResolver.GetString(5352), changeLog.ChangeLog.Key, StringResolver.GetString(5254)), activityCount, cancellationToken).ConfigureAwait(false);
                 }
 
-                return Tuple.Create(changeLog.ChangeLog, importedKeys.ToArray());
+                return Tuple.Create(changeLog.ChangeLog, entityKeys.ToArray());
             }
         }
     }

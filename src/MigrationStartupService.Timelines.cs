@@ -27,14 +27,14 @@ internal partial class MigrationStartupService : IStartupService
     /// </summary>
     private async Task MigrateTimelines(MigrationInfo info, CancellationToken cancellationToken)
     {
-        var sourceIdMap = new Dictionary<int, int>();
+        var activityIdMap = new Dictionary<int, int>();
         var stepsEstimates = info.Timelines.Select(t => (SourceReader.CountActivities(t.Item1.TimelineId, cancellationToken) + BatchSize - 1) / BatchSize).ToArray();
         var stepsTotal = stepsEstimates.Sum();
         for (var index = 0; index < info.Timelines.Length; index++)
         {
             using (var transaction = await sqlDatabase.BeginTransactionAsync(cancellationToken).ConfigureAwait(false))
             {
-                var result = await TryMigrateTimeline(info.Timelines[index].Item2, info.Timelines[index].Item1, sourceIdMap, transaction, stepsEstimates[index], stepsTotal, cancellationToken).ConfigureAwait(false);
+                var result = await TryMigrateTimeline(info.Timelines[index].Item2, info.Timelines[index].Item1, activityIdMap, transaction, stepsEstimates[index], stepsTotal, cancellationToken).ConfigureAwait(false);
                 if (result != null)
                 {
                     await changeLogEntityKeyIndexDatabase.AddKeysAsync(transaction, result.Item1.Key, result.Item2, cancellationToken).ConfigureAwait(false);
@@ -108,7 +108,7 @@ internal partial class MigrationStartupService : IStartupService
     /// Writes the changes as content rows of BatchSize changes each, and one change row per content
     /// row with its last change id. Returns the last content id and the number of changes written.
     /// </summary>
-    internal async Task<Tuple<int, int>> StoreActivities(IDatabaseTransaction transaction, IEnumerable<Change> changes, int counter, string timelineKey, string changeLogKey, bool complete, CancellationToken cancellationToken)
+    internal async Task<Tuple<int, int>> StoreChanges(IDatabaseTransaction transaction, IEnumerable<Change> changes, int counter, string timelineKey, string changeLogKey, bool complete, CancellationToken cancellationToken)
     {
         var stored = 0;
         foreach (var batch in EnumerableHelper.Batch(changes, BatchSize))
@@ -127,15 +127,9 @@ internal partial class MigrationStartupService : IStartupService
 
         internal bool IsPrimaryServerSetting(SettingsServerDto setting) => setting.IsPrimary;
 
-        internal int GetDocumentFolderId(SourceFolder folder) => folder.FolderId;
+        internal int GetFolderId(SourceFolder folder) => folder.FolderId;
 
-        internal int GetLoadedFolderId(SourceFolder folder) => folder.FolderId;
-
-        internal int GetMappedFolderKey(SourceFolder folder) => folder.FolderId;
-
-        internal int GetFolderKey(SourceFolder folder) => folder.FolderId;
-
-        internal bool IsGroupOrdered(SourceGroup group) => group.FolderId.HasValue;
+        internal bool HasFolder(SourceGroup group) => group.FolderId.HasValue;
 
         internal int GetGroupFolderId(SourceGroup group) => group.FolderId.Value;
     }
@@ -152,7 +146,7 @@ internal partial class MigrationStartupService : IStartupService
         public Dictionary<int, SourceFolder> Folders;
 
         // True for a key with no loaded folder, so the caller lists the missing ones.
-        internal bool AllFoldersMatch(string keyHash) => !Folders.Values.Any(f => f.Key == keyHash);
+        internal bool IsMissingFolder(string keyHash) => !Folders.Values.Any(f => f.Key == keyHash);
 
         internal SourceFolder FindFolder(string keyHash) => Folders.Values.First(f => f.Key == keyHash);
     }
@@ -162,9 +156,9 @@ internal partial class MigrationStartupService : IStartupService
         public Dictionary<int, SourceGroup> Groups;
 
         // True for a key with no loaded group, so the caller lists the missing ones.
-        internal bool HasGroupWithName(string keyHash) => !Groups.Values.Any(g => g.Key == keyHash);
+        internal bool IsMissingGroup(string keyHash) => !Groups.Values.Any(g => g.Key == keyHash);
 
-        internal SourceGroup FindGroupByName(string keyHash) => Groups.Values.First(g => g.Key == keyHash);
+        internal SourceGroup FindGroup(string keyHash) => Groups.Values.First(g => g.Key == keyHash);
     }
 
     private sealed class FolderContext
@@ -172,7 +166,7 @@ internal partial class MigrationStartupService : IStartupService
         public Dictionary<int, int> IdMap;
 
         // True for a folder not yet mapped, as everywhere else the folders are filtered.
-        internal bool ContainsMappedId(int id) => !IdMap.ContainsKey(id);
+        internal bool IsUnmappedId(int id) => !IdMap.ContainsKey(id);
     }
 
     private sealed class FolderFilterContext

@@ -13,6 +13,7 @@ using Shared.Storage.Timelines;
 using Shared.Storage.Timelines.ChangeLogs;
 using Shared.Storage.Databases;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.PinnedTags;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 using Oblatix.ManicTime.Shared.StartupServices;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins;
@@ -49,7 +50,7 @@ internal partial class MigrationStartupService : IStartupService
     /// Held for the whole run and passed nowhere else in this part of the class; it is set only
     /// from the constructor argument.
     /// </summary>
-    private readonly AuxiliaryDependencyType      TargetServerClient;
+    private readonly AuxiliaryDependencyType      stringProtector;
     private readonly SourceDatabaseReader SourceReader;
     /// <summary>
     /// Percentage of the progress bar the migration steps may fill; the remaining share is left for
@@ -89,23 +90,22 @@ internal partial class MigrationStartupService : IStartupService
         this.settingsDatabase           = settingsDatabase;
         this.tagSourceInstanceDatabase                 = tagSourceInstanceDatabase;
         this.tagCombinationListDatabase             = tagCombinationListDatabase;
-        TargetServerClient                    = dependencyMigrationListener;
+        stringProtector                    = dependencyMigrationListener;
         // The source reader is built once here and shared by every migration step and by the tag
         // shortcut and pinned tag readers, so all of them read the same old database with the same
         // key and password.
-        SourceReader         = MigrationOptionsFactory.dsw
+        SourceReader         = new SourceDatabaseReader
         (
-            SourceKeyProvider.dss(migrateConfiguration),
-            PasswordProvider.dsu(migrateConfiguration)
+            migrateConfiguration.SourceDatabasePath,
+            migrateConfiguration.DatabasePassword
         );
         // The target database is opened through the SQLite provider, using the connection string
         // the configuration step wrote into the global app settings; that store was created
         // without a password.
-        sqlDatabase = SqlDatabaseFactory.dvs
+        sqlDatabase = sqlDatabaseProvider.Create
         (
-            sqlDatabaseProvider,
-            SettingsValueWriter.dvq(
-                GlobalAppSettingsSnapshotExtensions.Get<string>(AppSettingsSnapshotProvider.GetSnapshot(globalAppSettings), "DatabaseConnectionString"),
+            ConnectionStringHelper.WithPassword(
+                (string)globalAppSettings.GetSnapshot()["DatabaseConnectionString"],
                 string.Empty,
                 null)
         );
@@ -118,7 +118,7 @@ internal partial class MigrationStartupService : IStartupService
     private async Task<Tuple<SourceTimeline, Timeline, ViewTimeline>[]> ReadTimelinesAsync(MigrationInfo info, CancellationToken cancellationToken)
     {
         var timelines = new List<Tuple<SourceTimeline, Timeline, ViewTimeline>>();
-        using (ScopeFactory.dug("Migrating timelines", null))
+        using (Logger.BeginScope("Migrating timelines", null))
         {
             foreach (var sourceTimeline in SortTimelines(SourceReader.GetTimelines(cancellationToken)).ToArray())
             {
@@ -157,24 +157,24 @@ internal partial class MigrationStartupService : IStartupService
     {
         // A named scope around the read; it is released in the finally block even when reading
         // fails or is cancelled.
-        IDisposable localVariable = ScopeFactory.dug(StringResolver.GetString(5757), null);
+        IDisposable scope = Logger.BeginScope(StringResolver.GetString(5757), null);
         try
         {
-            TagShortcut[] shortcutsTagShortcuts = TagShortcutReader.dvu(this.SourceReader, ct);
+            TagShortcut[] tagShortcuts = TagShortcutReader.Read(this.SourceReader, ct);
             // An empty list leaves the settings untouched, so existing shortcuts are not
             // overwritten with nothing. A null result would throw here, unlike the pinned tags
             // path.
-            if (shortcutsTagShortcuts.Any())
+            if (tagShortcuts.Any())
             {
-                dynamicSettings = DynamicSettingsUpdater.dig(dynamicSettings, StringResolver.GetString(5644), shortcutsTagShortcuts);
+                dynamicSettings = dynamicSettings.With(StringResolver.GetString(5644), tagShortcuts);
             }
         }
         finally
         {
             // The scope factory may return null, so release only what was actually created.
-            if (localVariable != null)
+            if (scope != null)
             {
-                ResourceReleaser.dqc(localVariable);
+                scope.Dispose();
             }
         }
     }
@@ -186,22 +186,22 @@ internal partial class MigrationStartupService : IStartupService
     private void ApplyPinnedTags(ref DynamicSettings dynamicSettings, 
                                                             CancellationToken ct)
     {
-        IDisposable dependencyStatements = ScopeFactory.dug(StringResolver.GetString(5671), null);
+        IDisposable scope = Logger.BeginScope(StringResolver.GetString(5671), null);
         try
         {
-            PinnedTag[] pinnedTags = PinnedTagReader.dvw(this.SourceReader, ct);
+            PinnedTag[] pinnedTags = PinnedTagReader.Read(this.SourceReader, ct);
             // Only null is skipped here; an empty array is still written, which replaces any
             // existing pinned tags with an empty list.
             if (pinnedTags != null)
             {
-                dynamicSettings = DynamicSettingsUpdater.dig(dynamicSettings, StringResolver.GetString(5672), pinnedTags);
+                dynamicSettings = dynamicSettings.With(StringResolver.GetString(5672), pinnedTags);
             }
         }
         finally
         {
-            if (dependencyStatements != null)
+            if (scope != null)
             {
-                ResourceReleaser.dqc(dependencyStatements);
+                scope.Dispose();
             }
         }
     }
