@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 
 internal class Program
 {
@@ -17,7 +18,7 @@ internal class Program
     static Program()
     {
         ConfigurationLoader.Load();
-        stopwatch = StopwatchFactory.StartNew();
+        stopwatch = Stopwatch.StartNew();
     }
 
     private static int Main(string[] args)
@@ -26,22 +27,22 @@ internal class Program
         CancellationTokenSource cancellationSource;
         // The resolve hook is attached before argument parsing runs, so the bundled library can
         // load on first use.
-        AppDomainHooks.AddAssemblyResolve(AppDomainProvider.GetCurrentDomain(), new ResolveEventHandler(OnAssemblyResolve));
-        cancellationSource = CancellationSourceFactory.Create();
-        ConsoleHooks.AddCancelKeyPress(new ConsoleCancelEventHandler((sender, eventArgs) =>
+        AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
+        cancellationSource = new CancellationTokenSource();
+        Console.CancelKeyPress += (sender, eventArgs) =>
         {
             // Setting Cancel keeps the process alive after Ctrl+C, letting the running command
             // stop through the token and still return an exit code.
-            CancelArgsHandler.SetCancel(eventArgs, true);
-            CancelSourceDisposer.Cancel(cancellationSource);
-        }));
-        result = ExitCodes.GetResult(ArgumentParser.Run(args, CancellationHandlers.GetToken(cancellationSource)));
+            eventArgs.Cancel = true;
+            cancellationSource.Cancel();
+        };
+        result = ArgumentParser.Run(args, cancellationSource.Token).GetAwaiter().GetResult();
         // The elapsed time and exit code are logged only when reportOnExit is set; nothing in this
         // file sets it.
         if (reportOnExit)
         {
-            ElapsedTimeRegistrar.Register(() => ElapsedReader.Read(stopwatch));
-            LogWriter.Write(MessageFormatter.Format(StringResolver.GetString(4768), (object)result), Array.Empty<object>());
+            ElapsedTimeRegistrar.Register(() => stopwatch.Elapsed);
+            LogWriter.Write(string.Format(StringResolver.GetString(4768), result), Array.Empty<object>());
             ConsoleReset.Reset();
         }
         return result;
@@ -55,7 +56,7 @@ internal class Program
     {
         try
         {
-            if (StringMatcher.EqualsIgnoreCase(AssemblyNameReader.GetName(args), StringResolver.GetString(4933)))
+            if (string.Equals(args.Name, StringResolver.GetString(4933), StringComparison.OrdinalIgnoreCase))
             {
                 return LoadAssembly();
             }
@@ -63,31 +64,27 @@ internal class Program
         }
         catch (Exception ex)
         {
-            string format = StringResolver.GetString(4959);
-            string name = AssemblyNameReader.GetName(args);
-            Assembly requestingAssembly = RequestingAssemblyReader.GetRequestingAssembly(args);
-            string requestingLocation = requestingAssembly == null ? null : AssemblyPathReader.GetLocation(requestingAssembly);
             // Failures are written to the console rather than rethrown, because an exception here
             // would surface as a load error elsewhere.
-            ConsoleEntryWriter.Write(ErrorInfoFormatter.Format(ErrorInfoBuilder.Build(format, name, requestingLocation, ex)));
+            MigratorConsoleWriter.Write(new ConsoleEntry.Error(string.Format(StringResolver.GetString(4959), args.Name, args.RequestingAssembly?.Location, ex)));
             return null;
         }
     }
 
     private static Assembly LoadAssembly()
     {
-        string directory = PathCombiner.Combine(StringResolver.GetString(4865), StringResolver.GetString(4873));
+        string directory = Path.Combine(StringResolver.GetString(4865), StringResolver.GetString(4873));
         string assemblyName = StringResolver.GetString(4880);
-        FileInfo file = FileInfoFactory.Create(PathCombiner.Combine(directory, FileNameBuilder.Build(StringResolver.GetString(4918), assemblyName)));
+        FileInfo file = new FileInfo(Path.Combine(directory, string.Format(StringResolver.GetString(4918), assemblyName)));
         // A missing file throws with its full path, which the resolve handler catches and logs.
-        if (!FileExistenceChecker.Exists(file))
+        if (!file.Exists)
         {
-            throw FileNotFoundErrorFactory.Create(FilePathReader.GetFullName(file));
+            throw new FileNotFoundException(file.FullName, file.FullName);
         }
-        if (FileAttributeChecker.Check(FilePathReader.GetFullName(file)))
+        if (DownloadMark.Exists(file.FullName))
         {
-            FileDeleter.Delete(FilePathReader.GetFullName(file));
+            DownloadMark.Remove(file.FullName);
         }
-        return AssemblyFromFileLoader.Load(FilePathReader.GetFullName(file));
+        return Assembly.LoadFrom(file.FullName);
     }
 }
