@@ -23,26 +23,26 @@ namespace CyveTor.Client.Win.Migrator
     {
         protected override void Load(ContainerBuilder builder)
         {
-            RegistrationWrapper.Wrap(builder.RegisterType<ApplicationController>());
+            builder.RegisterType<ApplicationController>().AsSelf();
             // The settings snapshot is taken from GlobalAppSettings when it is resolved, so it
             // reflects the settings at that moment, not later changes.
-            builder.Register<IGlobalAppSettingsSnapshot>(c => AppSettingsSnapshotProvider.GetSnapshot(c.Resolve<GlobalAppSettings>()));
+            builder.Register<IGlobalAppSettingsSnapshot>(c => c.Resolve<GlobalAppSettings>().GetSnapshot());
             // The document database is built by a factory delegate from the SQLite provider and
             // sequence, so both must be registered in the container.
-            ComponentRegistrar.Configure(builder.Register<SqlDocumentDatabase>(c => DatabaseFactory.Create(c.Resolve<SqliteDocumentDatabaseProvider>(), c.Resolve<SqliteSequence>())));
-            TargetCoreRegistrar.Configure(builder.RegisterType<TargetCoreDatabase>());
-            StatisticsRegistrar.Configure(builder.RegisterType<StatisticsDatabase>());
-            TimesheetRegistrar.Configure(builder.RegisterType<TimesheetDatabase>());
-            SettingsRegistrar.Configure(builder.RegisterType<SettingsDatabase>());
-            LastActiveTagRegistrar.Configure(builder.RegisterType<LastActiveTagDatabase>());
-            RecentSearchesRegistrar.Configure(builder.RegisterType<RecentSearchesDatabase>());
-            QuickBooksSettingsRegistrar.Configure(builder.RegisterType<QuickBooksSettingsDatabase>());
-            TagSourceInstanceRegistrar.Configure(builder.RegisterType<TagSourceInstanceDatabase>());
-            TagCombinationRegistrar.Configure(builder.RegisterType<TagCombinationListDatabase>());
+            builder.Register(c => new SqlDocumentDatabase(c.Resolve<SqliteDocumentDatabaseProvider>(), c.Resolve<SqliteSequence>())).AsSelf().As<DocumentDatabase>().SingleInstance();
+            builder.RegisterType<TargetCoreDatabase>().AsSelf().SingleInstance();
+            builder.RegisterType<StatisticsDatabase>().AsSelf().SingleInstance();
+            builder.RegisterType<TimesheetDatabase>().AsSelf().SingleInstance();
+            builder.RegisterType<SettingsDatabase>().AsSelf().SingleInstance();
+            builder.RegisterType<LastActiveTagDatabase>().AsSelf().SingleInstance();
+            builder.RegisterType<RecentSearchesDatabase>().AsSelf().SingleInstance();
+            builder.RegisterType<QuickBooksSettingsDatabase>().AsSelf().SingleInstance();
+            builder.RegisterType<TagSourceInstanceDatabase>().AsSelf().SingleInstance();
+            builder.RegisterType<TagCombinationListDatabase>().AsSelf().SingleInstance();
             // DpapiStringProtector is exposed only as AuxiliaryDependencyType, so requests for the
             // concrete type are not served by this registration.
             builder.RegisterType<DpapiStringProtector>().As<AuxiliaryDependencyType>();
-            ProgressReportRegistrar.Configure(builder.RegisterType<ProgressReport>());
+            builder.RegisterType<ProgressReport>().AsSelf().SingleInstance();
         }
     }
 }
