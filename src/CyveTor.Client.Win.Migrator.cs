@@ -36,7 +36,7 @@ internal class Program
             eventArgs.Cancel = true;
             cancellationSource.Cancel();
         };
-        result = ArgumentParser.Run(args, cancellationSource.Token).GetAwaiter().GetResult();
+        result = CommandRunner.Run(args, cancellationSource.Token).GetAwaiter().GetResult();
         // The elapsed time and exit code are logged only when reportOnExit is set; nothing in this
         // file sets it.
         if (reportOnExit)

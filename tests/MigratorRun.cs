@@ -57,7 +57,7 @@ namespace CyveTor.Client.Win.Migrator.Tests
         /// <summary>Starts the command as Main does, with a token already cancelled (Ctrl+C).</summary>
         public int RunCancelled(params string[] args)
         {
-            return Capture(() => ArgumentParser.Run(args, new CancellationToken(true)).GetAwaiter().GetResult());
+            return Capture(() => CommandRunner.Run(args, new CancellationToken(true)).GetAwaiter().GetResult());
         }
 
         private int Capture(Func<int> run)

@@ -15,7 +15,7 @@ using Oblatix.ManicTime.Shared.StartupServices;
 /// container and runs the application controller. A missing or unknown command leaves the
 /// registry empty and marks the result as an error, so the controller shows help.
 /// </summary>
-internal static class ArgumentParser
+internal static class CommandRunner
 {
     private const string MigrateCommand = "migrate";
 
