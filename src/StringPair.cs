@@ -9,6 +9,4 @@ internal class StringPair
 
     /// <summary>The document key (the environment id of the environment document).</summary>
     public string Key { get; set; }
-
-    public void SetDocumentKey(string key) => Key = key;
 }

@@ -80,7 +80,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
             using (CallLogger.LogMethodCall())
             {
                 var instance = new StringPair();
-                instance.SetDocumentKey(environmentId);
+                instance.Key = environmentId;
                 // The method is not async, so the logging scope ends when the task is returned,
                 // not when the create completes.
                 return documentDatabase.CreateAsync(transaction, instance, cancellationToken);
