@@ -6,7 +6,7 @@ using System.Text;
 /// Wraps DPAPI with per-user scope, so text protected by one Windows user can only be unprotected
 /// by that same user.
 /// </summary>
-internal class DpapiStringProtector : AuxiliaryDependencyType
+internal class DpapiStringProtector : IStringProtector
 {
     private readonly byte[] _entropy;
     private readonly string _entropyText = "ENTROPY_PLACEHOLDER";

@@ -76,7 +76,7 @@ internal static class RecentSearchesMapper { public static RecentSearchesDocumen
 // the new store.
 internal static class ServerSettingsFetcher
 {
-    public static Tuple<int, SettingsServerDto[]> Fetch(SourceDatabaseReader reader, AuxiliaryDependencyType protector, MigrationInfo info, CancellationToken cancellationToken)
+    public static Tuple<int, SettingsServerDto[]> Fetch(SourceDatabaseReader reader, IStringProtector protector, MigrationInfo info, CancellationToken cancellationToken)
     {
         var servers = reader.GetServers(cancellationToken).ToArray();
         var primaryId = servers.Any() ? ServerIdReader.Read(servers.First()) : 0;

@@ -50,7 +50,7 @@ internal partial class MigrationStartupService : IStartupService
     /// Held for the whole run and passed nowhere else in this part of the class; it is set only
     /// from the constructor argument.
     /// </summary>
-    private readonly AuxiliaryDependencyType      stringProtector;
+    private readonly IStringProtector      stringProtector;
     private readonly SourceDatabaseReader SourceReader;
     /// <summary>
     /// Percentage of the progress bar the migration steps may fill; the remaining share is left for
@@ -74,7 +74,7 @@ internal partial class MigrationStartupService : IStartupService
                                                     SettingsDatabase                 settingsDatabase,
                                                     TagSourceInstanceDatabase                          tagSourceInstanceDatabase,
                                                     TagCombinationListDatabase                    tagCombinationListDatabase,
-                                                    AuxiliaryDependencyType               dependencyMigrationListener)
+                                                    IStringProtector               stringProtector)
     {
         this.targetCoreDatabase                         = targetCoreDatabase;
         this.deviceInfoReader                         = deviceInfoReader;
@@ -90,7 +90,7 @@ internal partial class MigrationStartupService : IStartupService
         this.settingsDatabase           = settingsDatabase;
         this.tagSourceInstanceDatabase                 = tagSourceInstanceDatabase;
         this.tagCombinationListDatabase             = tagCombinationListDatabase;
-        stringProtector                    = dependencyMigrationListener;
+        this.stringProtector                    = stringProtector;
         // The source reader is built once here and shared by every migration step and by the tag
         // shortcut and pinned tag readers, so all of them read the same old database with the same
         // key and password.

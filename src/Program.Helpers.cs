@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using CyveTor.Client.Win.Migrator.Infrastructure.ConsoleWriting;
-using Oblatix.ManicTime.Shared.AppSettings;
 
 // One-method helpers of Program.
 
@@ -18,8 +16,6 @@ internal static class LogWriter { public static void Write(string format, object
 
 internal static class ConsoleReset { public static void Reset() => Console.ResetColor(); }
 
-internal static class ConsoleEntryWriter { public static void Write(ConsoleEntry entry) => MigratorConsoleWriter.Write(entry); }
-
 // The download mark (Zone.Identifier stream) of the bundled file, removed before it is loaded.
 internal static class DownloadMark
 {
@@ -27,5 +23,3 @@ internal static class DownloadMark
 
     public static void Remove(string path) => File.Delete(path + ":Zone.Identifier");
 }
-
-internal static class AppSettingsSnapshotProvider { public static IGlobalAppSettingsSnapshot GetSnapshot(GlobalAppSettings settings) => settings.GetSnapshot(); }

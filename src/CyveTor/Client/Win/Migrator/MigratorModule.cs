@@ -39,9 +39,9 @@ namespace CyveTor.Client.Win.Migrator
             builder.RegisterType<QuickBooksSettingsDatabase>().AsSelf().SingleInstance();
             builder.RegisterType<TagSourceInstanceDatabase>().AsSelf().SingleInstance();
             builder.RegisterType<TagCombinationListDatabase>().AsSelf().SingleInstance();
-            // DpapiStringProtector is exposed only as AuxiliaryDependencyType, so requests for the
+            // DpapiStringProtector is exposed only as IStringProtector, so requests for the
             // concrete type are not served by this registration.
-            builder.RegisterType<DpapiStringProtector>().As<AuxiliaryDependencyType>();
+            builder.RegisterType<DpapiStringProtector>().As<IStringProtector>();
             builder.RegisterType<ProgressReport>().AsSelf().SingleInstance();
         }
     }

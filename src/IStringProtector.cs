@@ -1,7 +1,7 @@
 /// <summary>
 /// Protects texts (such as server passwords) for the new store; DpapiStringProtector serves it.
 /// </summary>
-internal interface AuxiliaryDependencyType
+internal interface IStringProtector
 {
     string Protect(string text);
 }
