@@ -12,7 +12,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             var query = string.Format(StringResolver.GetString(905), folderId);
 
             using (ScopeFactory.Create(StringResolver.GetString(91), null))
-            using (var connection = CreateConnection(cancellationToken))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 foreach (var row in connection.ExecuteQuery(query))
                 {
@@ -42,7 +42,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         StringResolver.GetString(62);
 
             using (ScopeFactory.Create(StringResolver.GetString(91), null))
-            using (var connection = CreateConnection(cancellationToken))
+            using (var connection = OpenConnection(cancellationToken))
             {
                 foreach (var row in connection.ExecuteQuery(query))
                 {

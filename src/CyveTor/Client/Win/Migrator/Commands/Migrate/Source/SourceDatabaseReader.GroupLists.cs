@@ -26,7 +26,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 yield break;
             }
 
-            using (SqlCeConnection connection = CreateConnection(cancellationToken))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 Dictionary<int, int[]> pathDict;
                 {

@@ -39,7 +39,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						// again between rows.
 						cancelToken.ThrowIfCancellationRequested();
 						string sql = StringResolver.GetString(2074);
-						connection = Owner.Open(cancelToken);
+						connection = Owner.OpenConnection(cancelToken);
 						state = -4;
 						rows = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 						state = -5;
@@ -250,7 +250,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						state = -3;
 						cancelToken.ThrowIfCancellationRequested();
 						string sql = StringResolver.GetString(2296);
-						connection = Owner.Open(cancelToken);
+						connection = Owner.OpenConnection(cancelToken);
 						state = -4;
 						rows = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 						state = -5;

@@ -29,7 +29,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             token.ThrowIfCancellationRequested();
 
             // Server records come from the server-sync database file, not the local one.
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.ServerDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.ServerDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -72,7 +72,7 @@ SELECT [TimelineGuid]
         {
             token.ThrowIfCancellationRequested();
 
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.ServerDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.ServerDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -100,7 +100,7 @@ SELECT [TimelineGuid]
         /// </summary>
         public IEnumerable<SourceTimelineShare> ReadTimelineShares(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.ServerDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.ServerDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -138,7 +138,7 @@ SELECT [TimelineGuid]
         /// </summary>
         public IEnumerable<SourceSyncServerSettings> ReadSyncServerSettings(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.ServerDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.ServerDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -181,7 +181,7 @@ SELECT [SetKey]
         /// </summary>
         public IEnumerable<SourceTagGroup> ReadTagGroups(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -258,7 +258,7 @@ SELECT [Guid]
 
         public IEnumerable<SourceTagGroupShortcut> ReadTagGroupShortcuts(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -288,7 +288,7 @@ SELECT [Guid]
 
         public IEnumerable<SourceLayer> ReadLayers(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -316,7 +316,7 @@ SELECT [Guid]
 
         public IEnumerable<SourceLayerTagPath> ReadLayerTagPaths(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -354,7 +354,7 @@ SELECT [LayerGuid]
 
         public IEnumerable<SourceTagGroupLayer> ReadTagGroupLayers(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -377,7 +377,7 @@ SELECT [TagGroupGuid]
 
         public IEnumerable<SourceTagGroupItem> ReadTagGroupItems(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -416,7 +416,7 @@ SELECT [TagGroupGuid]
 
         public IEnumerable<SourceTagShortcut> ReadTagShortcuts(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -465,7 +465,7 @@ SELECT [Guid]
 
         public IEnumerable<SourceTagSource> ReadTagSources(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -510,7 +510,7 @@ SELECT [TagSourceGuid]
 
         public IEnumerable<SourceTagSourceInstance> ReadTagSourceInstances(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -529,7 +529,7 @@ SELECT [TagSourceInstanceJSON]
 
         public IEnumerable<SourceTagSourceInstanceDocument> ReadTagSourceInstanceDocuments(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -546,7 +546,7 @@ SELECT [TagSourceInstanceDocumentJSON]
 
         public IEnumerable<SourceActiveTagDocument> ReadActiveTagDocuments(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -571,7 +571,7 @@ SELECT [LocalTimelineGuid]
 
         public IEnumerable<SourceActiveTagRating> ReadActiveTagRatings(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 
@@ -603,7 +603,7 @@ SELECT [TagName]
 
         public IEnumerable<SourceActiveTagLastDurationQuery> ReadActiveTagLastDurationQueries(CancellationToken token)
         {
-            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + Path.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
+            using (SqlCeConnection conn = new SqlCeConnection("datasource=" + ServerSyncDatabaseFiles.LocalDatabaseFile + "; persist security info=True; file mode=read write"))
             {
                 conn.Open();
 

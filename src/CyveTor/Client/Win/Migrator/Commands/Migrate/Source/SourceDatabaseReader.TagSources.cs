@@ -25,7 +25,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             // effect only through whatever the row reader and connection do.
             cancellationToken.ThrowIfCancellationRequested();
             using (IDisposable disposable = ScopeFactory.Begin(StringResolver.GetString(2695), null))
-            using (SqlCeConnection connection = ConnectionFactory.Open(this, cancellationToken))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 string sql = StringResolver.GetString(2593);
                 // The query has no parameters. The row layout this loop relies on is JSON text in
@@ -55,7 +55,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             // and connection only start once enumeration begins.
             cancellationToken.ThrowIfCancellationRequested();
             using (IDisposable disposable = ScopeFactory.Begin(StringResolver.GetString(2928), null))
-            using (SqlCeConnection connection = ConnectionFactory.Open(this, cancellationToken))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 string sql = StringResolver.GetString(2715);
                 using (IEnumerator<object[]> rows = RowReaderFactory.Read(CommandBuilder.Create(connection, sql, Array.Empty<KeyValuePair<string, object>>())))
@@ -67,7 +67,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // than the instance documents. Both must yield the JSON string that the
                         // deserializer expects.
                         SourceTagSourceInstanceCacheDocument document = JsonConvert.DeserializeObject<SourceTagSourceInstanceCacheDocument>(
-                            JsonTextReader.ToText(row[0]),
+                            SourceSqlCeValueHelper.GetString(row[0]),
                             ConsoleStyleProvider.GetJsonSettings());
                         // This attaches the row's integer id from column 1, as with the instance
                         // documents.
