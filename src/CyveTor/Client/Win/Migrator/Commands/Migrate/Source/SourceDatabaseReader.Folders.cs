@@ -14,7 +14,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             using (ScopeFactory.Create(StringResolver.GetString(91), null))
             using (var connection = OpenConnection(cancellationToken))
             {
-                foreach (var row in connection.ExecuteQuery(query))
+                foreach (var row in connection.Query(query))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     // Columns are read by position, so the query's column order must stay fixed.
@@ -44,7 +44,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             using (ScopeFactory.Create(StringResolver.GetString(91), null))
             using (var connection = OpenConnection(cancellationToken))
             {
-                foreach (var row in connection.ExecuteQuery(query))
+                foreach (var row in connection.Query(query))
                 {
                     // Checked per row so a long result set can stop between rows; rows already
                     // yielded stay with the caller.

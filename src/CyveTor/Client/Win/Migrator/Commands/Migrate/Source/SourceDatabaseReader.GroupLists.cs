@@ -46,7 +46,7 @@ a.GroupId in (" + string.Join(",", statisticsGroupIds) + ")";
                     // so the lookup is complete for every row below. ParentGroupId is read but
                     // then dropped. Each array holds the third column of that group's distinct
                     // rows.
-                    pathDict = connection.ReadData(sqlPaths).Select(act => new
+                    pathDict = connection.Query(sqlPaths).Select(act => new
                     {
                         GroupId = SourceAttributeReadWriter.ReadInt32(act[0]),
                         ParentGroupId = SourceAttributeReadWriter.ReadInt32(act[1]),
@@ -62,7 +62,7 @@ a.GroupId in (" + string.Join(",", statisticsGroupIds) + ")";
                     string sql = "SELECT DISTINCT ID, GroupType, UserId, PrivateFlag FROM GroupView WHERE id in (" +
                                  string.Join(",", statisticsGroupIds) + ")";
 
-                    foreach (object[] act in connection.ReadData(sql))
+                    foreach (object[] act in connection.Query(sql))
                     {
                         // Checked per row because each yield can stop for as long as the caller
                         // takes, and the connection stays open in between.

@@ -20,7 +20,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 using (var connection = OpenConnection(cancelToken))
                 {
                     cancelToken.ThrowIfCancellationRequested();
-                    var result = connection.ExecuteRows(@"SELECT * FROM StatisticsGroups");
+                    var result = connection.Query(@"SELECT * FROM StatisticsGroups");
 
                     // Columns are read by position, so this relies on the table's column order; a
                     // reordered schema would silently map the wrong values.
@@ -47,7 +47,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 using (var connection = OpenConnection(cancelToken))
                 {
                     cancelToken.ThrowIfCancellationRequested();
-                    var result = connection.ExecuteRows(@"SELECT * FROM Statistics");
+                    var result = connection.Query(@"SELECT * FROM Statistics");
 
                     // Columns are read by position, so this relies on the table's column order.
                     foreach (var col in result)

@@ -26,7 +26,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     // Columns are read by ordinal position, so the query's column order must match
                     // these indexes; Convert.ToInt32 of a DBNull throws, so ParentId and the other
                     // integer columns must never be NULL.
-                    foreach (var statistics in SqlCeQuery.ExecuteReader(connection, SourceQueries.GetStatistics))
+                    foreach (var statistics in connection.Query(SourceQueries.GetStatistics))
                     {
                         // Checked once per row so a long read can stop between groups; a
                         // cancellation surfaces as an exception from MoveNext in the caller.
@@ -58,7 +58,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     // Unlike statistics groups, there is no per-row cancellation check here, so
                     // once rows are flowing only the earlier checks apply.
-                    foreach (var itemObjects in SqlCeQuery.ExecuteReader(connection, SourceQueries.GetTagShortcut))
+                    foreach (var itemObjects in connection.Query(SourceQueries.GetTagShortcut))
                     {
                         // Each row holds one JSON document in its first column; a NULL becomes
                         // null text, which deserializes to null rather than throwing.
@@ -79,7 +79,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 cancellationToken.ThrowIfCancellationRequested();
                 using (var connection = OpenConnection(cancellationToken))
                 {
-                    foreach (var itemObjects in SqlCeQuery.ExecuteReader(connection, SourceQueries.GetTimeSheets))
+                    foreach (var itemObjects in connection.Query(SourceQueries.GetTimeSheets))
                     {
                         yield return JsonConvert.DeserializeObject<SourceTimeSheet>(Convert.ToString(itemObjects[0], null), JsonSerializerSettings);
                     }

@@ -49,14 +49,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		}
 	}
 
-	internal static class SqlCeQuery
-	{
-		public static IEnumerable<object[]> ExecuteReader(SqlCeConnection connection, string sql)
-		{
-			return CommandBuilder.Query(connection, sql, Array.Empty<KeyValuePair<string, object>>());
-		}
-	}
-
 	internal static class SourceConnectionExtensions
 	{
 		public static IEnumerable<object[]> Query(this SqlCeConnection connection, string sql, KeyValuePair<string, object>[] parameters)
@@ -67,21 +59,6 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		public static IEnumerable<object[]> Query(this SqlCeConnection connection, string sql)
 		{
 			return CommandBuilder.Query(connection, sql, Array.Empty<KeyValuePair<string, object>>());
-		}
-
-		public static IEnumerable<object[]> ExecuteQuery(this SqlCeConnection connection, string sql)
-		{
-			return connection.Query(sql);
-		}
-
-		public static IEnumerable<object[]> ReadData(this SqlCeConnection connection, string sql)
-		{
-			return connection.Query(sql);
-		}
-
-		public static IEnumerable<object[]> ExecuteRows(this SqlCeConnection connection, string sql)
-		{
-			return connection.Query(sql);
 		}
 	}
 }
