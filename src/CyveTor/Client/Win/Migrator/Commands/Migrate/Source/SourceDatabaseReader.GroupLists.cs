@@ -48,9 +48,9 @@ a.GroupId in (" + string.Join(",", statisticsGroupIds) + ")";
                     // rows.
                     pathDict = connection.Query(sqlPaths).Select(act => new
                     {
-                        GroupId = SourceAttributeReadWriter.ReadInt32(act[0]),
-                        ParentGroupId = SourceAttributeReadWriter.ReadInt32(act[1]),
-                        ID = SourceAttributeReadWriter.ReadInt32(act[2])
+                        GroupId = SourceSqlCeValueHelper.GetInt(act[0]),
+                        ParentGroupId = SourceSqlCeValueHelper.GetInt(act[1]),
+                        ID = SourceSqlCeValueHelper.GetInt(act[2])
                     }).GroupBy(_ => _.GroupId).ToDictionary(_ => _.Key, _ => _.Select(p => p.ID).ToArray());
                 }
 
@@ -70,10 +70,10 @@ a.GroupId in (" + string.Join(",", statisticsGroupIds) + ")";
 
                         // UserId (column 2) is selected but not passed on.
                         yield return new SourceGroupList(
-                            id: SourceAttributeReadWriter.ReadInt32(act[0]),
-                            type: SourceAttributeReadWriter.ReadInt32(act[1]),
-                            privateFlag: SourceAttributeReadWriter.ReadInt32(act[3]),
-                            groups: SourceGroupReader.ReadSourceGroupsForStatisticsGroups(pathDict, SourceAttributeReadWriter.ReadInt32(act[0])));
+                            id: SourceSqlCeValueHelper.GetInt(act[0]),
+                            type: SourceSqlCeValueHelper.GetInt(act[1]),
+                            privateFlag: SourceSqlCeValueHelper.GetInt(act[3]),
+                            groups: SourceGroupReader.ReadSourceGroupsForStatisticsGroups(pathDict, SourceSqlCeValueHelper.GetInt(act[0])));
                     }
                 }
             }

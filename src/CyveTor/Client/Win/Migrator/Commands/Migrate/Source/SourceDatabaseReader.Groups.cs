@@ -25,7 +25,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					// Checked again for each row, so a long result set stops at the next row once
 					// the token is cancelled.
 					cancellationToken.ThrowIfCancellationRequested();
-					yield return new SourceGroup(IntConverter.Convert(row[0]), NullableValueConverter.Convert(row[1], null), IntConverter.Convert(row[2]), GroupColumnConverter.Convert(row[3]), GroupColumnConverter.Convert(row[4]), GroupSettingConverter.Convert(row[5]), NullableValueConverter.Convert(row[6], null), NullableValueConverter.Convert(row[7], null), TagValueConverter.Convert(row[8]), TagValueConverter.Convert(row[9]));
+					yield return new SourceGroup(SourceSqlCeValueHelper.GetInt(row[0]), NullableValueConverter.Convert(row[1], null), SourceSqlCeValueHelper.GetInt(row[2]), row[3] as byte[], row[4] as byte[], SourceSqlCeValueHelper.GetNullableInt(row[5]), NullableValueConverter.Convert(row[6], null), NullableValueConverter.Convert(row[7], null), SourceSqlCeValueHelper.GetBoolean(row[8]), SourceSqlCeValueHelper.GetBoolean(row[9]));
 				}
 			}
 		}
@@ -43,7 +43,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				string sql = "select SourceId, SourceIdentifier, GroupId, Name, Pattern, Enabled, Condition, MinDuration, MinCount, AssignStartedAt, AssignEndedAt from tag_source_groups where Name in (" + string.Join(",", parameters.Select(parameter => parameter.Key)) + ")";
 				foreach (object[] row in CommandBuilder.Query(connection, sql, parameters)) {
 					cancellationToken.ThrowIfCancellationRequested();
-					yield return new SourceGroup(IntConverter.Convert(row[0]), NullableValueConverter.Convert(row[1], null), IntConverter.Convert(row[2]), GroupColumnConverter.Convert(row[3]), GroupColumnConverter.Convert(row[4]), GroupSettingConverter.Convert(row[5]), NullableValueConverter.Convert(row[6], null), NullableValueConverter.Convert(row[7], null), TagValueConverter.Convert(row[8]), TagValueConverter.Convert(row[9]));
+					yield return new SourceGroup(SourceSqlCeValueHelper.GetInt(row[0]), NullableValueConverter.Convert(row[1], null), SourceSqlCeValueHelper.GetInt(row[2]), row[3] as byte[], row[4] as byte[], SourceSqlCeValueHelper.GetNullableInt(row[5]), NullableValueConverter.Convert(row[6], null), NullableValueConverter.Convert(row[7], null), SourceSqlCeValueHelper.GetBoolean(row[8]), SourceSqlCeValueHelper.GetBoolean(row[9]));
 				}
 			}
 		}
@@ -59,7 +59,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				string sql = "select FolderCode, ParentFolderCode, Name, ParentPath from folders where Name in (" + string.Join(",", parameters.Select(parameter => parameter.Key)) + ")";
 				foreach (object[] row in CommandBuilder.Query(connection, sql, parameters)) {
 					cancellationToken.ThrowIfCancellationRequested();
-					yield return new SourceFolder(IntConverter.Convert(row[0]), NullableValueConverter.Convert(row[2], null), IntConverter.Convert(row[1]), NullableValueConverter.Convert(row[3], null));
+					yield return new SourceFolder(SourceSqlCeValueHelper.GetInt(row[0]), NullableValueConverter.Convert(row[2], null), SourceSqlCeValueHelper.GetInt(row[1]), NullableValueConverter.Convert(row[3], null));
 				}
 			}
 		}

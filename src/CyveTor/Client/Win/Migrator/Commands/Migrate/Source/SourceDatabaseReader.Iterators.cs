@@ -268,7 +268,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						object[] row = rows.Current;
 						// A null JSON column makes DeserializeObject return null, so the property
 						// assignments below would throw.
-						SourceFreshBooksDailyTimeEntryPerProjectDocument sourceFreshBooksDailyTimeEntryPerProjectDocument = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(row[0] as string, ConsoleStyleProvider.GetSerializerSettings());
+						SourceFreshBooksDailyTimeEntryPerProjectDocument sourceFreshBooksDailyTimeEntryPerProjectDocument = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(row[0] as string, JsonHelpers.CommonJsonSerializerSettings);
 						// Client and project names come from separate columns and overwrite any
 						// values carried in the JSON.
 						sourceFreshBooksDailyTimeEntryPerProjectDocument.ClientName = row[1] as string;

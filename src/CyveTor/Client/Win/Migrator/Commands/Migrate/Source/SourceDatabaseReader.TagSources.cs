@@ -38,11 +38,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // The id is not part of the stored JSON. It comes from the row and is
                         // attached after deserializing.
                         SourceTagSourceInstanceDocument document = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(
-                            NullableValueConverter.ToText(row[0], null),
-                            ConsoleStyleProvider.GetJsonSettings());
+                            NullableValueConverter.Convert(row[0], null),
+                            JsonHelpers.CommonJsonSerializerSettings);
                         // The id is set before yielding, so consumers never see a document without
                         // its row id.
-                        InstanceHolder049.SetId(document, IntConverter.ToInt32(row[1]));
+                        document.DocumentId = SourceSqlCeValueHelper.GetInt(row[1]);
                         yield return document;
                     }
                 }
@@ -68,10 +68,10 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // deserializer expects.
                         SourceTagSourceInstanceCacheDocument document = JsonConvert.DeserializeObject<SourceTagSourceInstanceCacheDocument>(
                             SourceSqlCeValueHelper.GetString(row[0]),
-                            ConsoleStyleProvider.GetJsonSettings());
+                            JsonHelpers.CommonJsonSerializerSettings);
                         // This attaches the row's integer id from column 1, as with the instance
                         // documents.
-                        InstanceHolder055.SetId(document, IntConverter.ToInt32(row[1]));
+                        document.Id = SourceSqlCeValueHelper.GetInt(row[1]);
                         yield return document;
                     }
                 }

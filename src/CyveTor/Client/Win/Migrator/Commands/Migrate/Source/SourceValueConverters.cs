@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using Newtonsoft.Json;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
@@ -35,60 +34,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		}
 	}
 
-	internal static class IntConverter
-	{
-		public static int Convert(object value) => SourceSqlCeValueHelper.GetInt(value);
-
-		public static int ToInt32(object value) => SourceSqlCeValueHelper.GetInt(value);
-	}
-
-	internal static class SourceAttributeReadWriter
-	{
-		public static int ReadInt32(object value) => SourceSqlCeValueHelper.GetInt(value);
-	}
-
 	internal static class NullableValueConverter
 	{
 		public static string Convert(object value, IFormatProvider provider) => value == null || value == DBNull.Value ? null : System.Convert.ToString(value, provider);
-
-		public static string ToText(object value, IFormatProvider provider) => Convert(value, provider);
-	}
-
-	internal static class GroupColumnConverter
-	{
-		public static byte[] Convert(object value) => value as byte[];
-	}
-
-	internal static class GroupSettingConverter
-	{
-		public static int? Convert(object value) => SourceSqlCeValueHelper.GetNullableInt(value);
-	}
-
-	internal static class TagValueConverter
-	{
-		public static bool Convert(object value) => SourceSqlCeValueHelper.GetBoolean(value);
-	}
-
-	internal static class InstanceHolder049
-	{
-		public static void SetId(SourceTagSourceInstanceDocument document, int id) => document.DocumentId = id;
-	}
-
-	internal static class InstanceHolder055
-	{
-		public static void SetId(SourceTagSourceInstanceCacheDocument document, int id) => document.Id = id;
 	}
 
 	internal static class JsonHelpers
 	{
 		public static readonly JsonSerializerSettings CommonJsonSerializerSettings = new JsonSerializerSettings();
-	}
-
-	internal static class ConsoleStyleProvider
-	{
-		public static JsonSerializerSettings GetJsonSettings() => JsonHelpers.CommonJsonSerializerSettings;
-
-		public static JsonSerializerSettings GetSerializerSettings() => JsonHelpers.CommonJsonSerializerSettings;
 	}
 
 	internal static class SourceFolderRelationKeyHelper
