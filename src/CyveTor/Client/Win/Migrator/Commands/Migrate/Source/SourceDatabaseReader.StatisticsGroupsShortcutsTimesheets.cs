@@ -18,7 +18,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceDbStatisticsGroup> GetStatisticsGroups(CancellationToken cancellationToken)
         {
-            using (ScopeFactory.Create(SourceQueries.GetStatisticsScope, null))
+            using (ScopeFactory.Create(SourceQueries.GetStatisticsGroupsScope, null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 using (var connection = OpenConnection(cancellationToken))
@@ -26,7 +26,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     // Columns are read by ordinal position, so the query's column order must match
                     // these indexes; Convert.ToInt32 of a DBNull throws, so ParentId and the other
                     // integer columns must never be NULL.
-                    foreach (var statistics in connection.Query(SourceQueries.GetStatistics))
+                    foreach (var statistics in connection.Query(SourceQueries.GetStatisticsGroups))
                     {
                         // Checked once per row so a long read can stop between groups; a
                         // cancellation surfaces as an exception from MoveNext in the caller.

@@ -66,11 +66,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
 	internal static class SourceQueries
 	{
-		public const string GetStatisticsScope = "GetStatisticsGroups";
+		public const string GetStatisticsGroupsScope = "GetStatisticsGroups";
 		public const string GetTagShortcutScope = "GetTagShortcuts";
 		public const string GetTimeSheetsScope = "GetTimeSheets";
 
-		public const string GetStatistics = "SELECT * FROM StatisticsGroup";
+		public const string GetStatisticsGroups = "SELECT * FROM StatisticsGroup";
 		public const string GetTagShortcut = "SELECT jsonData FROM TagShortcuts";
 		public const string GetTimeSheets = "SELECT jsonData FROM TimeSheets";
 	}
