@@ -487,23 +487,23 @@ SELECT [TagSourceGuid]
 
                 foreach (var row in conn.Query(query))
                 {
-                    var timelineShare = Oblatix.ManicTime.Common.Deps.Container.ResolveNamed<SourceTagSource>("source");
-                    timelineShare.TagSourceGuid = SourceSqlCeValueHelper.GetString(row[0]);
-                    timelineShare.SourceGuid = SourceSqlCeValueHelper.GetString(row[1]);
-                    timelineShare.Typename = SourceSqlCeValueHelper.GetString(row[2]);
-                    timelineShare.ContextItemGuid = SourceSqlCeValueHelper.GetString(row[3]);
-                    timelineShare.Position = SourceSqlCeValueHelper.GetString(row[4]);
+                    var tagSource = Oblatix.ManicTime.Common.Deps.Container.ResolveNamed<SourceTagSource>("source");
+                    tagSource.TagSourceGuid = SourceSqlCeValueHelper.GetString(row[0]);
+                    tagSource.SourceGuid = SourceSqlCeValueHelper.GetString(row[1]);
+                    tagSource.Typename = SourceSqlCeValueHelper.GetString(row[2]);
+                    tagSource.ContextItemGuid = SourceSqlCeValueHelper.GetString(row[3]);
+                    tagSource.Position = SourceSqlCeValueHelper.GetString(row[4]);
                     // DisplaysTimestamp is read as an int, while the other Displays columns are
                     // strings.
-                    timelineShare.DisplaysTimestamp = SourceSqlCeValueHelper.GetInt(row[5]);
-                    timelineShare.DisplaysPath = SourceSqlCeValueHelper.GetString(row[6]);
-                    timelineShare.DisplaysAs = SourceSqlCeValueHelper.GetString(row[7]);
-                    timelineShare.ApplicationProcessName = SourceSqlCeValueHelper.GetString(row[8]);
-                    timelineShare.Context = SourceSqlCeValueHelper.GetString(row[9]);
-                    timelineShare.Title = SourceSqlCeValueHelper.GetString(row[10]);
-                    timelineShare.Text = SourceSqlCeValueHelper.GetString(row[11]);
-                    timelineShare.Url = SourceSqlCeValueHelper.GetString(row[12]);
-                    yield return timelineShare;
+                    tagSource.DisplaysTimestamp = SourceSqlCeValueHelper.GetInt(row[5]);
+                    tagSource.DisplaysPath = SourceSqlCeValueHelper.GetString(row[6]);
+                    tagSource.DisplaysAs = SourceSqlCeValueHelper.GetString(row[7]);
+                    tagSource.ApplicationProcessName = SourceSqlCeValueHelper.GetString(row[8]);
+                    tagSource.Context = SourceSqlCeValueHelper.GetString(row[9]);
+                    tagSource.Title = SourceSqlCeValueHelper.GetString(row[10]);
+                    tagSource.Text = SourceSqlCeValueHelper.GetString(row[11]);
+                    tagSource.Url = SourceSqlCeValueHelper.GetString(row[12]);
+                    yield return tagSource;
                 }                
             }
         }

@@ -24,16 +24,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
                     // Columns are read by position, so this relies on the table's column order; a
                     // reordered schema would silently map the wrong values.
-                    foreach (var col in result)
+                    foreach (var row in result)
                     {
                         // Checked per row so a cancelled migration stops between items.
                         cancelToken.ThrowIfCancellationRequested();
                         yield return new SourceDbGroupStatisticsGroup
                         {
-                            GroupStatisticsGroupId = Convert.ToInt32(col[0]),
-                            GroupStatisticsId = Convert.ToInt32(col[1]),
-                            Name = Convert.ToString(col[2]),
-                            Color = Convert.ToString(col[3]),
+                            GroupStatisticsGroupId = Convert.ToInt32(row[0]),
+                            GroupStatisticsId = Convert.ToInt32(row[1]),
+                            Name = Convert.ToString(row[2]),
+                            Color = Convert.ToString(row[3]),
                         };
                     }
                 }
@@ -50,18 +50,18 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     var result = connection.Query(@"SELECT * FROM Statistics");
 
                     // Columns are read by position, so this relies on the table's column order.
-                    foreach (var col in result)
+                    foreach (var row in result)
                     {
                         cancelToken.ThrowIfCancellationRequested();
                         yield return new SourceDbStatistics
                         {
-                            StatisticsId = Convert.ToInt32(col[0]),
-                            Comment = col[1] as string,
-                            TimelineTagId = Convert.ToInt32(col[2]),
-                            GroupId = col[3] == DBNull.Value ? (int?)null : Convert.ToInt32(col[3]),
-                            Name = col[4] as string,
-                            StatisticsDefault = Convert.ToInt32(col[5]),
-                            Color = Convert.ToInt32(col[6]),
+                            StatisticsId = Convert.ToInt32(row[0]),
+                            Comment = row[1] as string,
+                            TimelineTagId = Convert.ToInt32(row[2]),
+                            GroupId = row[3] == DBNull.Value ? (int?)null : Convert.ToInt32(row[3]),
+                            Name = row[4] as string,
+                            StatisticsDefault = Convert.ToInt32(row[5]),
+                            Color = Convert.ToInt32(row[6]),
                         };
                     }
                 }
