@@ -85,7 +85,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     {
                         InstanceId = reader[0] == DBNull.Value ? (int?)null : (int)reader[0],
                         Kind = reader[1] == DBNull.Value ? (int?)null : (int)reader[1],
-                        SettingsXml = reader[2] == DBNull.Value ? (string)null : (string)reader[2],
+                        SettingsXml = reader[2] == DBNull.Value ? null : (string)reader[2],
                         CreationDate = reader[3] == DBNull.Value ? (DateTime?)null : (DateTime)reader[3],
                         Id = reader[4] == DBNull.Value ? (int?)null : (int)reader[4],
                         XElementSettings = reader[2] == DBNull.Value ? null : System.Xml.Linq.XElement.Parse((string) reader[2]),
@@ -119,8 +119,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     {
                         InstanceId = reader[0] == DBNull.Value ? (int?)null : (int)reader[0],
                         Kind = reader[1] == DBNull.Value ? (int?)null : (int)reader[1],
-                        XElementCacheData = reader[2] == DBNull.Value ? (string)null : (string)reader[2],
-                        StartTime = reader[3] == DBNull.Value ? (string)null : ((DateTime)reader[3]).ToString("o"),
+                        XElementCacheData = reader[2] == DBNull.Value ? null : (string)reader[2],
+                        StartTime = reader[3] == DBNull.Value ? null : ((DateTime)reader[3]).ToString("o"),
                         Id = reader[4] == DBNull.Value ? (int?)null : (int)reader[4],
                     };
                     // The cached combinations and their tags come from the cache XML's elements, so one or none is still an array.
@@ -148,14 +148,14 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     yield return new SourceServer
                     {
                         OfflineSince = reader[0] == DBNull.Value ? (DateTime?)null : (DateTime)reader[0],
-                        Url = reader[1] == DBNull.Value ? (string)null : (string)reader[1],
-                        LastConnectionError = reader[2] == DBNull.Value ? (string)null : (string)reader[2],
-                        Password = reader[3] == DBNull.Value ? (string)null : (string)reader[3],
+                        Url = reader[1] == DBNull.Value ? null : (string)reader[1],
+                        LastConnectionError = reader[2] == DBNull.Value ? null : (string)reader[2],
+                        Password = reader[3] == DBNull.Value ? null : (string)reader[3],
                         SettingsId = reader[4] == DBNull.Value ? (int?)null : (int)reader[4],
                         LastSyncDocuments = reader[5] == DBNull.Value ? (DateTime?)null : (DateTime)reader[5],
                         NeedSendZip = reader[6] == DBNull.Value ? (bool?)null : (bool)reader[6],
                         LastSaveUserUninstall = reader[7] == DBNull.Value ? (DateTime?)null : (DateTime)reader[7],
-                        ManagementUrl = reader[8] == DBNull.Value ? (string)null : (string)reader[8],
+                        ManagementUrl = reader[8] == DBNull.Value ? null : (string)reader[8],
                         PluginId = reader[9] == DBNull.Value ? (int?)null : (int)reader[9],
                     };
                 }
@@ -175,8 +175,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     // here; Value is copied exactly as stored.
                     yield return new SourceServerDocument
                     {
-                        Key = reader[0] == DBNull.Value ? (string)null : (string)reader[0],
-                        Value = reader[1] == DBNull.Value ? (string)null : (string)reader[1],
+                        Key = reader[0] == DBNull.Value ? null : (string)reader[0],
+                        Value = reader[1] == DBNull.Value ? null : (string)reader[1],
                         Id = reader[2] == DBNull.Value ? (int?)null : (int)reader[2],
                     };
                 }
@@ -198,12 +198,12 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     yield return new SourceTimelineShare
                     {
                         Id = reader[0] == DBNull.Value ? (int?)null : (int?) reader[0],
-                        Name = reader[1] == DBNull.Value ? (string)null : (string)reader[1],
-                        LastMergedUtcTime = reader[2] == DBNull.Value ? (string)null : ((DateTime)reader[2]).ToString("o"),
+                        Name = reader[1] == DBNull.Value ? null : (string)reader[1],
+                        LastMergedUtcTime = reader[2] == DBNull.Value ? null : ((DateTime)reader[2]).ToString("o"),
                         SyncErrorCount = reader[3] == DBNull.Value ? (int?)null : (int?)reader[3],
                         TimelineId = reader[4] == DBNull.Value ? (int?)null : (int?)reader[4],
                         Filter_ClientId = reader[5] == DBNull.Value ? (int?)null : (int?)reader[5],
-                        StringLastPackageTimestamp = reader[6] == DBNull.Value ? (string)null : ((DateTime)reader[6]).ToString("o"),
+                        StringLastPackageTimestamp = reader[6] == DBNull.Value ? null : ((DateTime)reader[6]).ToString("o"),
                         IsTimelineAlreadyCreatedRemotely = reader[7] == DBNull.Value ? (bool?)null : (bool?)reader[7]
                     };
                 }
@@ -224,7 +224,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                     yield return new SourceFreshBooksDailyTimeEntryPerProjectDocument
                     {
                         ProjectId = reader[0] == DBNull.Value ? (int?)null : (int?)reader[0],
-                        Hours = reader[1] == DBNull.Value ? (string)null : (string)reader[1],
+                        Hours = reader[1] == DBNull.Value ? null : (string)reader[1],
                         DateReported = reader[2] == DBNull.Value ? (DateTime?)null : (DateTime?)reader[2],
                         Id = reader[3] == DBNull.Value ? (int?)null : (int?)reader[3],
                     };

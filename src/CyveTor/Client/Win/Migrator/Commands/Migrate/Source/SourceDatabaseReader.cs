@@ -434,9 +434,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			using(var connection = this.OpenConnection(cancellationToken))
 			{
 				cancellationToken.ThrowIfCancellationRequested();
-				var result = connection
+				return connection
 					.ExecuteScalar<int>(sql);
-				return result;
 			}
 		}
 
@@ -1009,7 +1008,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				var document = JsonConvert
 					.DeserializeObject<PinnedTags.SourcePinnedTagsDocument>(value, JsonSerializerSettingsFactory.CreateRaw());
 
-				return document.AsArray();
+				return document.PinnedTags;
 			}
 		}
 
@@ -1036,10 +1035,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					return null;
 				}
 
-				var document = JsonConvert
+				return JsonConvert
 					.DeserializeObject<ActiveTag.SourceLastActiveTagController>(value, JsonSerializerSettingsFactory.CreateRaw());
-
-				return document;
 			}
 		}
 
@@ -1066,10 +1063,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					return null;
 				}
 
-				var document = JsonConvert
+				return JsonConvert
 					.DeserializeObject<ActiveTag.SourceLastStopwatchTag>(value, JsonSerializerSettingsFactory.CreateRaw());
-
-				return document;
 			}
 		}
 
@@ -1096,10 +1091,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					return null;
 				}
 
-				var document = JsonConvert
+				return JsonConvert
 					.DeserializeObject<ActiveTag.SourceLastTimerDurations>(value, JsonSerializerSettingsFactory.CreateRaw());
-
-				return document;
 			}
 		}
 	}

@@ -10,10 +10,5 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source.PinnedTags
     public class SourcePinnedTagsDocument
     {
         public SourcePinnedTag[] PinnedTags { get; set; }
-
-        public SourcePinnedTag[] AsArray()
-        {
-            return PinnedTags;
-        }
     }
 }
