@@ -317,7 +317,7 @@ internal static class EntityValues
     {
         return new ChangeValues
         {
-            ["Key"] = path == ChangeLogSchemas.Document.Id.Value ? DocumentFolderKeys.GetDisplayNameFromKeyHash(folder.Key) ?? folder.Key : folder.Key,
+            ["Key"] = path == ChangeLogSchemas.Document.Id.Value ? DocumentFolderKeys.GetKeyFromKeyHash(folder.Key) ?? folder.Key : folder.Key,
             ["Name"] = folder.DisplayName,
             ["Color"] = folder.Color
         };

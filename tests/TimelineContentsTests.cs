@@ -126,8 +126,8 @@ namespace CyveTor.Client.Win.Migrator.Tests
                 Assert.Equal(new object[] { 23, "Reports", "Files" }, new object[] { folder.FolderId, folder.DisplayName, folder.Key });
             }
             // The sample's hash of Away (group 40) gives its key, as a document folder hash gives the folder's key.
-            Assert.Equal(ComputerUsageKeys.Away, ComputerUsageKeys.GetDisplayNameFromKeyHash("fe3018ed18c697203caad563bcba2c38"));
-            Assert.Equal(DocumentFolderKeys.Files, DocumentFolderKeys.GetDisplayNameFromKeyHash("24478fd6bb4b3edb9c168920bba4d5ad"));
+            Assert.Equal(ComputerUsageKeys.Away, ComputerUsageKeys.GetKeyFromKeyHash("fe3018ed18c697203caad563bcba2c38"));
+            Assert.Equal(DocumentFolderKeys.Files, DocumentFolderKeys.GetKeyFromKeyHash("24478fd6bb4b3edb9c168920bba4d5ad"));
         }
 
         // The service with only its source reader set, which is all the change builders use.

@@ -22,7 +22,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		public static readonly string PowerOff;
 
 		private static readonly Dictionary<string, string> _displayNameByComputerUsageKey;
-		private static readonly Dictionary<string, string> _keyHashByDisplayName;
+		private static readonly Dictionary<string, string> _keyByDisplayName;
 		private static readonly Dictionary<string, string> _displayNameByComputerUsageKeyHash;
 
 		/// <summary>
@@ -48,7 +48,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			// source hash.
 			_displayNameByComputerUsageKeyHash = _displayNameByComputerUsageKey.ToDictionary(p => p.Key.GetSourceComputerUsageKeyHash(), p => p.Value);
 
-			_keyHashByDisplayName = new Dictionary<string, string>
+			_keyByDisplayName = new Dictionary<string, string>
 			{
 				{_active, Active},
 				{_away, Away},
@@ -66,9 +66,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		}
 
 		/// <summary>
-		/// Get display key from key hash or null if computer usage key hash is not from source known computer usages.
+		/// Get key from key hash or null if computer usage key hash is not from source known computer usages.
 		/// </summary>
-		public static string GetDisplayNameFromKeyHash(string keyHash)
+		public static string GetKeyFromKeyHash(string keyHash)
 		{
 			// A hash that is not one of the four known source states yields null here and then
 			// from this method.
@@ -76,7 +76,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 			
 			if (displayKey != null)
 			{
-				return _keyHashByDisplayName.GetValueOrDefault(displayKey);
+				return _keyByDisplayName.GetValueOrDefault(displayKey);
 			}
 
 			return null;

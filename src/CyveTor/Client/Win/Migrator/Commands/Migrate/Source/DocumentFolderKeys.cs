@@ -15,7 +15,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		public static readonly string Files;
 
 		private static readonly Dictionary<string, string> _displayNameByFolderKey;
-		private static readonly Dictionary<string, string> _keyHashByDisplayName;
+		private static readonly Dictionary<string, string> _keyByDisplayName;
 		private static readonly Dictionary<string, string> _displayNameByFolderKeyHash;
 
 		/// <summary>
@@ -31,7 +31,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 				{Files, _files}
 			};
 
-			_keyHashByDisplayName = new Dictionary<string, string>{ { _webSites, WebSites },{ _files, Files } };
+			_keyByDisplayName = new Dictionary<string, string>{ { _webSites, WebSites },{ _files, Files } };
 			// ToDictionary throws at type initialization if both folder keys produce the same
 			// source hash.
 			_displayNameByFolderKeyHash = _displayNameByFolderKey.ToDictionary(p => p.Key.GetSourceDocumentFolderKeyHash(), p=>p.Value);
@@ -43,16 +43,16 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		}
 
 		/// <summary>
-		/// Get display key from key hash or null if document folder key hash is not from source known document folder.
+		/// Get key from key hash or null if document folder key hash is not from source known document folder.
 		/// </summary>
-		public static string GetDisplayNameFromKeyHash(string keyHash)
+		public static string GetKeyFromKeyHash(string keyHash)
 		{
 			// An unknown hash yields null here and then from this method.
 			string displayKey = GetDisplayKeyFromKeyHash(keyHash);
 			
 			if (displayKey != null)
 			{
-				return _keyHashByDisplayName.GetValueOrDefault(displayKey);
+				return _keyByDisplayName.GetValueOrDefault(displayKey);
 			}
 
 			return null;
