@@ -12,9 +12,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             var query = string.Format(StringResolver.GetString(905), folderId);
 
             using (ScopeFactory.Create(StringResolver.GetString(91), null))
-            using (var connection = CreateConnection(cancellationToken))
+            using (var connection = OpenConnection(cancellationToken))
             {
-                foreach (var row in connection.ExecuteQuery(query))
+                foreach (var row in connection.Query(query))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     // Columns are read by position, so the query's column order must stay fixed.
@@ -42,9 +42,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         StringResolver.GetString(62);
 
             using (ScopeFactory.Create(StringResolver.GetString(91), null))
-            using (var connection = CreateConnection(cancellationToken))
+            using (var connection = OpenConnection(cancellationToken))
             {
-                foreach (var row in connection.ExecuteQuery(query))
+                foreach (var row in connection.Query(query))
                 {
                     // Checked per row so a long result set can stop between rows; rows already
                     // yielded stay with the caller.

@@ -26,7 +26,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                 yield break;
             }
 
-            using (SqlCeConnection connection = CreateConnection(cancellationToken))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 Dictionary<int, int[]> pathDict;
                 {
@@ -46,11 +46,11 @@ a.GroupId in (" + string.Join(",", statisticsGroupIds) + ")";
                     // so the lookup is complete for every row below. ParentGroupId is read but
                     // then dropped. Each array holds the third column of that group's distinct
                     // rows.
-                    pathDict = connection.ReadData(sqlPaths).Select(act => new
+                    pathDict = connection.Query(sqlPaths).Select(act => new
                     {
-                        GroupId = SourceAttributeReadWriter.ReadInt32(act[0]),
-                        ParentGroupId = SourceAttributeReadWriter.ReadInt32(act[1]),
-                        ID = SourceAttributeReadWriter.ReadInt32(act[2])
+                        GroupId = SourceSqlCeValueHelper.GetInt(act[0]),
+                        ParentGroupId = SourceSqlCeValueHelper.GetInt(act[1]),
+                        ID = SourceSqlCeValueHelper.GetInt(act[2])
                     }).GroupBy(_ => _.GroupId).ToDictionary(_ => _.Key, _ => _.Select(p => p.ID).ToArray());
                 }
 
@@ -62,7 +62,7 @@ a.GroupId in (" + string.Join(",", statisticsGroupIds) + ")";
                     string sql = "SELECT DISTINCT ID, GroupType, UserId, PrivateFlag FROM GroupView WHERE id in (" +
                                  string.Join(",", statisticsGroupIds) + ")";
 
-                    foreach (object[] act in connection.ReadData(sql))
+                    foreach (object[] act in connection.Query(sql))
                     {
                         // Checked per row because each yield can stop for as long as the caller
                         // takes, and the connection stays open in between.
@@ -70,10 +70,10 @@ a.GroupId in (" + string.Join(",", statisticsGroupIds) + ")";
 
                         // UserId (column 2) is selected but not passed on.
                         yield return new SourceGroupList(
-                            id: SourceAttributeReadWriter.ReadInt32(act[0]),
-                            type: SourceAttributeReadWriter.ReadInt32(act[1]),
-                            privateFlag: SourceAttributeReadWriter.ReadInt32(act[3]),
-                            groups: SourceGroupReader.ReadSourceGroupsForStatisticsGroups(pathDict, SourceAttributeReadWriter.ReadInt32(act[0])));
+                            id: SourceSqlCeValueHelper.GetInt(act[0]),
+                            type: SourceSqlCeValueHelper.GetInt(act[1]),
+                            privateFlag: SourceSqlCeValueHelper.GetInt(act[3]),
+                            groups: SourceGroupReader.ReadSourceGroupsForStatisticsGroups(pathDict, SourceSqlCeValueHelper.GetInt(act[0])));
                     }
                 }
             }

@@ -39,7 +39,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						// again between rows.
 						cancelToken.ThrowIfCancellationRequested();
 						string sql = StringResolver.GetString(2074);
-						connection = Owner.Open(cancelToken);
+						connection = Owner.OpenConnection(cancelToken);
 						state = -4;
 						rows = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 						state = -5;
@@ -250,7 +250,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						state = -3;
 						cancelToken.ThrowIfCancellationRequested();
 						string sql = StringResolver.GetString(2296);
-						connection = Owner.Open(cancelToken);
+						connection = Owner.OpenConnection(cancelToken);
 						state = -4;
 						rows = connection.Query(sql, Array.Empty<KeyValuePair<string, object>>()).GetEnumerator();
 						state = -5;
@@ -268,7 +268,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						object[] row = rows.Current;
 						// A null JSON column makes DeserializeObject return null, so the property
 						// assignments below would throw.
-						SourceFreshBooksDailyTimeEntryPerProjectDocument sourceFreshBooksDailyTimeEntryPerProjectDocument = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(row[0] as string, ConsoleStyleProvider.GetSerializerSettings());
+						SourceFreshBooksDailyTimeEntryPerProjectDocument sourceFreshBooksDailyTimeEntryPerProjectDocument = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(row[0] as string, JsonHelpers.CommonJsonSerializerSettings);
 						// Client and project names come from separate columns and overwrite any
 						// values carried in the JSON.
 						sourceFreshBooksDailyTimeEntryPerProjectDocument.ClientName = row[1] as string;

@@ -25,7 +25,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             // effect only through whatever the row reader and connection do.
             cancellationToken.ThrowIfCancellationRequested();
             using (IDisposable disposable = ScopeFactory.Begin(StringResolver.GetString(2695), null))
-            using (SqlCeConnection connection = ConnectionFactory.Open(this, cancellationToken))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 string sql = StringResolver.GetString(2593);
                 // The query has no parameters. The row layout this loop relies on is JSON text in
@@ -38,11 +38,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // The id is not part of the stored JSON. It comes from the row and is
                         // attached after deserializing.
                         SourceTagSourceInstanceDocument document = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>(
-                            NullableValueConverter.ToText(row[0], null),
-                            ConsoleStyleProvider.GetJsonSettings());
+                            NullableValueConverter.Convert(row[0], null),
+                            JsonHelpers.CommonJsonSerializerSettings);
                         // The id is set before yielding, so consumers never see a document without
                         // its row id.
-                        InstanceHolder049.SetId(document, IntConverter.ToInt32(row[1]));
+                        document.DocumentId = SourceSqlCeValueHelper.GetInt(row[1]);
                         yield return document;
                     }
                 }
@@ -55,7 +55,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             // and connection only start once enumeration begins.
             cancellationToken.ThrowIfCancellationRequested();
             using (IDisposable disposable = ScopeFactory.Begin(StringResolver.GetString(2928), null))
-            using (SqlCeConnection connection = ConnectionFactory.Open(this, cancellationToken))
+            using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 string sql = StringResolver.GetString(2715);
                 using (IEnumerator<object[]> rows = RowReaderFactory.Read(CommandBuilder.Create(connection, sql, Array.Empty<KeyValuePair<string, object>>())))
@@ -67,11 +67,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         // than the instance documents. Both must yield the JSON string that the
                         // deserializer expects.
                         SourceTagSourceInstanceCacheDocument document = JsonConvert.DeserializeObject<SourceTagSourceInstanceCacheDocument>(
-                            JsonTextReader.ToText(row[0]),
-                            ConsoleStyleProvider.GetJsonSettings());
+                            SourceSqlCeValueHelper.GetString(row[0]),
+                            JsonHelpers.CommonJsonSerializerSettings);
                         // This attaches the row's integer id from column 1, as with the instance
                         // documents.
-                        InstanceHolder055.SetId(document, IntConverter.ToInt32(row[1]));
+                        document.Id = SourceSqlCeValueHelper.GetInt(row[1]);
                         yield return document;
                     }
                 }
