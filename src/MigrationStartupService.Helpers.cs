@@ -38,13 +38,6 @@ using Shared.Storage.Timelines.ChangeLogs.Schema;
 
 // One-method helpers of MigrationStartupService.
 
-internal static class ScopeFactory
-{
-    public static IDisposable Create(string name, object data) => OperationScope.Begin(name, data);
-    public static IDisposable Begin(string name, object data) => OperationScope.Begin(name, data);
-    public static IDisposable Start(string name, object data) => OperationScope.Begin(name, data);
-}
-
 internal static class Log
 {
     public static IDisposable Measure(string name) => OperationScope.Begin(name, null);

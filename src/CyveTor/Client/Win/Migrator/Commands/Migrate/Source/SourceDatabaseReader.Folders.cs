@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -11,7 +12,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             cancellationToken.ThrowIfCancellationRequested();
             var query = string.Format(StringResolver.GetString(905), folderId);
 
-            using (ScopeFactory.Create(StringResolver.GetString(91), null))
+            using (Logger.BeginScope(StringResolver.GetString(91), null))
             using (var connection = OpenConnection(cancellationToken))
             {
                 foreach (var row in connection.Query(query))
@@ -41,7 +42,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
                         string.Join(StringResolver.GetString(5896), folderIds) +
                         StringResolver.GetString(62);
 
-            using (ScopeFactory.Create(StringResolver.GetString(91), null))
+            using (Logger.BeginScope(StringResolver.GetString(91), null))
             using (var connection = OpenConnection(cancellationToken))
             {
                 foreach (var row in connection.Query(query))

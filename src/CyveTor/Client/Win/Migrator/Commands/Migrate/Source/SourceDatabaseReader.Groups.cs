@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -13,7 +14,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 		/// </summary>
 		public IEnumerable<SourceGroup> GetGroups(CancellationToken cancellationToken, params int[] ids)
 		{
-			using (ScopeFactory.Create(StringResolver.GetString(277), null))
+			using (Logger.BeginScope(StringResolver.GetString(277), null))
 			using (var connection = OpenConnection(cancellationToken)) {
 				// Checked once before the query runs, so a cancelled token makes no database round
 				// trip.
@@ -32,7 +33,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceGroup> GetGroups(CancellationToken cancellationToken, params string[] names)
 		{
-			using (ScopeFactory.Create(StringResolver.GetString(277), null))
+			using (Logger.BeginScope(StringResolver.GetString(277), null))
 			using (var connection = OpenConnection(cancellationToken)) {
 				cancellationToken.ThrowIfCancellationRequested();
 				// Each name gets its own positional parameter (@name0, @name1, …), so the names
@@ -50,7 +51,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
 		public IEnumerable<SourceFolder> GetDocuments(CancellationToken cancellationToken, params string[] names)
 		{
-			using (ScopeFactory.Create(StringResolver.GetString(91), null))
+			using (Logger.BeginScope(StringResolver.GetString(91), null))
 			using (var connection = OpenConnection(cancellationToken)) {
 				cancellationToken.ThrowIfCancellationRequested();
 				// The names are bound the same way as in GetGroups by name, one @nameN parameter

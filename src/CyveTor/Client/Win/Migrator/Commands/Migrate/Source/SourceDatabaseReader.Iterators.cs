@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -31,7 +32,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 						// State -1 while the scope is created means a failure here leaves nothing
 						// for Dispose to release.
 						state = -1;
-						disposable = ScopeFactory.Create(StringResolver.GetString(2051), null);
+						disposable = Logger.BeginScope(StringResolver.GetString(2051), null);
 						// Each negative state records how far setup got, so Dispose releases only
 						// what was actually acquired.
 						state = -3;
@@ -246,7 +247,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 					case 0:
 					{
 						state = -1;
-						disposable = ScopeFactory.Create(StringResolver.GetString(2409), null);
+						disposable = Logger.BeginScope(StringResolver.GetString(2409), null);
 						state = -3;
 						cancelToken.ThrowIfCancellationRequested();
 						string sql = StringResolver.GetString(2296);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Threading;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -15,7 +16,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceDbGroupStatisticsGroup> GetGroupStatisticsGroups(CancellationToken cancelToken)
         {
-            using (ScopeFactory.Create("GetGroupStatisticsGroups", null))
+            using (Logger.BeginScope("GetGroupStatisticsGroups", null))
             {
                 using (var connection = OpenConnection(cancelToken))
                 {
@@ -42,7 +43,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
         public IEnumerable<SourceDbStatistics> GetStatistics(CancellationToken cancelToken)
         {
-            using (ScopeFactory.Create("GetStatistics", null))
+            using (Logger.BeginScope("GetStatistics", null))
             {
                 using (var connection = OpenConnection(cancelToken))
                 {

@@ -6,6 +6,7 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
 using Newtonsoft.Json;
 using Shared.Storage.Sqlite;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -18,7 +19,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
         /// </summary>
         public IEnumerable<SourceDbStatisticsGroup> GetStatisticsGroups(CancellationToken cancellationToken)
         {
-            using (ScopeFactory.Create(SourceQueries.GetStatisticsGroupsScope, null))
+            using (Logger.BeginScope(SourceQueries.GetStatisticsGroupsScope, null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 using (var connection = OpenConnection(cancellationToken))
@@ -51,7 +52,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
         public IEnumerable<SourceTagShortcut> GetTagShortcuts(CancellationToken cancellationToken)
         {
-            using (ScopeFactory.Create(SourceQueries.GetTagShortcutScope, null))
+            using (Logger.BeginScope(SourceQueries.GetTagShortcutScope, null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 using (var connection = OpenConnection(cancellationToken))
@@ -74,7 +75,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 
         public IEnumerable<SourceTimeSheet> GetTimeSheets(CancellationToken cancellationToken)
         {
-            using (ScopeFactory.Create(SourceQueries.GetTimeSheetsScope, null))
+            using (Logger.BeginScope(SourceQueries.GetTimeSheetsScope, null))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 using (var connection = OpenConnection(cancellationToken))

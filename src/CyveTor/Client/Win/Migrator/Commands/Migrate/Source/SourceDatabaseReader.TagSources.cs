@@ -7,6 +7,7 @@ using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
 using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using System.Data.SqlServerCe;
 using Newtonsoft.Json;
+using Oblatix.ManicTime.Common.Proxies.Interfaces.Logger;
 
 namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -24,7 +25,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             // factory. It is not checked again between rows, so a cancel during a long read takes
             // effect only through whatever the row reader and connection do.
             cancellationToken.ThrowIfCancellationRequested();
-            using (IDisposable disposable = ScopeFactory.Begin(StringResolver.GetString(2695), null))
+            using (IDisposable disposable = Logger.BeginScope(StringResolver.GetString(2695), null))
             using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 string sql = StringResolver.GetString(2593);
@@ -54,7 +55,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
             // This follows the same deferred pattern as the instance documents. The check, scope
             // and connection only start once enumeration begins.
             cancellationToken.ThrowIfCancellationRequested();
-            using (IDisposable disposable = ScopeFactory.Begin(StringResolver.GetString(2928), null))
+            using (IDisposable disposable = Logger.BeginScope(StringResolver.GetString(2928), null))
             using (SqlCeConnection connection = OpenConnection(cancellationToken))
             {
                 string sql = StringResolver.GetString(2715);
