@@ -13,25 +13,25 @@ internal class QuickBooksSettingsMapper
   {
     // A null result means the source database holds no export settings, and the mapper then
     // returns null instead of an empty settings object.
-    SourceQuickBooksExportSettings sourceQuickBooksExportSettings = aip.fkd(reader, cancellationToken);
+    SourceQuickBooksExportSettings sourceQuickBooksExportSettings = reader.GetQuickBooksExportSettings(cancellationToken);
     if (sourceQuickBooksExportSettings == null)
-      return (QuickBooksSettings) null;
+      return null;
     // Every setter below writes into this one instance, so the order of the calls does not change
     // the result.
-    QuickBooksSettings quickBooksSettings = aiq.fkf();
-    QuickBooksSettingsExtensions.SetIncludePendingInvoices(quickBooksSettings, air.fkh(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetCommisionItemReference(quickBooksSettings, ait.fkl(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetTipsItemReference(quickBooksSettings, aiv.fkp(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetFuelChargeItemReference(quickBooksSettings, aix.fkt(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetTransportationChargeItemReference(quickBooksSettings, aiz.fkx(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetValuationChargeItemReference(quickBooksSettings, ajb.flb(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetSurchargeInsuranceItemReference(quickBooksSettings, ajd.flf(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetCODChargeItemReference(quickBooksSettings, ajf.flj(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetNonBarCodeChargeItemReference(quickBooksSettings, ajh.fln(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetHandlingChargeItemReference(quickBooksSettings, ajj.flr(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetBookingFeeItemReference(quickBooksSettings, ajl.flv(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetPackingFeeItemReference(quickBooksSettings, ajn.flz(sourceQuickBooksExportSettings));
-    QuickBooksSettingsExtensions.SetMultipleShipmentChargeItemReference(quickBooksSettings, ajp.fmd(sourceQuickBooksExportSettings));
+    QuickBooksSettings quickBooksSettings = new QuickBooksSettings();
+    QuickBooksSettingsExtensions.SetIncludePendingInvoices(quickBooksSettings, sourceQuickBooksExportSettings.IncludePendingInvoices);
+    QuickBooksSettingsExtensions.SetCommisionItemReference(quickBooksSettings, sourceQuickBooksExportSettings.CommisionItemReference);
+    QuickBooksSettingsExtensions.SetTipsItemReference(quickBooksSettings, sourceQuickBooksExportSettings.TipsItemReference);
+    QuickBooksSettingsExtensions.SetFuelChargeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.FuelChargeItemReference);
+    QuickBooksSettingsExtensions.SetTransportationChargeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.TransportationChargeItemReference);
+    QuickBooksSettingsExtensions.SetValuationChargeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.ValuationChargeItemReference);
+    QuickBooksSettingsExtensions.SetSurchargeInsuranceItemReference(quickBooksSettings, sourceQuickBooksExportSettings.SurchargeInsuranceItemReference);
+    QuickBooksSettingsExtensions.SetCODChargeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.CODChargeItemReference);
+    QuickBooksSettingsExtensions.SetNonBarCodeChargeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.NonBarCodeChargeItemReference);
+    QuickBooksSettingsExtensions.SetHandlingChargeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.HandlingChargeItemReference);
+    QuickBooksSettingsExtensions.SetBookingFeeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.BookingFeeItemReference);
+    QuickBooksSettingsExtensions.SetPackingFeeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.PackingFeeItemReference);
+    QuickBooksSettingsExtensions.SetMultipleShipmentChargeItemReference(quickBooksSettings, sourceQuickBooksExportSettings.MultipleShipmentChargeItemReference);
     // Each setter takes its value from the source settings object, so each field maps one-to-one
     // from the old client.
     return quickBooksSettings;

@@ -45,34 +45,3 @@ internal static class adt { public static string fal(DocumentMetadata metadata) 
 internal static class adu { public static int fan(string value) => int.Parse(value); }
 
 internal static class adv { public static string fap(DocumentMetadata metadata) => metadata.Timestamp; }
-
-// QuickBooks settings: read the source settings and create the target settings.
-internal static class aip { public static SourceQuickBooksExportSettings fkd(SourceDatabaseReader reader, CancellationToken cancellationToken) => reader.GetQuickBooksExportSettings(cancellationToken); }
-
-internal static class aiq { public static QuickBooksSettings fkf() => new QuickBooksSettings(); }
-
-internal static class air { public static bool fkh(SourceQuickBooksExportSettings settings) => settings.IncludePendingInvoices; }
-
-internal static class ait { public static string fkl(SourceQuickBooksExportSettings settings) => settings.CommisionItemReference; }
-
-internal static class aiv { public static string fkp(SourceQuickBooksExportSettings settings) => settings.TipsItemReference; }
-
-internal static class aix { public static string fkt(SourceQuickBooksExportSettings settings) => settings.FuelChargeItemReference; }
-
-internal static class aiz { public static string fkx(SourceQuickBooksExportSettings settings) => settings.TransportationChargeItemReference; }
-
-internal static class ajb { public static string flb(SourceQuickBooksExportSettings settings) => settings.ValuationChargeItemReference; }
-
-internal static class ajd { public static string flf(SourceQuickBooksExportSettings settings) => settings.SurchargeInsuranceItemReference; }
-
-internal static class ajf { public static string flj(SourceQuickBooksExportSettings settings) => settings.CODChargeItemReference; }
-
-internal static class ajh { public static string fln(SourceQuickBooksExportSettings settings) => settings.NonBarCodeChargeItemReference; }
-
-internal static class ajj { public static string flr(SourceQuickBooksExportSettings settings) => settings.HandlingChargeItemReference; }
-
-internal static class ajl { public static string flv(SourceQuickBooksExportSettings settings) => settings.BookingFeeItemReference; }
-
-internal static class ajn { public static string flz(SourceQuickBooksExportSettings settings) => settings.PackingFeeItemReference; }
-
-internal static class ajp { public static string fmd(SourceQuickBooksExportSettings settings) => settings.MultipleShipmentChargeItemReference; }
