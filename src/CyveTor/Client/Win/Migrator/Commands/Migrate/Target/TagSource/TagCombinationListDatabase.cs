@@ -1,5 +1,6 @@
 using Shared.Storage.DocumentDb;
 using System;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -15,18 +16,17 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
     public TagCombinationListDatabase(DocumentDatabase documentDatabase)
     {
       this.documentDatabase = documentDatabase;
-      DocumentDatabase database = this.documentDatabase;
-      DocumentConfiguration<TagCombinationListDto> configuration = ajs.fmj(DocumentConfiguration.Create<TagCombinationListDto>(), StringResolver.GetString(6660));
+      DocumentConfiguration<TagCombinationListDto> configuration = DocumentConfiguration.Create<TagCombinationListDto>().WithCollectionName(StringResolver.GetString(6660));
       // Documents are keyed on TagCombinationListId, and false is passed for the key option.
-      configuration = aju.fmn(ajt.fml(configuration, list => list.TagCombinationListId, false));
-      configuration = ajv.fmp(configuration, list => ajz.fmx(list), key => ads.faj(qf.dzk(adr.fah(key))));
-      configuration = ajw.fmr(configuration, list => list.Timestamp);
+      configuration = configuration.UsingKey(list => list.TagCombinationListId, false);
+      configuration = configuration.BySecondaryKey(list => list.TagSourceInstanceId.ToString(CultureInfo.InvariantCulture), key => key.ToLowerInvariant());
+      configuration = configuration.WithTimestamp(list => list.Timestamp);
       // Fills metadata-derived fields back into each list as it is materialized and returns that
       // same instance.
-      database.Configure<TagCombinationListDto>(ajx.fmt(configuration, (list, metadata) =>
+      this.documentDatabase.Configure<TagCombinationListDto>(configuration.WithInitializer((list, metadata) =>
       {
-        aka.fmz(list, adu.fan(adt.fal(metadata)));
-        akb.fnb(list, adv.fap(metadata));
+        list.TagCombinationListId = int.Parse(metadata.Id);
+        list.Timestamp = metadata.Timestamp;
         return list;
       }));
     }
@@ -35,8 +35,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
     {
       // Always creates a new document; it never updates an existing one, and the stored copy is
       // returned.
-      TagCombinationListDto task = await this.documentDatabase.CreateAsync<TagCombinationListDto>(tagCombinationListDto, cancellationToken).ConfigureAwait(false);
-      return task;
+      return await this.documentDatabase.CreateAsync<TagCombinationListDto>(tagCombinationListDto, cancellationToken).ConfigureAwait(false);
     }
   }
 }
