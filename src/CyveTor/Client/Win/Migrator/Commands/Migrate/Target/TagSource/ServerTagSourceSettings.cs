@@ -21,8 +21,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 
     public ServerTagSourceSettings(string serverId)
     {
-      // The identifier is stored through a helper call instead of a direct field assignment.
-      ajr.fmh(this, serverId);
+      // The identifier is stored through the ServerId property instead of a direct field assignment.
+      this.ServerId = serverId;
     }
   }
 }

@@ -35,9 +35,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
 
             string serverName;
 
-            var serverInfo = ConvertInfo.GetScannerInfo(migrationInfo);
-            
-            if (!serverInfo.TryGetValue(source, out serverName))
+            if (!migrationInfo.Servers.TryGetValue(source, out serverName))
             {
                 return false;
             }
