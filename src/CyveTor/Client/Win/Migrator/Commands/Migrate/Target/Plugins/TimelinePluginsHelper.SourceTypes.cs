@@ -13,7 +13,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
 
         public const string SourceTypeExchangeCalendar = "ExchangeCalendar";
 
-        public const string SourceTypeRdpConversationHistoryCalls = "ExchangeConversationHistoryCalls";
+        public const string SourceTypeExchangeConversationHistoryCalls = "ExchangeConversationHistoryCalls";
 
         public const string SourceTypeAutoTagTimeline = "AutoTagTimeline";
     }

@@ -63,7 +63,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins
                     isTargetTimelineSet = ExchangeCalendarHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
                     break;
 
-                case SourceTypeRdpConversationHistoryCalls:
+                case SourceTypeExchangeConversationHistoryCalls:
                     isTargetTimelineSet = ExchangeConversationHistoryCallsHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
                     break;
 
