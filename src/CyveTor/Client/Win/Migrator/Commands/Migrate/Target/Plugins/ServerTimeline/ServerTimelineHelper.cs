@@ -46,9 +46,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
             // returns false.
             timelineKey = identification;
 
-            var viewTimeline = migrationInfo.ViewTimelines.Where(i => i.TimelineKey == identification).Any();
+            var viewTimelineExists = migrationInfo.ViewTimelines.Where(i => i.TimelineKey == identification).Any();
 
-            if (!viewTimeline)
+            if (!viewTimelineExists)
             {
                 return false;
             }
