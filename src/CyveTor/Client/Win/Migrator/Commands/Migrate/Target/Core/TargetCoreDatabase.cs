@@ -56,8 +56,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
 
                 // Returns null when no change log has this key and throws if more than one
                 // matches.
-                var result = dtos.SingleOrDefault();
-                return result;
+                return dtos.SingleOrDefault();
             }
         }
 
@@ -65,9 +64,8 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Core
         {
             using (CallLogger.LogMethodCall())
             {
-                var result = await documentDatabase.UpdateAsync<ChangeLogDto>(transaction, changeLog, cancellationToken)
-                                                   .ConfigureAwait(false);
-                return result;
+                return await documentDatabase.UpdateAsync<ChangeLogDto>(transaction, changeLog, cancellationToken)
+                                             .ConfigureAwait(false);
             }
         }
 
