@@ -35,9 +35,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
 
             string serverName;
 
-            var serverInfo = ConvertInfo.GetScannerInfo(migrationInfo);
-            
-            if (!serverInfo.TryGetValue(source, out serverName))
+            if (!migrationInfo.Servers.TryGetValue(source, out serverName))
             {
                 return false;
             }
@@ -48,9 +46,9 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.Plugins.ServerTime
             // returns false.
             timelineKey = identification;
 
-            var viewTimeline = migrationInfo.ViewTimelines.Where(i => i.TimelineKey == identification).Any();
+            var viewTimelineExists = migrationInfo.ViewTimelines.Where(i => i.TimelineKey == identification).Any();
 
-            if (!viewTimeline)
+            if (!viewTimelineExists)
             {
                 return false;
             }
